@@ -1,0 +1,7 @@
+namespace Shared.MessageProtocol.JsonMessage.Utility
+{
+    public class PackageType:MessageType
+    {
+   
+    }
+}

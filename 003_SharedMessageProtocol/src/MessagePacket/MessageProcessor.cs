@@ -1,0 +1,67 @@
+using System;
+using System.Threading.Tasks;
+using Windows.Networking.Sockets;
+using Shared.Utilities;
+using Shared.MessageProtocol.JsonMessage.Utility;
+using Shared.MessageProtocol.JsonMessage;
+using Shared.BaseClass;
+using Windows.Storage.Streams;
+using System.Runtime.InteropServices.WindowsRuntime;
+
+namespace Shared.MessageProtocol.MessagePacket
+{
+    public class MessageProcessor
+    {
+        const string TAG = "MessageProcessor";
+
+        public static async Task<MessageData> ProcessMessage(StreamSocket session)
+        {
+            byte[] packetBuffer = await ReadData(session, 6);
+            BasePacket packet = BasePacket.Create(packetBuffer);
+            if (packet == null)
+            {
+                Logger.E(TAG, "Packet is null...");
+                return new MessageData(ProtocolTypeEnum.ERROR, null);
+            }
+
+            if (packet.type == BasePacket.PacketTypeEnum.HeartbeatPacket)
+            {
+                return new MessageData(ProtocolTypeEnum.HEART_BEATS, null);
+            }
+            else if (packet.type == BasePacket.PacketTypeEnum.GeneralPacket)
+            {
+                GeneralPacket gp = (GeneralPacket)packet;
+                if (gp.length > 4194304)
+                {
+                    Logger.E(TAG, "Data lenth[{0}] > buffer length[{1}]", gp.length, 4194304);
+                    return new MessageData(ProtocolTypeEnum.ERROR, null);
+                }
+
+                byte[] messageBodyBuffer = await ReadData(session, (uint)gp.length);
+                if (messageBodyBuffer.Length != (uint)gp.length)
+                {
+                    Logger.E(TAG, "GeneralPacket message body length wrong...");
+                    return new MessageData(ProtocolTypeEnum.ERROR, null);
+                }
+                gp.SetBody(messageBodyBuffer);
+                return ProcessMessage(messageBodyBuffer);
+            }
+
+            Logger.I(TAG, "I have no idea about what I had recieved...");
+            return new MessageData(ProtocolTypeEnum.NONE, null);
+        }
+
+        public static MessageData ProcessMessage(byte[] body)
+        {
+            BaseMessage baseMessage = JsonSerializer.ReadToObject<BaseMessage>(body);
+            return new MessageData(MessageFilter.GetJsonMessageType(baseMessage), body);
+        }
+
+        static async Task<byte[]> ReadData(StreamSocket session, uint length)
+        {
+            var buffer = new byte[length].AsBuffer();
+            await session.InputStream.ReadAsync(buffer, length, InputStreamOptions.None);
+            return buffer.ToArray();
+        }
+    }
+}

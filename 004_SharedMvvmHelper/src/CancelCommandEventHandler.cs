@@ -1,0 +1,4 @@
+namespace Shared.MvvmHelper
+{
+    public delegate void CancelCommandEventHandler(object sender, CancelCommandEventArgs args);
+}

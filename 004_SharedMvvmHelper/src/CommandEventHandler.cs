@@ -1,0 +1,4 @@
+namespace Shared.MvvmHelper
+{
+    public delegate void CommandEventHandler(object sender, CommandEventArgs args);
+}
