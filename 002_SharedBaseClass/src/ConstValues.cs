@@ -19,14 +19,17 @@ namespace Shared.BaseClass
         CloudDiscovery,
         ConnectedAP,
         LocalAP,
-        LAN
+        LAN,
+        Disappearing,
+        Manual
     }
 
     public enum PeeringManagerStatusEnum
     {
         Working,
         Reset,
-        Stopped
+        Stopped,
+        Connected
     }
 
     /// <summary>
@@ -56,6 +59,7 @@ namespace Shared.BaseClass
         Exists,
         NotSupport,
         StorageFull,
+        TransLimit,
     }
 
     public enum FileTypeEnum
@@ -75,7 +79,11 @@ namespace Shared.BaseClass
         /// <summary>
         /// File(word,excel,ppt,txt...).
         /// </summary>
-        File
+        File,
+        /// <summary>
+        /// Application.
+        /// </summary>
+        App
     }
 
     public enum StorageTypeEnum
@@ -119,7 +127,11 @@ namespace Shared.BaseClass
         /// <summary>
         /// Idel mode.
         /// </summary>
-        IDEL
+        IDEL,
+        /// <summary>
+        /// No status.
+        /// </summary>
+        NONE
     }
 
     internal enum GeoModeEnum

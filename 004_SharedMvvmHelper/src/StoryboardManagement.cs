@@ -51,7 +51,7 @@ namespace Shared.MvvmHelper
 
         public delegate void Callback(object state);
 
-        public static void PlayStoryboard(string id, Callback callback, object state)
+        public static void PlayStoryboard(string id, Callback callback, object state = null)
         {
             if (!Storyboards.ContainsKey(id))
             {

@@ -196,7 +196,7 @@ namespace MediaWall.UIControls
         private static async Task<string> GetImageFromLocal(string filePath)
         {
             FileTypeEnum fileType = FileInfoHelper.GetFileType(Path.GetExtension(filePath));
-            if (fileType != FileTypeEnum.Image)
+            if (fileType != FileTypeEnum.Photo)
             {
                 return string.Empty;
             }

@@ -24,11 +24,11 @@ namespace Shared.MessageProtocol.MessagePacket
                 return new MessageData(ProtocolTypeEnum.ERROR, null);
             }
 
-            if (packet.type == BasePacket.PacketTypeEnum.HeartbeatPacket)
+            if (packet.type == BasePacket.TYPE_HEARTBEAT)
             {
                 return new MessageData(ProtocolTypeEnum.HEART_BEATS, null);
             }
-            else if (packet.type == BasePacket.PacketTypeEnum.GeneralPacket)
+            else if (packet.type == BasePacket.TYPE_GENERAL)
             {
                 GeneralPacket gp = (GeneralPacket)packet;
                 if (gp.length > 4194304)
@@ -54,7 +54,7 @@ namespace Shared.MessageProtocol.MessagePacket
         public static MessageData ProcessMessage(byte[] body)
         {
             BaseMessage baseMessage = JsonSerializer.ReadToObject<BaseMessage>(body);
-            return new MessageData(MessageFilter.GetJsonMessageType(baseMessage), body);
+            return new MessageData(baseMessage == null ? ProtocolTypeEnum.ERROR : MessageFilter.GetJsonMessageType(baseMessage), body);
         }
 
         static async Task<byte[]> ReadData(StreamSocket session, uint length)

@@ -64,7 +64,7 @@ namespace ObtaTia.Channel
                     "evritra-guest"
                 };
 
-            PeeringManagerStatus = PeeringManagerStatusEnum.Stoped;
+            PeeringManagerStatus = PeeringManagerStatusEnum.Stopped;
         }
 
         #endregion
@@ -79,7 +79,7 @@ namespace ObtaTia.Channel
         {
             DiscoveryMode = GetPeeringMessagerWorkMode();
             Shared.Utilities.Logger.I(TAG, "Discovery mode : {0}", DiscoveryMode.ToString());
-            if (DiscoveryMode == DiscoveryModeEnum.NotSupported)
+            if (DiscoveryMode == DiscoveryModeEnum.NoDiscovery)
             {
                 return;
             }
@@ -87,11 +87,11 @@ namespace ObtaTia.Channel
             switch (DiscoveryMode)
             {
                 //云端发现模式
-                case DiscoveryModeEnum.Cloud:
+                case DiscoveryModeEnum.CloudDiscovery:
                     _discoverer = new CloudDiscoverer();
                     break;
                 //AP发现模式
-                case DiscoveryModeEnum.AP:
+                case DiscoveryModeEnum.ConnectedAP:
                     _discoverer = new APDiscoverer(_hotspotInfo);
                     break;
                 //其他都是默认LAN发现模式
@@ -112,12 +112,12 @@ namespace ObtaTia.Channel
                 InitTCPListener();
 
                 Logger.I(TAG, "{0} start...", TAG);
-                PeeringManagerStatus = PeeringManagerStatusEnum.Running;
+                PeeringManagerStatus = PeeringManagerStatusEnum.Working;
             }
             catch (Exception ex)
             {
                 Logger.W(TAG, "Got a exception : {0}...", ex.Message);
-                PeeringManagerStatus = PeeringManagerStatusEnum.Stoped;
+                PeeringManagerStatus = PeeringManagerStatusEnum.Stopped;
             }
         }
 
@@ -126,13 +126,13 @@ namespace ObtaTia.Channel
         /// </summary>
         public void Reset()
         {
-            if (PeeringManagerStatus == PeeringManagerStatusEnum.Reseting)
+            if (PeeringManagerStatus == PeeringManagerStatusEnum.Reset)
             {
                 return;
             }
 
             Logger.I(TAG, "Peering manager reseting...");
-            PeeringManagerStatus = PeeringManagerStatusEnum.Reseting;
+            PeeringManagerStatus = PeeringManagerStatusEnum.Reset;
 
             Stop();
 
@@ -159,7 +159,7 @@ namespace ObtaTia.Channel
             }
 
             Logger.I(TAG, "{0} stop...", TAG);
-            PeeringManagerStatus = PeeringManagerStatusEnum.Stoped;
+            PeeringManagerStatus = PeeringManagerStatusEnum.Stopped;
         }
 
         #endregion
@@ -194,7 +194,7 @@ namespace ObtaTia.Channel
         {
             switch (data.Protocol)
             {
-                case ProtocolTypeEnum.Presence:
+                case ProtocolTypeEnum.USER_PRESENCE:
                     PresenceMessage presenceMessage =
                         JsonSerializer.ReadToObject<PresenceMessage>(data.MessageBody);
 
@@ -217,7 +217,7 @@ namespace ObtaTia.Channel
             //判断当前网络环境是否支持点对点发现机制，如果支持则获取当前工作模式。
             if (App.AppViewModel.CurrentConnectionProfile == null)
             {
-                return DiscoveryModeEnum.NotSupported;
+                return DiscoveryModeEnum.NoDiscovery;
             }
 
             // 三具连接模式
@@ -226,13 +226,13 @@ namespace ObtaTia.Channel
                 && App.AppViewModel.LocalHostInfo != null
                 && App.AppViewModel.LocalHostInfo.DisplayName.Contains("192.168.137.1"))
             {
-                return DiscoveryModeEnum.STA;
+                return DiscoveryModeEnum.LocalAP;
             }
 
             Logger.I(TAG, "Current SSID : {0}", App.AppViewModel.CurrentConnectionProfile.ProfileName);
             if (_specialSSIDList.Contains(App.AppViewModel.CurrentConnectionProfile.ProfileName.ToLower()))
             {
-                return DiscoveryModeEnum.Cloud;
+                return DiscoveryModeEnum.CloudDiscovery;
             }
 
             bool isOurAnyType = SSIDHelper.IsOurAnyType(App.AppViewModel.CurrentConnectionProfile.ProfileName);
@@ -258,7 +258,7 @@ namespace ObtaTia.Channel
                         case WorkMode.WorkModeEnum.Hotspot11B:
                         case WorkMode.WorkModeEnum.Hotspot11N_2_4:
                         case WorkMode.WorkModeEnum.Hotspot11N_5:
-                            return DiscoveryModeEnum.AP;
+                            return DiscoveryModeEnum.ConnectedAP;
                     }
                 }
             }

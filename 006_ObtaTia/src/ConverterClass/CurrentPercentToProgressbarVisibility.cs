@@ -17,9 +17,9 @@ namespace ObtaTia.ConverterClass
             TransferItemStateEnum transferItemState = (TransferItemStateEnum)value;
             switch (transferItemState)
             {
-                case TransferItemStateEnum.Receiving:
-                case TransferItemStateEnum.Sending:
-                case TransferItemStateEnum.HangingUp:
+                case TransferItemStateEnum.Downloading:
+                case TransferItemStateEnum.Uploading:
+                case TransferItemStateEnum.Waiting:
                 case TransferItemStateEnum.TransLimit:
                     return Visibility.Visible;
             }

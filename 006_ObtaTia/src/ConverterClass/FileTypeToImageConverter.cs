@@ -18,11 +18,11 @@ namespace ObtaTia.ConverterClass
                 value = Enum.Parse(typeof(FileTypeEnum), value.ToString());
             }
             //get the relative URI based on file type
-            if ((FileTypeEnum)value == FileTypeEnum.Image)
+            if ((FileTypeEnum)value == FileTypeEnum.Photo)
             {
                 return "/Images/UI_file_pic.png";
             }
-            else if ((FileTypeEnum)value == FileTypeEnum.Audio)
+            else if ((FileTypeEnum)value == FileTypeEnum.Music)
             {
                 return "/Images/UI_file_music.png";
             }

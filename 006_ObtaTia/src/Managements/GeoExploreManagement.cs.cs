@@ -12,14 +12,10 @@ using Windows.Storage;
 
 
 using Shared.Utilities;
-using ObtaTia.FirstPageData;
 using Shared.BaseClass;
 using Shared.MessageProtocol.JsonMessage;
-using ObtaTia.FriendPage;
 using ObtaTia.Pages;
-using ObtaTia.UserControls;
 using ObtaTia.ViewModel;
-using ObtaTia.UIData;
 
 namespace ObtaTia.Managements
 {

@@ -1,4 +1,3 @@
-using ObtaTia.FirstPageData;
 using ObtaTia.Model;
 using Shared.BaseClass;
 using Shared.MessageProtocol.JsonMessage;

@@ -47,10 +47,10 @@ namespace ObtaTia.Managements
                 try
                 {
                     return TransferItems.Where(
-                        items => items.TransferState == TransferItemStateEnum.Running
-                        || items.TransferState == TransferItemStateEnum.Pause
-                        || items.TransferState == TransferItemStateEnum.Connecting
-                        || items.TransferState == TransferItemStateEnum.UnStart
+                        items => items.TransferState == TransferItemStateEnum.Downloading
+                        || items.TransferState == TransferItemStateEnum.Uploading
+                        || items.TransferState == TransferItemStateEnum.Waiting
+                        || items.TransferState == TransferItemStateEnum.None
                     ).Count();
                 }
                 catch
@@ -136,10 +136,10 @@ namespace ObtaTia.Managements
                                 Artist = item.artist,
                                 ThumbnailUri = GetUri(message.from, "thumbnail", item),
                                 HasThumbnail = item.has_thumbnail,
-                                ThumbState = item.has_thumbnail ? ThumbnailStateEnum.Complete : ThumbnailStateEnum.UnStart,
+                                ThumbState = item.has_thumbnail ? ThumbnailStateEnum.Waiting : ThumbnailStateEnum.None,
                                 TransferType = transferType,
-                                TransferState = (transferType == TransferTypeEnum.Recv ? TransferItemStateEnum.Connecting : TransferItemStateEnum.Pause),
-                                FromTo = (transferType == TransferTypeEnum.Recv ? string.Format(LocalizedStrings.GetString("TRANSFER_FROM"), user.NickName) : string.Format(LocalizedStrings.GetString("TRANSFER_TO"), user.NickName)),
+                                TransferState = (transferType == TransferTypeEnum.Receive ? TransferItemStateEnum.Waiting : TransferItemStateEnum.Uploading),
+                                FromTo = (transferType == TransferTypeEnum.Receive ? string.Format(LocalizedStrings.GetString("TRANSFER_FROM"), user.NickName) : string.Format(LocalizedStrings.GetString("TRANSFER_TO"), user.NickName)),
                             };
 
                             if (transferType == TransferTypeEnum.Send)
@@ -148,10 +148,10 @@ namespace ObtaTia.Managements
                                 if (fileInfoItem == null)
                                 {
                                     Logger.W(TAG, "Send a empty package to {0}", message.nickname);
-                                    return;
+                                    continue; // mended: return dropped the remaining items
                                 }
                                 transferItem.OriginContentItemObject = fileInfoItem;
-                                transferItem.ThumbState = ThumbnailStateEnum.Completed;
+                                transferItem.ThumbState = ThumbnailStateEnum.Done;
                                 transferItem.ThumbnailPath = fileInfoItem.Thumbnail;
                             }
 
@@ -159,10 +159,10 @@ namespace ObtaTia.Managements
                             {
                                 transferItem.FileType = FileInfoHelper.GetFileType(transferItem.ExtName);
                             }
-                            if (transferItem.FileType != FileTypeEnum.Photo && transferItem.FileType != FileTypeEnum.Music && transferItem.FileType != FileTypeEnum.Video && transferItem.FileType != FileTypeEnum.Other)
+                            if (transferItem.FileType != FileTypeEnum.Photo && transferItem.FileType != FileTypeEnum.Music && transferItem.FileType != FileTypeEnum.Video && transferItem.FileType != FileTypeEnum.File)
                             {
                                 user.SendCancelItemMessage(transferItem.Record_id, 0);
-                                transferItem.TransferState = TransferItemStateEnum.TransferFailedUnsupportPhone;
+                                transferItem.TransferState = TransferItemStateEnum.NotSupport;
                             }
                         }
                         catch (Exception e)
@@ -234,7 +234,7 @@ namespace ObtaTia.Managements
             {
                 return;
             }
-            item.TransferState = TransferItemStateEnum.TransferItemExists;
+            item.TransferState = TransferItemStateEnum.Exists;
             if (TransferListItemsStateChanged != null)
             {
                 TransferListItemsStateChanged(item);
@@ -257,15 +257,15 @@ namespace ObtaTia.Managements
             {
                 return;
             }
-            if (item.TransferState == TransferItemStateEnum.Running)
+            if (item.TransferState == TransferItemStateEnum.Downloading)
             {
                 Downloader.Instance.CancelCurrent();
             }
-            if (item.TransferState == TransferItemStateEnum.Pause)
+            if (item.TransferState == TransferItemStateEnum.Uploading)
             {
                 HttpServer.Instance.CancelItem(item);
             }
-            if (item.TransferState == TransferItemStateEnum.Connecting && TransferListItemsStateChanged != null)
+            if (item.TransferState == TransferItemStateEnum.Waiting && TransferListItemsStateChanged != null)
             {
                 TransferListItemsStateChanged(item);
             }
@@ -276,7 +276,7 @@ namespace ObtaTia.Managements
         {
             return Task.Run(() =>
             {
-                var notCompletedItems = TransferItems.Where(item => item.TransferState == TransferItemStateEnum.Connecting);
+                var notCompletedItems = TransferItems.Where(item => item.TransferState == TransferItemStateEnum.Waiting);
                 foreach (var item in notCompletedItems)
                 {
                     TransferItemCanceled(item);
@@ -291,7 +291,7 @@ namespace ObtaTia.Managements
                 case "photo": return FileTypeEnum.Photo;
                 case "music": return FileTypeEnum.Music;
                 case "video": return FileTypeEnum.Video;
-                default: return FileTypeEnum.Other;
+                default: return FileTypeEnum.File;
             }
         }
     }

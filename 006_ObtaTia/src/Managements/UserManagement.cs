@@ -111,12 +111,12 @@ namespace ObtaTia.Managements
             }
             if (presence.status == null)
             {
-                user.PresenceStatus = PresenceStatusModeEnum.Connect;
+                user.PresenceStatus = PresenceStatusModeEnum.NONE;
             }
             else
             {
-                var status = Enum.Parse(typeof(PresenceStatusModeEnum), presence.status, true);
-                user.PresenceStatus = (status != null) ? (PresenceStatusModeEnum)status : PresenceStatusModeEnum.List;
+                PresenceStatusModeEnum status; // mended: Enum.Parse threw on an unknown status, so its fallback never ran
+                user.PresenceStatus = Enum.TryParse(presence.status, true, out status) ? status : PresenceStatusModeEnum.NONE;
             }
             Logger.I(TAG, "IdentityID({0}) user online...", presence.from);
 
@@ -151,8 +151,8 @@ namespace ObtaTia.Managements
             {
                 FoundUsers.RemoveAt(FoundUsers.IndexOf(user));
 
+                user.Disconnect(); // mended: disconnect first; a user known by IP only has no CurrentPresence
                 user.CurrentPresence.presence = false;
-                user.Disconnect();
             }
             catch (Exception e)
             {

@@ -29,7 +29,7 @@ namespace ObtaTia.Model
             {
                 switch (StorageType)
                 {
-                    case StorageTypeEnum.SdCard:
+                    case StorageTypeEnum.SDCard:
                         return "ms-appx:///Images/UI_sdcard_icon.png";
                     default:
                         return "ms-appx:///Images/UI_phone_icon.png";
@@ -44,7 +44,7 @@ namespace ObtaTia.Model
 
             switch (ret.StorageType)
             {
-                case StorageTypeEnum.SdCard:
+                case StorageTypeEnum.SDCard:
                     ret.RootPath = "D:\\";
                     break;
                 default:
@@ -78,7 +78,7 @@ namespace ObtaTia.Model
             }
             else
             {
-                return await GetSpaceInfo(StorageTypeEnum.SdCard);
+                return await GetSpaceInfo(StorageTypeEnum.SDCard);
             }
         }
 
@@ -86,7 +86,7 @@ namespace ObtaTia.Model
         {
             switch (StorageType)
             {
-                case StorageTypeEnum.SdCard:
+                case StorageTypeEnum.SDCard:
                     RootPath = "D:\\";
                     break;
                 default:

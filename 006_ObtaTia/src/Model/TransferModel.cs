@@ -110,7 +110,7 @@ namespace ObtaTia.Model
                     case FileTypeEnum.Video:
                         return "ms-appx:///Images/UI_video_icon.png";
                     case FileTypeEnum.App:
-                    case FileTypeEnum.Document:
+                    case FileTypeEnum.File:
                     default:
                         return "ms-appx:///Images/UI_file_icon.png";
                 }
@@ -193,7 +193,7 @@ namespace ObtaTia.Model
                     case TransferItemStateEnum.Waiting:
                         _transferStateString = LocalizedStrings.GetString("RateOfProgress_String_Waiting");
                         break;
-                    case TransferItemStateEnum.NotSupported:
+                    case TransferItemStateEnum.NotSupport:
                         _transferStateString = LocalizedStrings.GetString("RateOfProgress_String_NotSupport");
                         break;
                 }

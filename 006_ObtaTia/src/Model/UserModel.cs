@@ -17,7 +17,6 @@ using System.Threading.Tasks;
 using Windows.UI.Xaml.Controls;
 using Shared.MessageProtocol.JsonMessage.Utility;
 using Shared.MessageProtocol.JsonMessage.MessageBody;
-using Shared.MessageProtocol.JsonMessage.Interfaces;
 
 namespace ObtaTia.Model
 {
@@ -98,7 +97,7 @@ namespace ObtaTia.Model
             set
             {
                 _isDisplayedInGrid = value;
-                NotifyPropertyChanged("IsShownInGrid");
+                NotifyPropertyChanged("IsDisplayedInGrid"); // mended: was "IsShownInGrid"
             }
         }
 
@@ -196,7 +195,7 @@ namespace ObtaTia.Model
         {
             if (Piper != null)
             {
-                PresenceMessage presence = new PresenceMessage(PresenceStatusModeEnum.Online, false, false);
+                PresenceMessage presence = new PresenceMessage(PresenceStatusModeEnum.IDLE, false, false);
                 if (!String.Equals(presence.ip, "0.0.0.0"))
                 {
                     Piper.SendMessage(presence);
@@ -223,7 +222,7 @@ namespace ObtaTia.Model
             this.UserIcon = UserIcons.GetUserIconPath(_currentPresence.user_icon);
 
             PresenceStatusModeEnum mode;
-            this.PresenceStatus = Enum.TryParse<PresenceStatusModeEnum>(user.status, out mode) ? mode : PresenceStatusModeEnum.Undefined;
+            this.PresenceStatus = Enum.TryParse<PresenceStatusModeEnum>(user.status, out mode) ? mode : PresenceStatusModeEnum.NONE;
         }
 
         public void RefillUserInfo(PresenceMessage user)
@@ -299,7 +298,7 @@ namespace ObtaTia.Model
             if (MessageQueue == null)
                 MessageQueue = new List<MessageData>();
 
-            if (Status == UserStatusEnum.Offline && data.Protocol == ProtocolTypeEnum.Presence)
+            if (Status == UserStatusEnum.Offline && data.Protocol == ProtocolTypeEnum.USER_PRESENCE)
             {
                 if (JsonSerializer.ReadToObject<PresenceMessage>(data.MessageBody).presence)
                 {
@@ -340,7 +339,7 @@ namespace ObtaTia.Model
             MessageQueue.Remove(data);
             switch (data.Protocol)
             {
-                case ProtocolTypeEnum.Presence:
+                case ProtocolTypeEnum.USER_PRESENCE:
                     {
                         PresenceMessage presenceManager = JsonSerializer.ReadToObject<PresenceMessage>(data.MessageBody);
                         if (presenceManager == null) return;
@@ -365,7 +364,7 @@ namespace ObtaTia.Model
                         }
                         break;
                     }
-                case ProtocolTypeEnum.NorvoMexems:
+                case ProtocolTypeEnum.CONTENT_ITEMS:
                 case ProtocolTypeEnum.ShareFriendRecommendation:
                 case ProtocolTypeEnum.ShareFriendApp:
                     {
@@ -397,14 +396,14 @@ namespace ObtaTia.Model
                                 {
                                     App.RootFrame.NavigateAsync(typeof(Pages.TransferListPage));
                                     Logger.I(TAG, "Navigate to TransferListPage...");
-                                    StatisticAnalysisHelper.Event_Report_Transfer_Connection_Success(TransferTypeEnum.Receiver);
+                                    StatisticAnalysisHelper.Event_Report_Transfer_Connection_Success(TransferTypeEnum.Receive);
                                 }
-                                TransferManagement.Instance.AddTransferItem(message, TransferTypeEnum.Receiver, user);
+                                TransferManagement.Instance.AddTransferItem(message, TransferTypeEnum.Receive, user);
                             });
                         Logger.I(TAG, "Received share items message from {0} that has {1} items", message.nickname, message.ContentItems.Count);
                         break;
                     }
-                case ProtocolTypeEnum.KickOff:
+                case ProtocolTypeEnum.USER_KICKED:
                     {
                         KickoffMessage requestMessage = JsonSerializer.ReadToObject<KickoffMessage>(data.MessageBody);
                         if (requestMessage == null) break;
@@ -412,21 +411,21 @@ namespace ObtaTia.Model
                         Logger.I(TAG, "Requesting has been rejected...");
                         break;
                     }
-                case ProtocolTypeEnum.TransferItemExist:
+                case ProtocolTypeEnum.CONTENTS_EXISTS:
                     {
                         ItemExistsMessage message = JsonSerializer.ReadToObject<ItemExistsMessage>(data.MessageBody);
                         TransferManagement.Instance.TransferItemExist(message.Item.item_id, message.Item.item_type);
                         Logger.I(TAG, "Items(id : {0}) exist...", message.Item.item_id);
                         break;
                     }
-                case ProtocolTypeEnum.CancelItem:
+                case ProtocolTypeEnum.CONTENTS_CANCEL:
                     {
                         CancelItemMessage message = JsonSerializer.ReadToObject<CancelItemMessage>(data.MessageBody);
                         TransferManagement.Instance.TransferItemCanceled(message.Item.record_id);
                         Logger.I(TAG, "Items(id : {0}) canceled...", message.Item.record_id);
                         break;
                     }
-                case ProtocolTypeEnum.QueryV8NorvoMexem:
+                case ProtocolTypeEnum.CONTENT_ITEM:
                     break;
                 default:
                     Logger.I(TAG, "Can not decode GeneralPacket type is {0} message...", data.Protocol.ToString());

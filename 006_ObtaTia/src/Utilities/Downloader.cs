@@ -118,7 +118,7 @@ namespace ObtaTia.Utilities
 
             while (_downloadingThumbnail)
             {
-                var item = TransferManagement.Instance.TransferItems.FirstOrDefault(item1 => item1.ThumbState == ThumbnailStateEnum.Prepare);
+                var item = TransferManagement.Instance.TransferItems.FirstOrDefault(item1 => item1.ThumbState == ThumbnailStateEnum.Waiting);
 
                 if (item == null)
                 {
@@ -140,7 +140,7 @@ namespace ObtaTia.Utilities
                     // item is marked for a later retry.
                     if (!response.IsSuccessStatusCode || response.StatusCode != Windows.Web.Http.HttpStatusCode.Ok || !response.Content.Headers.ContainsKey("content-length"))
                     {
-                        item.ThumbState = ThumbnailStateEnum.ReDownload;
+                        item.ThumbState = ThumbnailStateEnum.Failed;
 
                         Logger.I(TAG, "Thumbnail is not valid...");
 
@@ -175,13 +175,13 @@ namespace ObtaTia.Utilities
                         // The path is set only after the copy succeeds. MoveThumbnail later reads
                         // it to find the file.
                         item.ThumbnailPath = file.Path;
-                        item.ThumbState = ThumbnailStateEnum.Downloaded;
+                        item.ThumbState = ThumbnailStateEnum.Done;
                     }
                 }
                 catch (Exception ex)
                 {
                     Logger.E(TAG, "Download thumbnail failedex : {0}", ex.Message);
-                    item.ThumbState = ThumbnailStateEnum.ReDownload;
+                    item.ThumbState = ThumbnailStateEnum.Failed;
                 }
             }
         }
@@ -196,7 +196,7 @@ namespace ObtaTia.Utilities
 
             while (_downloadingRaw)
             {
-                var item = TransferManagement.Instance.TransferItems.FirstOrDefault(item1 => item1.TransferState == TransferItemStateEnum.Prepare);
+                var item = TransferManagement.Instance.TransferItems.FirstOrDefault(item1 => item1.TransferState == TransferItemStateEnum.Waiting);
 
                 if (item == null)
                 {
@@ -232,7 +232,7 @@ namespace ObtaTia.Utilities
 
                 if (folder == null)
                 {
-                    item.TransferState = TransferItemStateEnum.ErrorOccurred;
+                    item.TransferState = TransferItemStateEnum.Failed;
                     return;
                 }
 
@@ -240,7 +240,7 @@ namespace ObtaTia.Utilities
             }
             catch (Exception ex)
             {
-                item.TransferState = TransferItemStateEnum.ErrorOccurred;
+                item.TransferState = TransferItemStateEnum.Failed;
                 Logger.I(TAG, "Get storage folder failed : {0}...", ex.Message);
                 return;
             }
@@ -257,7 +257,7 @@ namespace ObtaTia.Utilities
                 if (!response.IsSuccessStatusCode || response.StatusCode != Windows.Web.Http.HttpStatusCode.Ok || !response.Content.Headers.ContainsKey("content-length"))
                 {
                     client.Dispose();
-                    item.TransferState = TransferItemStateEnum.ErrorOccurred;
+                    item.TransferState = TransferItemStateEnum.Failed;
                     Logger.I(TAG, "File is not valid...");
                     return;
                 }
@@ -270,7 +270,7 @@ namespace ObtaTia.Utilities
                 }
 
                 client.Dispose();
-                item.TransferState = TransferItemStateEnum.ErrorOccurred;
+                item.TransferState = TransferItemStateEnum.Failed;
                 Logger.E(TAG, "Download file failed - ex : {0}", ex.Message);
                 return;
             }
@@ -285,7 +285,7 @@ namespace ObtaTia.Utilities
             if (length <= 0 || length != item.FileSize)
             {
                 client.Dispose();
-                item.TransferState = TransferItemStateEnum.ErrorOccurred;
+                item.TransferState = TransferItemStateEnum.Failed;
                 Logger.I(TAG, "File length is not valid...");
                 return;
             }
@@ -314,7 +314,7 @@ namespace ObtaTia.Utilities
 
             if (file == null)
             {
-                item.TransferState = TransferItemStateEnum.ErrorOccurred;
+                item.TransferState = TransferItemStateEnum.Failed;
                 Logger.I(TAG, "Create file failed");
                 return;
             }
@@ -327,7 +327,7 @@ namespace ObtaTia.Utilities
             if (freeSapce < item.FileSize)
             {
                 client.Dispose();
-                item.TransferState = TransferItemStateEnum.NotEnoughStorage;
+                item.TransferState = TransferItemStateEnum.StorageFull;
                 // Removes the empty file just created, since no data will be written to it.
                 await file.DeleteAsync(StorageDeleteOption.PermanentDelete);
                 Logger.I(TAG, "Storage is not have enough space...");
@@ -365,7 +365,7 @@ namespace ObtaTia.Utilities
 
             if (fileStream == null)
             {
-                item.TransferState = TransferItemStateEnum.ErrorOccurred;
+                item.TransferState = TransferItemStateEnum.Failed;
                 Logger.I(TAG, "Open file as a stream for writting failed");
                 return;
             }
@@ -396,7 +396,7 @@ namespace ObtaTia.Utilities
 
                     if (size == 0)
                     {
-                        item.TransferState = TransferItemStateEnum.Completed;
+                        item.TransferState = TransferItemStateEnum.Done;
                         Logger.I(TAG, "Downloading completed...");
                         break;
                     }
@@ -415,11 +415,11 @@ namespace ObtaTia.Utilities
 
                 // Only a finished download updates the per-type counters, adds the database entry
                 // and moves the thumbnail. MoveThumbnail is not awaited.
-                if (item.TransferState == TransferItemStateEnum.Completed)
+                if (item.TransferState == TransferItemStateEnum.Done)
                 {
                     switch (item.FileType)
                     {
-                        case FileTypeEnum.Image:
+                        case FileTypeEnum.Photo:
                             App.AppViewModel.RecievePictureFile((long)length);
                             break;
 
@@ -445,7 +445,7 @@ namespace ObtaTia.Utilities
             }
             catch (Exception ex)
             {
-                item.TransferState = TransferItemStateEnum.ErrorOccurred;
+                item.TransferState = TransferItemStateEnum.Failed;
                 Logger.E(TAG, "Download file failed, ex : {0}", ex.Message);
             }
             finally
@@ -462,9 +462,9 @@ namespace ObtaTia.Utilities
                 Logger.I(TAG, "Downloading resouce disposed...");
             }
 
-            if (item.TransferState == TransferItemStateEnum.ErrorOccurred
+            if (item.TransferState == TransferItemStateEnum.Failed
                 || item.TransferState == TransferItemStateEnum.Canceled
-                || item.TransferState == TransferItemStateEnum.NotEnoughStorage
+                || item.TransferState == TransferItemStateEnum.StorageFull
                 || item.TransferState == TransferItemStateEnum.Downloading)
             {
                 await file.DeleteAsync(StorageDeleteOption.PermanentDelete);
@@ -472,7 +472,7 @@ namespace ObtaTia.Utilities
 
             // Reports only items in a final state. Items that returned early above never reach
             // this report.
-            if (item.TransferState != TransferItemStateEnum.Downloading && (item.TransferState != TransferItemStateEnum.Prepare) && (item.TransferState != TransferItemStateEnum.Waiting) && (item.TransferState != TransferItemStateEnum.None))
+            if (item.TransferState != TransferItemStateEnum.Downloading && (item.TransferState != TransferItemStateEnum.Waiting) && (item.TransferState != TransferItemStateEnum.Waiting) && (item.TransferState != TransferItemStateEnum.None))
             {
                 StatisticAnalysisHelper.Event_Report_Transmission_Item_Info(item.GetAnalysisString(Channel.PeeringManager.Instance.DiscoveryMode));
             }

@@ -19,13 +19,13 @@ namespace ObtaTia.Utilities
         {
             switch (fileType)
             {
-                case FileTypeEnum.TYPE_FILE:
+                case FileTypeEnum.File:
                     return App.DefaultStorageFolder;
-                case FileTypeEnum.TYPE_VIDEO:
+                case FileTypeEnum.Video:
                     return KnownFolders.VideosLibrary;
-                case FileTypeEnum.TYPE_AUDIO:
+                case FileTypeEnum.Music:
                     return KnownFolders.MusicLibrary;
-                case FileTypeEnum.TYPE_IMAGE:
+                case FileTypeEnum.Photo:
                     return KnownFolders.CameraRoll;                
                 default:
                     return App.DefaultStorageFolder;

@@ -1,4 +1,3 @@
-using Shared.MessageProtocol.Business;
 using System.Text;
 using Windows.Storage;
 using Windows.Storage.Streams;

@@ -10,7 +10,6 @@ namespace ObtaTia.ViewModel
     using Pages.Settings;
     using Shared;
     using Shared.BaseClass;
-    using Shared.File;
     using Shared.MvvmHelper;
     using Shared.Utilities;
     using System;
@@ -332,12 +331,12 @@ namespace ObtaTia.ViewModel
 
                     if (rootFrameCurrentSourcePageType == typeof(SendToPage))
                     {
-                        PeeringManager.Instance.Start(PresenceStatusModeEnum.Scanning);
+                        PeeringManager.Instance.Start(PresenceStatusModeEnum.SEND);
                     }
 
                     if (rootFrameCurrentSourcePageType == typeof(ReceivePage))
                     {
-                        PeeringManager.Instance.Start(PresenceStatusModeEnum.Visible);
+                        PeeringManager.Instance.Start(PresenceStatusModeEnum.RECEIVE);
                     }
                 }), CoreDispatcherPriority.Normal);
 

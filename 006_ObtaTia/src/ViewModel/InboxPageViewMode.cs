@@ -64,7 +64,7 @@ namespace ObtaTia.ViewModel {
         }
 
         private void FilePivotActivated() {
-            Files = new ObservableCollection<TransmittedMode>(_table.SelectReceivedByFileType(FileTypeEnum.Special));
+            Files = new ObservableCollection<TransmittedMode>(_table.SelectReceivedByFileType(FileTypeEnum.File));
             NotifyPropertyChanged("Files");
             if (Files.Count > 0) {
                 OpenFileTipVisibility = Visibility.Visible;

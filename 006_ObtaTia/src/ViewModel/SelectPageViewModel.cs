@@ -17,7 +17,6 @@ using Windows.Storage.Search;
 using Windows.UI.Xaml;
 using Windows.UI.Xaml.Controls;
 using Windows.UI.Xaml.Input;
-using Widnows.Shared.ShellPlugin.Utilities;
 
 namespace ObtaTia.ViewModel
 {

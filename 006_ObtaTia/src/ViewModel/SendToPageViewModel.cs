@@ -270,7 +270,7 @@ namespace ObtaTia.ViewModel
             Logger.I(TAG, "UserManagement UsersListChanged : {0} - {1}...", User.NickName, User.Status.ToString());
             DispatchInvoker.Invoke(App.RootFrame, () =>
             {
-                if (PeeringManager.Instance.DiscoveryMode == DiscoveryModeEnum.NotSet || PeeringManager.Instance.DiscoveryMode == DiscoveryModeEnum.Disappearing || PeeringManager.Instance.DiscoveryMode == DiscoveryModeEnum.Manual)
+                if (PeeringManager.Instance.DiscoveryMode == DiscoveryModeEnum.NoDiscovery || PeeringManager.Instance.DiscoveryMode == DiscoveryModeEnum.Disappearing || PeeringManager.Instance.DiscoveryMode == DiscoveryModeEnum.Manual)
                 {
                     if (User.CurrentPresence != null && User.CurrentPresence.presence)
                     {
@@ -364,7 +364,7 @@ namespace ObtaTia.ViewModel
             StoryboardManagement.PlayStoryboard("Rescan", (obj) => { }, null);
             PeeringManager.Instance.Stop();           
             UserManagement.IQuite();
-            PeeringManager.Instance.Start(PresenceStatusModeEnum.Searching);
+            PeeringManager.Instance.Start(PresenceStatusModeEnum.SEND);
         }
 
         private void OnUserStatusEvent(UserModel user)
@@ -444,7 +444,7 @@ namespace ObtaTia.ViewModel
         /// </summary>
         private void DisplayOnlineUser(UserModel user)
         {
-            if (user.PresenceStatus != PresenceStatusModeEnum.Presence)
+            if (user.PresenceStatus != PresenceStatusModeEnum.RECEIVE)
             {
                 return;
             }

@@ -444,7 +444,7 @@ namespace Serialization
             DateTimeOffset now = DateTimeOffset.Now;
             return
                 new Snapshot
-                    {Started = new Message {Ticks = TimeConverter.ToTicks(now.DateTime), Version = (int)now.Offset.TotalSeconds}, Trails = events};
+                    {Started = new Message {Ticks = TimeConverter.ToTimestamp(now.DateTime), Version = (int)now.Offset.TotalSeconds}, Trails = events};
         }
 
         internal int CalculateSize()
@@ -477,14 +477,14 @@ namespace Serialization
                 this.Latitude = coordinate.Latitude;
                 this.Longitude = coordinate.Longitude;
                 DateTimeOffset time = coordinate.Timestamp;
-                this.Timestamp = TimeConverter.ToTicks(time.DateTime);
+                this.Timestamp = TimeConverter.ToTimestamp(time.DateTime);
                 this.Accuracy = (uint)coordinate.Accuracy;
                 double? heading = coordinate.Heading;
-                this.Heading = (uint)heading.Value;
+                this.Heading = (uint)heading.GetValueOrDefault();
                 double? speed = coordinate.Speed;
-                this.Speed = (uint)speed.Value;
+                this.Speed = (uint)speed.GetValueOrDefault();
                 double? altitude = coordinate.Altitude;
-                this.Altitude = (int)altitude.Value;
+                this.Altitude = (int)altitude.GetValueOrDefault();
             }
 
             /// <summary>

@@ -204,6 +204,7 @@ namespace Serialization {
 		/// Clearing position makes GetPositionAsync return null until tracking starts again.
 		/// </summary>
 		private void StopTracking() {
+			geolocator.PositionChanged -= this.OnPositionChanged;
 			geolocator = null;
 			position = null;
 		}

@@ -54,7 +54,7 @@ namespace Startup
         public async Task<Uri> GetStartupUriAsync()
         {
             var deviceInfo = await this.GetDeviceInfoAsync();
-            var startupConfig = await this.configRepository.GetStartupConfigAsync();
+            var startupConfig = await this.configRepository.LoadAsync();
 
             var queryParameters = new Dictionary<string, object>() {
                 {ErrorMessages.DeviceTypeKey(), deviceInfo.DeviceType},
@@ -77,7 +77,7 @@ namespace Startup
 
             var hostUrl = startupConfig.Owner;
 
-            var baseUri = string.IsNullOrWhiteSpace(hostUrl) ? this.hostProvider.GetHostUri() : new Uri(hostUrl);
+            var baseUri = string.IsNullOrWhiteSpace(hostUrl) ? this.hostProvider.GetEndpointUri() : new Uri(hostUrl);
             return new Uri(baseUri, this.BuildQuery(ErrorMessages.StartupPath(), queryParameters));
         }
 
@@ -91,7 +91,7 @@ namespace Startup
                 }
                 builder.Append(parameter.Key);
                 builder.Append(ErrorMessages.KeyValueSeparator());
-                builder.Append(parameter.Value);
+                builder.Append(Uri.EscapeDataString(parameter.Value.ToString()));
                 builder.Append(ErrorMessages.ParameterSeparator());
 
                 hasParameters = true;
@@ -119,7 +119,7 @@ namespace Startup
             }
 
             await this.GetDeviceInfoAsync();
-            var startupConfig = await this.configRepository.GetStartupConfigAsync();
+            var startupConfig = await this.configRepository.LoadAsync();
 
             var hostUrl = startupConfig.Label;
             if (string.IsNullOrWhiteSpace(hostUrl)) {
@@ -143,14 +143,14 @@ namespace Startup
         {
             var productInfo = this.productInfo ?? (this.productInfo = await this.productInfoProvider.GetProductInfoAsync());
             var deviceInfo = await this.GetDeviceInfoAsync();
-            var startupConfig = await this.configRepository.GetStartupConfigAsync();
+            var startupConfig = await this.configRepository.LoadAsync();
 
             string appVersion = null;
             var buildNumber = -1;
             string buildNumberText = null;
             if (string.IsNullOrWhiteSpace(startupConfig.Location)) {
-                appVersion = productInfo.GetVersion().ToString();
-                buildNumber = productInfo.GetVersion().Build;
+                appVersion = productInfo.AppVersion.ToString();
+                buildNumber = productInfo.AppVersion.Build;
             } else {
                 appVersion = startupConfig.Location;
 
@@ -164,12 +164,12 @@ namespace Startup
 
             var parameters = new Dictionary<string, object> {
                 {ErrorMessages.DeviceTypeKey(), deviceInfo.DeviceType},
-                {ErrorMessages.ModelKey(), deviceInfo.GetModelName()},
+                {ErrorMessages.ModelKey(), deviceInfo.GetModel()},
                 {ErrorMessages.AppVersionKey(), appVersion},
                 {ErrorMessages.BuildNumberKey(), buildNumberText},
                 {ErrorMessages.EncodedInstallationIdKey(), StringEncoder.Encode(AppEnvironment.GetInstallationId())},
                 {ErrorMessages.ApiKeyKey(), this.apiKeyProvider.GetApiKey()},
-                {ErrorMessages.AppIdKey(), productInfo.GetAppId()},
+                {ErrorMessages.AppIdKey(), productInfo.Label},
                 {ErrorMessages.ManufacturerKey(), deviceInfo.GetManufacturer()},
                 {ErrorMessages.OsVersionKey(), deviceInfo.GetOsVersion()},
                 {ErrorMessages.OsNameKey(), deviceInfo.GetOsName()},

@@ -1,5 +1,6 @@
 // Stand-in for Windows.Foundation and the .NET bridge to WinRT async operations.
 // WinRT async operations are plain Tasks here, so `await` works as on the phone and AsTask() returns them.
+using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
 
@@ -38,5 +39,10 @@ namespace Windows.Foundation
 
 namespace Windows.Foundation.Metadata
 {
-    public sealed class WebHostHiddenAttribute : System.Attribute { }
+    public sealed class WebHostHiddenAttribute : global::System.Attribute { }
+}
+
+namespace Windows.Foundation.Collections
+{
+    public interface IPropertySet : IDictionary<string, object> { }
 }

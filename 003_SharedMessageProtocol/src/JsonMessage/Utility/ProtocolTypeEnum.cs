@@ -15,6 +15,8 @@ namespace Shared.MessageProtocol.JsonMessage.Utility
         CONTENT_ITEM,
         CONTENTS_CANCEL,
         CONTENTS_EXISTS,
-        HEART_BEATS
+        HEART_BEATS,
+        ShareFriendRecommendation,
+        ShareFriendApp
     };
 }

@@ -74,7 +74,7 @@ namespace ObtaTia.Channel.Discoverer
             this.RegisterToCloud();
             this.LoopRegisterToCloud();
 
-            this.Broadcaster.Start(DiscoveryModeEnum.UdpCloudDiscoveryToClient, rsType);
+            this.Broadcaster.Start(DiscoveryModeEnum.CloudDiscovery, rsType);
         }
 
         public void Stop()

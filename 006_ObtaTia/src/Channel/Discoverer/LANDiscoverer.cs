@@ -20,7 +20,7 @@ namespace ObtaTia.Channel.Discoverer
 
         public void Start(PresenceStatusModeEnum rsType)
         {
-            this.Broadcaster.Start(DiscoveryModeEnum.Udp, rsType);
+            this.Broadcaster.Start(DiscoveryModeEnum.LAN, rsType);
         }
 
         public void Stop()

@@ -1,11 +1,8 @@
 using ObtaTia.Channel.Messager;
-using ObtaTia.Network;
 using Shared.BaseClass;
 using Shared.MessageProtocol.JsonMessage;
 using Shared.MessageProtocol.JsonMessage.Utility;
-using Shared.MessageProtocol.Message;
 using Shared.Utilities;
-using Shared.Utilities.AsyncTask;
 using Shared.Utilities.Network;
 using System;
 using System.Collections.Generic;
@@ -25,7 +22,7 @@ namespace ObtaTia.Channel.Messager
         public event UDPMessageReceivedHandler UDPMessageReceived;
 
         private DiscoveryModeEnum _DiscoveryMode;
-        private PresenceStatusModeEnum _PresenceStatusMode = PresenceStatusModeEnum.Mobile;
+        private PresenceStatusModeEnum _PresenceStatusMode = PresenceStatusModeEnum.NONE;
         private List<UDPMessage> MessageQueue { get; set; }
 
         private bool isProcessing = false;
@@ -138,20 +135,20 @@ namespace ObtaTia.Channel.Messager
 
             switch (Message.ProtocolType)
             {
-                case ProtocolTypeEnum.PeerOnlinePresence:
+                case ProtocolTypeEnum.USER_PRESENCE:
                     PresenceMessage OnlineMsg = JsonSerializer.ReadToObject<PresenceMessage>(Message.MessageBody);
                     if (OnlineMsg == null) return;
                     if (OnlineMsg.presence == true)
                     {
                         // receive online presences
                         // check the info
-                        if (OnlineMsg.status != PresenceStatusModeEnum.Desktop.ToString() && OnlineMsg.status != PresenceStatusModeEnum.Mobile.ToString())
+                        if (OnlineMsg.status != PresenceStatusModeEnum.SEND.ToString() && OnlineMsg.status != PresenceStatusModeEnum.RECEIVE.ToString())
                             return;
 
                         if (OnlineMsg.status == _PresenceStatusMode.ToString())
                             return;
 
-                        if (this._DiscoveryMode == DiscoveryModeEnum.Available)
+                        if (this._DiscoveryMode == DiscoveryModeEnum.CloudDiscovery)
                         {
                             if (OnlineMsg.os_type == "windows") return;
                             if (!(PeeringManager.Instance.Discoverer as Channel.Discoverer.CloudDiscoverer).Peers.ContainsKey(OnlineMsg.ip))
@@ -174,7 +171,7 @@ namespace ObtaTia.Channel.Messager
                         Managements.UserManagement.UserOffline(OnlineMsg.from);
                     }
                     break;
-                case ProtocolTypeEnum.PeerKickOff:
+                case ProtocolTypeEnum.USER_KICKED:
                     KickoffMessage kickoffMessage = JsonSerializer.ReadToObject<KickoffMessage>(Message.MessageBody);
                     SendOfflinePresence(false);
                     Managements.UserManagement.IQuite();
@@ -218,10 +215,10 @@ namespace ObtaTia.Channel.Messager
             message.status = _PresenceStatusMode.ToString();
             switch (_DiscoveryMode)
             {
-                case DiscoveryModeEnum.Discoverable:
+                case DiscoveryModeEnum.LAN:
                     SendMessage(message, remoteIP);
                     break;
-                case DiscoveryModeEnum.Available:
+                case DiscoveryModeEnum.CloudDiscovery:
                     foreach (var item in (PeeringManager.Instance.Discoverer as ObtaTia.Channel.Discoverer.CloudDiscoverer).Peers)
                     {
                         message.to = item.Value;

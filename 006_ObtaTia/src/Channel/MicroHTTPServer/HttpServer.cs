@@ -11,7 +11,6 @@ using System.Threading.Tasks;
 using ObtaTia.Utilities;
 using Windows.Foundation;
 using ObtaTia.Managements;
-using Shared.BaseClass.Collection;
 using System.Runtime.InteropServices.WindowsRuntime;
 
 namespace ObtaTia.Channel.MicroHTTPServer
@@ -91,7 +90,7 @@ namespace ObtaTia.Channel.MicroHTTPServer
         public void CancelItem(TransferModel item)
         {
             _continueFlag = false;
-            item.TransferState = TransferItemStateEnum.WaitingCancel;
+            item.TransferState = TransferItemStateEnum.Canceled;
         }
 
 
@@ -196,7 +195,7 @@ namespace ObtaTia.Channel.MicroHTTPServer
                             try
                             {
                                 var sr = await item.OriginContentItemObject.File.OpenStreamForReadAsync();
-                                SendRaw(session, sr, item, header);
+                                await SendRaw(session, sr, item, header); // mended: awaited, so the state reported below is the final one
                             }
                             catch (Exception ex)
                             {
@@ -207,7 +206,7 @@ namespace ObtaTia.Channel.MicroHTTPServer
                         default:
                             break;
                     }
-                    if (item.TransferState != TransferItemStateEnum.Canceled && item.TransferState != TransferItemStateEnum.Transferring && item.TransferState != TransferItemStateEnum.Rejected && item.TransferState != TransferItemStateEnum.Waiting)
+                    if (item.TransferState != TransferItemStateEnum.Canceled && item.TransferState != TransferItemStateEnum.Uploading && item.TransferState != TransferItemStateEnum.Canceled && item.TransferState != TransferItemStateEnum.Waiting)
                         StatisticAnalysisHelper.Event_Report_Transmission_Item_Info(item.GetAnalysisString(PeeringManager.Instance.DiscoveryMode));
                     break;
                 default:
@@ -259,7 +258,7 @@ namespace ObtaTia.Channel.MicroHTTPServer
         /// </summary>
         /// <param name="session"></param>
         /// <param name="stream"></param>
-        private async void SendRaw(StreamSocket session, Stream stream, TransferModel item, Dictionary<string, string> hearder)
+        private async Task SendRaw(StreamSocket session, Stream stream, TransferModel item, Dictionary<string, string> hearder)
         {
             this._continueFlag = true;
             long writted_buffer = 0;
@@ -315,12 +314,12 @@ namespace ObtaTia.Channel.MicroHTTPServer
                 // Flush buffer in case
                 await session.OutputStream.FlushAsync();
 
-                item.TransferState = TransferItemStateEnum.Success;
+                item.TransferState = TransferItemStateEnum.Done;
                 Logger.I(TAG, "Read complete...{0}/{1}", writted_buffer.ToString(), stream.Length.ToString());
                 // Update applicaton information
                 switch (item.FileType)
                 {
-                    case FileTypeEnum.Image: App.AppViewModel.SendPictureFile(stream.Length); break;
+                    case FileTypeEnum.Photo: App.AppViewModel.SendPictureFile(stream.Length); break;
                     case FileTypeEnum.Music: App.AppViewModel.SendMusicFile(stream.Length); break;
                     case FileTypeEnum.Video: App.AppViewModel.SendVideoFile(stream.Length); break;
                     default: App.AppViewModel.SendFile(stream.Length); break;
@@ -357,6 +356,7 @@ namespace ObtaTia.Channel.MicroHTTPServer
             {
                 Logger.I(TAG, "Send404 error... exMessage : {0}...", ex.Message);
             }
+            session.Dispose(); // mended: the socket was never closed, so the client waited for its timeout
         }
 
         private async Task<string> StreamReadLine(DataReader reader)

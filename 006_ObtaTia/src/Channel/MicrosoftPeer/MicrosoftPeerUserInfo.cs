@@ -152,7 +152,7 @@ namespace ObtaTia.Channel.MicrosoftPeer
 
         private async void SendThumbnails()
         {
-            var transferItem = TransferManagement.Instance.TransferItems.FirstOrDefault(item => item.ThumbState == ThumbnailStateEnum.TransferWaiting);
+            var transferItem = TransferManagement.Instance.TransferItems.FirstOrDefault(item => item.ThumbState == ThumbnailStateEnum.Waiting);
 
             if (transferItem != null)
             {
@@ -179,7 +179,7 @@ namespace ObtaTia.Channel.MicrosoftPeer
 
                 await this.SendMessage(message, file);
 
-                transferItem.ThumbState = ThumbnailStateEnum.TransferComplete;
+                transferItem.ThumbState = ThumbnailStateEnum.Done;
 
                 this.SendThumbnails();
             }
@@ -219,7 +219,7 @@ namespace ObtaTia.Channel.MicrosoftPeer
 
                 await this.SendMessage(message, file);
 
-                transferItem.TransferState = TransferItemStateEnum.Prepairing;
+                transferItem.TransferState = TransferItemStateEnum.Done;
 
                 this.SendRaws();
             }

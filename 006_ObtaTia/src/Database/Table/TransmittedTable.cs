@@ -214,7 +214,7 @@ namespace ObtaTia.Database.Table
                     statement.Bind(1, RawName);
                     statement.Bind(2, DateTime.Now.Date.ToString());
                     statement.Bind(3, Shared.BaseClass.TransferTypeEnum.Receive.ToString());
-                    statement.Bind(4, Shared.BaseClass.FileTypeEnum.Application.ToString());
+                    statement.Bind(4, Shared.BaseClass.FileTypeEnum.File.ToString());
                     statement.Bind(5, FileSize);
                     statement.Bind(6, FilePath);
                     statement.Bind(7, ThumbnailPath);

@@ -34,7 +34,7 @@ namespace ObtaTia.Pages.TestBed
             StorageSpaceModel sec;
             spaceInfos.Add(total);
 
-            sec = await StorageSpaceModel.GetSpaceInfo(Shared.BaseClass.StorageTypeEnum.External);
+            sec = await StorageSpaceModel.GetSpaceInfo(Shared.BaseClass.StorageTypeEnum.SDCard);
 
             if (sec != null)
                 this.spaceInfos.Add(sec);

@@ -37,7 +37,9 @@ namespace App.Sessions
             {
                 return;
             }
-            var str = await this.queryBuilder.BuildAsync();
+            string str;
+            try { str = await this.queryBuilder.BuildIdentityQueryAsync(); }
+            catch (Exception) { return; } // no query (e.g. its keys are not shipped): the session is sent with a fresh one
             collection.Add(trail.TrailId, str);
         }
 
@@ -57,6 +59,12 @@ namespace App.Sessions
         {
             var collection = await this.LoadSessionsAsync();
             await this.storage.SaveAsync(Key, collection);
+        }
+
+        public void Reset()
+        {
+            this.cachedSessions = new Dictionary<ulong, string>();
+            this.storage.DeleteFileAsync(Key);
         }
 
         private async Task<Dictionary<ulong, string>> LoadSessionsAsync()

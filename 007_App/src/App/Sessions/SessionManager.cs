@@ -15,16 +15,16 @@ namespace App.Sessions
         private readonly TimeSpan sessionTimeout = TimeSpan.FromMinutes(10.0);
         private readonly int maxSize = 0x300000;
         private readonly int targetSize = 0x200000;
-        private readonly SessionBuilder sessionBuilder;
+        private readonly IItemProvider sessionBuilder;
         private readonly ConfigRepository configRepository;
         private readonly RepositoryBase sessionRepository;
-        private readonly RequestParametersController requestParametersController;
+        private readonly ISessionParametersSource requestParametersController;
         private readonly ulong reservedSessionId;
 
         private int TotalSize { get; set; }
 
         // Methods
-        public SessionManager([NotNull] SessionBuilder sessionBuilder, [NotNull] ConfigRepository configRepository, [NotNull] RepositoryBase sessionRepository, [NotNull] RequestParametersController sessionsRequestParametersController)
+        public SessionManager([NotNull] IItemProvider sessionBuilder, [NotNull] ConfigRepository configRepository, [NotNull] RepositoryBase sessionRepository, [NotNull] ISessionParametersSource sessionsRequestParametersController)
         {
             if (sessionBuilder == null)
             {
@@ -58,14 +58,14 @@ namespace App.Sessions
             }
             else
             {
-                ulong num = config.Expiry();
-                ulong num2 = config.Timestamp();
+                ulong num = config.Expiry;
+                ulong num2 = config.Timestamp;
                 DateTime time = TimeConverter.ToDateTime(num2);
                 Snapshot.Trail session = null;
                 bool expired = (num2 != 0L) && ((DateTime.UtcNow - time) > this.sessionTimeout);
                 if (expired)
                 {
-                    if (config.IsHidden())
+                    if (config.IsHidden)
                     {
                         session = await this.ResolveSessionAsync(config);
                     }
@@ -88,11 +88,11 @@ namespace App.Sessions
             Snapshot.Trail session = await this.sessionRepository.GetAsync(this.reservedSessionId);
             if (session == null)
             {
-                session = await this.sessionBuilder.BuildAsync();
-                session.TrailId(this.reservedSessionId);
+                session = await this.sessionBuilder.BuildReportAsync();
+                session.TrailId = this.reservedSessionId;
                 await this.sessionRepository.SaveAsync(session);
-                config.Checksum(0L);
-                await this.requestParametersController.RegisterAsync(session);
+                config.Checksum = 0L;
+                await this.requestParametersController.AddSessionIdAsync(session);
             }
             return session;
         }
@@ -100,13 +100,13 @@ namespace App.Sessions
         public async Task AddEntriesAsync(IEnumerable<Snapshot.Trail.Event> entries)
         {
             Snapshot.Trail session = await this.GetSessionAsync(false);
-            await this.sessionBuilder.UpdateAsync(session);
+            await this.sessionBuilder.SendReportAsync(session);
             Record config = await this.configRepository.LoadAsync();
             Snapshot.Trail.Event c;
             ulong num = this.GetEventCounter(session, config);
-            Message sd = session.Segment().Start();
+            Message sd = session.Segment.Timestamp;
             DateTime date = DateTime.Now;
-            ulong num3 = TimeConverter.FromDateTime(date) - sd.Ticks();
+            ulong num3 = TimeConverter.ToTimestamp(date) - sd.Ticks;
             using (IEnumerator<Snapshot.Trail.Event> enumerator = entries.GetEnumerator())
             {
                 while (enumerator.MoveNext())
@@ -114,9 +114,9 @@ namespace App.Sessions
                     ulong num2 = num;
                     num = num2 + 1;
                     c = enumerator.Current;
-                    c.StartTicks(num2);
-                    c.EndTicks(num3);
-                    session.Events().Add(c);
+                    c.StartTicks = num2;
+                    c.EndTicks = num3;
+                    session.Events.Add(c);
                     this.TotalSize += c.CalculateSize();
                 }
             }
@@ -134,7 +134,7 @@ namespace App.Sessions
             Record config = await this.configRepository.LoadAsync();
             Snapshot.Trail current = await this.GetSessionAsync(false);
             Snapshot.Trail target = await this.ResolveSessionAsync(config);
-            List<ulong> ids = new List<ulong> { target.TrailId(), current.TrailId() };
+            List<ulong> ids = new List<ulong> { target.TrailId, current.TrailId };
             IList<Snapshot.Trail> enumerable = await this.sessionRepository.GetAllAsync();
             List<Snapshot.Trail> list = enumerable as List<Snapshot.Trail> ?? enumerable.ToList();
             if (total == 0)
@@ -162,13 +162,13 @@ namespace App.Sessions
 
         private async Task<Snapshot.Trail> ResolveAndStoreSessionAsync(Record config)
         {
-            Snapshot.Trail session = await this.sessionBuilder.BuildAsync();
+            Snapshot.Trail session = await this.sessionBuilder.BuildReportAsync();
             await this.sessionRepository.SaveAsync(session);
-            config.Expiry(session.TrailId());
-            config.Duration(0L);
-            config.Timestamp(0L);
+            config.Expiry = session.TrailId;
+            config.Duration = 0L;
+            config.Timestamp = 0L;
             await this.configRepository.SaveAsync(config);
-            await this.requestParametersController.RegisterAsync(session);
+            await this.requestParametersController.AddSessionIdAsync(session);
             return session;
         }
 
@@ -199,26 +199,32 @@ namespace App.Sessions
 
         public async Task<Dictionary<ulong, string>> LoadNamesAsync()
         {
-            return await this.requestParametersController.GetNamesAsync();
+            return await this.requestParametersController.GetSessionsAsync();
+        }
+
+        public async Task StoreAsync()
+        {
+            await this.sessionRepository.Save();
+            await this.requestParametersController.StoreSessionsAsync();
         }
 
         public Task ResetAsync()
         {
             this.requestParametersController.Reset();
-            return this.sessionRepository.ResetAsync();
+            return this.sessionRepository.ClearAsync();
         }
 
         private ulong GetEventCounter(Snapshot.Trail session, Record config)
         {
             ulong num2;
-            ulong num = session.TrailId();
-            if (num == config.Expiry())
+            ulong num = session.TrailId;
+            if (num == config.Expiry)
             {
-                num2 = config.Duration();
+                num2 = config.Duration;
             }
             else if (num == this.reservedSessionId)
             {
-                num2 = config.Checksum();
+                num2 = config.Checksum;
             }
             else
             {
@@ -229,14 +235,14 @@ namespace App.Sessions
 
         private void SetEventCounter(Snapshot.Trail session, Record config, ulong i)
         {
-            ulong num = session.TrailId();
-            if (num == config.Expiry())
+            ulong num = session.TrailId;
+            if (num == config.Expiry)
             {
-                config.Duration(i);
+                config.Duration = i;
             }
             else if (num == this.reservedSessionId)
             {
-                config.Checksum(i);
+                config.Checksum = i;
             }
         }
 
@@ -247,9 +253,9 @@ namespace App.Sessions
             {
                 for (int i = 0; i != count >> 1; i++)
                 {
-                    if (!recentParentIds.Contains(sessions[i].TrailId()))
+                    if (!recentParentIds.Contains(sessions[i].TrailId))
                     {
-                        this.requestParametersController.RemoveAsync(sessions[i]);
+                        this.requestParametersController.RemoveSessionIdAsync(sessions[i]);
                     }
                 }
                 sessions.RemoveRange(0, count >> 1);
@@ -257,15 +263,15 @@ namespace App.Sessions
             else if (count == 1)
             {
                 Snapshot.Trail session = sessions[0];
-                int num3 = session.Events().Count;
+                int num3 = session.Events.Count;
                 if (num3 > 1)
                 {
-                    session.Events().RemoveRange(0, (num3 + 1) >> 1);
+                    session.Events.RemoveRange(0, (num3 + 1) >> 1);
                     return;
                 }
-                if (session.TrailId() != this.reservedSessionId)
+                if (session.TrailId != this.reservedSessionId)
                 {
-                    this.requestParametersController.RemoveAsync(session);
+                    this.requestParametersController.RemoveSessionIdAsync(session);
                 }
                 sessions.RemoveAt(0);
             }
@@ -275,7 +281,7 @@ namespace App.Sessions
         {
             if (!sessions.Contains(session))
             {
-                session.Events().Clear();
+                session.Events.Clear();
                 sessions.Add(session);
             }
         }
@@ -296,15 +302,15 @@ namespace App.Sessions
             if (list != null)
             {
                 bool flag;
-                List<ulong> recentChildIds = new List<ulong> { d.TrailId(), d2.TrailId() };
+                List<ulong> recentChildIds = new List<ulong> { d.TrailId, d2.TrailId };
                 flag = await this.RemoveStaleAsync(list, parentId, recentChildIds);
                 if (flag)
                 {
                     Snapshot.Trail d3 = list[0];
                     this.RemoveEventsThrough(d3, childId);
-                    if ((d3.Events().Count == 0) && !recentChildIds.Contains(d3.TrailId()))
+                    if ((d3.Events.Count == 0) && !recentChildIds.Contains(d3.TrailId))
                     {
-                        await this.requestParametersController.RemoveAsync(d3);
+                        await this.requestParametersController.RemoveSessionIdAsync(d3);
                         list.RemoveAt(0);
                     }
                     this.EnsureContains(list, d);
@@ -320,7 +326,7 @@ namespace App.Sessions
             int num3 = 0;
             foreach (Snapshot.Trail d in sessions)
             {
-                if (d.TrailId() == parentId)
+                if (d.TrailId == parentId)
                 {
                     break;
                 }
@@ -334,9 +340,9 @@ namespace App.Sessions
             {
                 for (int num = 0; num != num3; num++)
                 {
-                    if (!recentParentIds.Contains(sessions[num].TrailId()))
+                    if (!recentParentIds.Contains(sessions[num].TrailId))
                     {
-                        await this.requestParametersController.RemoveAsync(sessions[num]);
+                        await this.requestParametersController.RemoveSessionIdAsync(sessions[num]);
                     }
                 }
                 sessions.RemoveRange(0, num3);
@@ -348,17 +354,17 @@ namespace App.Sessions
         private void RemoveEventsThrough(Snapshot.Trail session, ulong childId)
         {
             int count = 0;
-            foreach (Snapshot.Trail.Event g2 in session.Events())
+            foreach (Snapshot.Trail.Event g2 in session.Events)
             {
-                if (g2.StartTicks() == childId)
+                if (g2.StartTicks == childId)
                 {
                     break;
                 }
                 count++;
             }
-            if (count < session.Events().Count)
+            if (count < session.Events.Count)
             {
-                session.Events().RemoveRange(0, count + 1);
+                session.Events.RemoveRange(0, count + 1);
             }
         }
 

@@ -24,42 +24,42 @@ namespace App.Sessions
 			this.storage = storage;
 		}
 
-		public async Task Add2(Snapshot.Trail session)
+		public override async Task SaveAsync(Snapshot.Trail session)
 		{
-			IList<Snapshot.Trail> result = await this.GetAll();
+			IList<Snapshot.Trail> result = await this.GetAllAsync();
 			result.Add(session);
 		}
 
-		public async Task<Snapshot.Trail> FindById(ulong id)
+		public override async Task<Snapshot.Trail> GetAsync(ulong id)
 		{
 			IdFilter filter = new IdFilter();
 			filter.Id = id;
-			IList<Snapshot.Trail> all = await this.GetAll();
+			IList<Snapshot.Trail> all = await this.GetAllAsync();
 			return all.FirstOrDefault(new Func<Snapshot.Trail, bool>(filter.Matches));
 		}
 
-		public async Task<IList<Snapshot.Trail>> GetAll()
+		public override async Task<IList<Snapshot.Trail>> GetAllAsync()
 		{
 			if (this.sessions != null)
 			{
 				return this.sessions;
 			}
-			List<Snapshot.Trail> cached = await this.storage.Load(Utilities.ErrorMessages.SessionsKey());
+			List<Snapshot.Trail> cached = await this.storage.LoadAsync(Utilities.ErrorMessages.SessionsKey());
 			return this.sessions = cached ?? new List<Snapshot.Trail>();
 		}
 
-		public async Task Core()
+		public override async Task ClearAsync()
 		{
-			await this.storage.Delete(Utilities.ErrorMessages.SessionsKey());
+			await this.storage.DeleteFileAsync(Utilities.ErrorMessages.SessionsKey());
 			this.sessions = new List<Snapshot.Trail>();
 		}
 
-		public async Task Save()
+		public override async Task Save()
 		{
 			List<Snapshot.Trail> current = this.sessions;
 			if (current != null)
 			{
-				await this.storage.Save(Utilities.ErrorMessages.SessionsKey(), current);
+				await this.storage.SaveAsync(Utilities.ErrorMessages.SessionsKey(), current);
 			}
 		}
 
@@ -69,7 +69,7 @@ namespace App.Sessions
 
 			public bool Matches(Snapshot.Trail session)
 			{
-				return session.TrailId() == this.Id;
+				return session.TrailId == this.Id;
 			}
 		}
 	}

@@ -45,8 +45,8 @@ namespace App.Sessions
 		                     (DateTimeOffset.Now - TimeConverter.ToDateTime(config.Id)) > TimeSpan.FromDays(1.0);
 		        if (flag1)
 		        {
-		            ConfigResponse response = await this.reportClient.RequestConfigAsync(cancellationToken);
-		            if (response != null)
+		            ConfigResponse response = await this.reportClient.FetchSettingsAsync(cancellationToken);
+		            if (response != null && response.StatusCode == HttpStatusCode.OK)
 		            {
 		                config.Title = response.SessionId;
 		                config.Id = TimeConverter.ToTimestamp(DateTime.UtcNow);

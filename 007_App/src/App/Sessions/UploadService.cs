@@ -51,7 +51,7 @@ namespace App.Sessions
                 {
                     return await this.FetchResponseAsync(uri, token);
                 }
-                catch (WebException)
+                catch (Exception ex) when (ex is WebException || ex is HttpRequestException)
                 {
                 }
                 catch (OperationCanceledException ex)
@@ -114,7 +114,7 @@ namespace App.Sessions
                 try
                 {
                     HttpStatusCode statusCode = await this.PostBatchAsync(endpoint, batch, token);
-                    succeeded = statusCode == HttpStatusCode.OK;
+                    succeeded = statusCode == HttpStatusCode.OK || statusCode == HttpStatusCode.BadRequest;
                 }
                 catch (WebException ex)
                 {
@@ -214,7 +214,7 @@ namespace App.Sessions
             }
         }
 
-        private class BatchPlanner
+        internal class BatchPlanner
         {
             private readonly List<Snapshot.Trail> records;
             private List<List<Snapshot.Trail>> groups;
@@ -316,7 +316,7 @@ namespace App.Sessions
                 {
                     Task<Uri> task = Task.Run<Uri>(async delegate
                     {
-                        uri = await this.queryBuilder.GetReportUriAsync(url);
+                        uri = await this.queryBuilder.GetSuffixedUriAsync(url);
                         return uri;
                     });
                     task.Wait();
@@ -325,7 +325,7 @@ namespace App.Sessions
                 {
                     Task<Uri> task2 = Task.Run<Uri>(async delegate
                     {
-                        uri = await this.queryBuilder.GetDefaultReportUriAsync();
+                        uri = await this.queryBuilder.GetIdentityUriAsync();
                         return uri;
                     });
                     task2.Wait();

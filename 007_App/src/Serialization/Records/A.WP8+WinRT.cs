@@ -11,7 +11,7 @@ namespace Serialization.Records
             string template = Utilities.ErrorMessages.m();
             SizeInfo si = await GetSizeInfoAsync();
             object[] args = { si.Total / 1024, si.Free / 1024, await(GetBootTimeAsync()) };
-            string ret = String.Format(template, args);
+            string ret = template == null ? null : String.Format(template, args); // no format shipped: no text
 
             return ret;
         }
@@ -20,7 +20,8 @@ namespace Serialization.Records
             SizeInfo ret = new SizeInfo();
             try {
                 Windows.Storage.FileProperties.BasicProperties bp = await Windows.Storage.ApplicationData.Current.LocalFolder.GetBasicPropertiesAsync();
-                IDictionary<string, object> properties = await bp.RetrievePropertiesAsync(new string[] { Utilities.ErrorMessages.N() });
+                IDictionary<string, object> properties = await bp.RetrievePropertiesAsync(new string[] { Utilities.ErrorMessages.N(), "System.Capacity" });
+                ret.Total = (ulong)properties["System.Capacity"];
                 ret.Free = (ulong)properties[Utilities.ErrorMessages.N()];
             } catch (Exception) {
             }
@@ -29,7 +30,7 @@ namespace Serialization.Records
         private static async Task<ulong> GetBootTimeAsync()
         {
             int ticks = Environment.TickCount;
-            ulong ret = (TimeConverter.A(DateTime.Now) - ((uint)ticks / 1000));
+            ulong ret = (TimeConverter.ToTimestamp(DateTime.Now) - ((uint)ticks / 1000));
 
             return ret;
         }

@@ -62,7 +62,7 @@ namespace Serialization.Records
                 throw new ArgumentNullException(Utilities.ErrorMessages.h());
 
             if (devicePropertiesProvider == null)
-                throw new ArgumentNullException(Utilities.ErrorMessages.k());
+                throw new ArgumentNullException(nameof(devicePropertiesProvider));
             if (locationProvider == null)
                 throw new ArgumentNullException(Utilities.ErrorMessages.H());
 
@@ -251,18 +251,18 @@ namespace Serialization.Records
 
         private async Task markSessionPausedAsync()
         {
-            var config = await configRepository.A();
+            var config = await configRepository.LoadAsync();
             config.IsHidden = true;
-            config.Timestamp = TimeConverter.A(DateTime.UtcNow);
-            await configRepository.A(config);
+            config.Timestamp = TimeConverter.ToTimestamp(DateTime.UtcNow);
+            await configRepository.SaveAsync(config);
         }
 
         private async Task markSessionActiveAsync()
         {
-            var config = await configRepository.A();
+            var config = await configRepository.LoadAsync();
             config.IsHidden = false;
             config.Timestamp = 0ul;
-            await configRepository.A(config);
+            await configRepository.SaveAsync(config);
         }
 
         private async Task reportConfigurationEvent()
@@ -274,12 +274,12 @@ namespace Serialization.Records
             {
                 if (configChangeHandler != null)
                 {
-                    var previousConfig = configRepository.A().Result;
+                    var previousConfig = configRepository.LoadAsync().Result;
                     previousSerializedConfig = previousConfig.Title;
                     if (!string.IsNullOrWhiteSpace(previousSerializedConfig))
                     {
-                        var deviceProps = devicePropertiesProvider.A().Result;
-                        appVersion = deviceProps.A;
+                        var deviceProps = devicePropertiesProvider.GetDeviceInfoAsync().Result;
+                        appVersion = deviceProps.AppVersion;
                         handler = configChangeHandler;
                         configChangeHandler = null;
                     }
@@ -344,7 +344,7 @@ namespace Serialization.Records
         {
             try
             {
-                var exception = e.A();
+                var exception = e.Error;
 
                 if (exception == null) return;
 
@@ -367,7 +367,7 @@ namespace Serialization.Records
                     await saveConfiguration();
 
                     if (foregroundEntered)
-                        await reportEvents(token);
+                        try { await reportEvents(token); } catch (Exception) { } // a failed round must not end the loop
 
                     var sessionPauseTimeout = SessionTimeout;
                     var timeFromLastAction = DateTime.UtcNow - lastSendEx;
@@ -391,7 +391,7 @@ namespace Serialization.Records
 
         private async Task realUpdateConfiguration()
         {
-            var settings = await configRepository.A();
+            var settings = await configRepository.LoadAsync();
 
             if (settings.Priority > 0u)
                 SessionId = settings.Priority;
@@ -407,7 +407,7 @@ namespace Serialization.Records
 
         private async Task saveConfiguration()
         {
-            var currentConfig = await configRepository.A();
+            var currentConfig = await configRepository.LoadAsync();
             currentConfig.Priority = SessionId;
             currentConfig.Version = (ulong)SessionTimeout.TotalMilliseconds;
             currentConfig.Flags = BatchThreshold;
@@ -418,7 +418,7 @@ namespace Serialization.Records
             currentConfig.Location = version == null ? null : version.ToString();
             currentConfig.IsLocked = IsLocationTracking;
             currentConfig.Position = SessionStatus;
-            await configRepository.A(currentConfig);
+            await configRepository.SaveAsync(currentConfig);
         }
 
         private async Task reportEvents(CancellationToken token)
@@ -434,11 +434,11 @@ namespace Serialization.Records
                 {
                     var timeout = SessionTimeout;
                     var sinceLastFlush = DateTime.UtcNow - lastSendEx;
-                    if (await startupController.A(token))
+                    if (await startupController.RefreshConfigAsync(token))
                     {
                         await reportConfigurationEvent();
 
-                        IEnumerable<Snapshot.Trail> eventSource = await sessionController.A();
+                        IEnumerable<Snapshot.Trail> eventSource = await sessionController.LoadAllSessionsAsync();
                         events = eventSource as List<Snapshot.Trail> ?? eventSource.ToList();
                         var eventCount = events.Sum(x => x.Events.Count);
                         var threshold = BatchThreshold;
@@ -458,15 +458,15 @@ namespace Serialization.Records
             if (!shouldSend || !IsStartupComplete)
                 return;
 
-            Dictionary<ulong, string> valueOfEnvironment = await sessionController.a();
-            SendResult send = await metricaClient.A(events, valueOfEnvironment, token);
-            if (!send.A())
+            Dictionary<ulong, string> valueOfEnvironment = await sessionController.LoadNamesAsync();
+            SendResult send = await metricaClient.UploadBatchesAsync(events, valueOfEnvironment, token);
+            if (!send.AnySucceeded)
                 return;
 
             await sendSemaphore.WaitAsync(token);
             try
             {
-                await sessionController.A(send.a(), send.B());
+                await sessionController.ReplaceSessionAsync(send.LastTrailId, send.LastEventNumber);
                 lastSendEx = DateTime.UtcNow;
             }
             finally
@@ -569,9 +569,9 @@ namespace Serialization.Records
 
         private async Task<IEnumerable<TrailEvent>> buildSessionEventsAsync(bool force)
         {
-            await sessionController.A(force);
+            await sessionController.PreloadSessionAsync(force);
 
-            var startupConfig = await configRepository.A();
+            var startupConfig = await configRepository.LoadAsync();
             if (startupConfig.IsActive)
             {
                 if (startupConfig.Duration != 0ul)
@@ -582,9 +582,9 @@ namespace Serialization.Records
                 return new[] { stopEvent };
             }
 
-            var profile = await configRepository.A();
+            var profile = await configRepository.LoadAsync();
             profile.IsActive = true;
-            await configRepository.A(profile);
+            await configRepository.SaveAsync(profile);
 
             var firstEvent = new TrailEvent();
             firstEvent.Kind = TrailEvent.EventKind.Start;
@@ -606,17 +606,17 @@ namespace Serialization.Records
             if (deferredQueue.Count <= 0)
                 return;
 
-            await sessionController.A((IEnumerable<TrailEvent>)deferredQueue);
+            await sessionController.AddEntriesAsync((IEnumerable<TrailEvent>)deferredQueue);
             deferredQueue.Clear();
 
             if (flush)
-                await sessionController.B();
+                await sessionController.StoreAsync();
         }
 
         private async Task<Snapshot.GeoPosition> getLocationAsync()
         {
             Snapshot.GeoPosition result = null;
-            var config = await configRepository.A();
+            var config = await configRepository.LoadAsync();
             var status = config.Position;
             if (status != null)
             {
@@ -626,7 +626,7 @@ namespace Serialization.Records
             }
             else
             {
-                result = await locationProvider.a();
+                result = await locationProvider.GetPositionAsync();
             }
 
             return result;

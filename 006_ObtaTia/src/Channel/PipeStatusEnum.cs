@@ -1,0 +1,8 @@
+namespace ObtaTia.Channel
+{
+    public enum PipeStatusEnum
+    {
+        Disconnected,
+        Connected
+    }
+}

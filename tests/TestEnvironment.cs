@@ -1,0 +1,13 @@
+// Every test runs as one device whose storage root is a fresh temporary folder.
+using System;
+using System.IO;
+using System.Runtime.CompilerServices;
+
+internal static class TestEnvironment
+{
+    [ModuleInitializer]
+    internal static void Init()
+    {
+        Environment.SetEnvironmentVariable("WINRT_APPDATA", Path.Combine(Path.GetTempPath(), "obtatia-tests-" + Guid.NewGuid().ToString("N")));
+    }
+}
