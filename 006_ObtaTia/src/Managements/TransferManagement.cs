@@ -148,7 +148,7 @@ namespace ObtaTia.Managements
                                 if (fileInfoItem == null)
                                 {
                                     Logger.W(TAG, "Send a empty package to {0}", message.nickname);
-                                    continue; // mended: return dropped the remaining items
+                                    continue;
                                 }
                                 transferItem.OriginContentItemObject = fileInfoItem;
                                 transferItem.ThumbState = ThumbnailStateEnum.Done;

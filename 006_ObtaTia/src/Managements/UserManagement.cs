@@ -115,7 +115,7 @@ namespace ObtaTia.Managements
             }
             else
             {
-                PresenceStatusModeEnum status; // mended: Enum.Parse threw on an unknown status, so its fallback never ran
+                PresenceStatusModeEnum status;
                 user.PresenceStatus = Enum.TryParse(presence.status, true, out status) ? status : PresenceStatusModeEnum.NONE;
             }
             Logger.I(TAG, "IdentityID({0}) user online...", presence.from);
@@ -151,7 +151,7 @@ namespace ObtaTia.Managements
             {
                 FoundUsers.RemoveAt(FoundUsers.IndexOf(user));
 
-                user.Disconnect(); // mended: disconnect first; a user known by IP only has no CurrentPresence
+                user.Disconnect();
                 user.CurrentPresence.presence = false;
             }
             catch (Exception e)

@@ -97,7 +97,7 @@ namespace ObtaTia.Model
             set
             {
                 _isDisplayedInGrid = value;
-                NotifyPropertyChanged("IsDisplayedInGrid"); // mended: was "IsShownInGrid"
+                NotifyPropertyChanged("IsDisplayedInGrid");
             }
         }
 

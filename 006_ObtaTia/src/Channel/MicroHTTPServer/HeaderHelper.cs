@@ -43,7 +43,7 @@ namespace ObtaTia.Channel.MicroHTTPServer
             StringBuilder sb = new StringBuilder();
             sb.AppendLine(string.Format("{0} {1} {2}", HeaderMask.VERSIONS[1], 404, HttpStatusCode.NotFound.ToString()));
             sb.AppendLine("Connection: close");
-            sb.AppendLine(""); // mended: the empty line that ends the header was missing
+            sb.AppendLine("");
             Shared.Utilities.Logger.I(TAG, "404 response hearder : {0}", sb.ToString());
             return Encoding.UTF8.GetBytes(sb.ToString());
         }

@@ -73,7 +73,7 @@ namespace ObtaTia.Channel.MicroHTTPServer
                 }
                 if (item.RangeStart > 0)
                 {
-                    item.ActualLength = item.RangeEnd - item.RangeStart + 1; // mended: an inclusive range holds End - Start + 1 bytes
+                    item.ActualLength = item.RangeEnd - item.RangeStart + 1;
                 }
             }
             catch (Exception e)

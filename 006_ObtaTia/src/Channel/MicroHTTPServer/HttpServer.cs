@@ -195,7 +195,7 @@ namespace ObtaTia.Channel.MicroHTTPServer
                             try
                             {
                                 var sr = await item.OriginContentItemObject.File.OpenStreamForReadAsync();
-                                await SendRaw(session, sr, item, header); // mended: awaited, so the state reported below is the final one
+                                await SendRaw(session, sr, item, header);
                             }
                             catch (Exception ex)
                             {
@@ -356,7 +356,7 @@ namespace ObtaTia.Channel.MicroHTTPServer
             {
                 Logger.I(TAG, "Send404 error... exMessage : {0}...", ex.Message);
             }
-            session.Dispose(); // mended: the socket was never closed, so the client waited for its timeout
+            session.Dispose();
         }
 
         private async Task<string> StreamReadLine(DataReader reader)

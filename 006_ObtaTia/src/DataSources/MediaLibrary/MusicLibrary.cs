@@ -74,7 +74,7 @@ namespace ObtaTia.DataSources.MediaLibrary
             catch (Exception)
             {
                 Logger.E(TAG, "OrderByName failed");
-                return musicResources; // mended: null made the caller throw on Count
+                return musicResources;
             }
             return musicResources;
         }

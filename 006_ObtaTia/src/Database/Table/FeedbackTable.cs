@@ -152,7 +152,7 @@ namespace ObtaTia.Database.Table
             }
             catch (Exception e)
             {
-                StatisticAnalysisHelper.Exception_Datebase_IOError(String.Format("{0}.{1}", TAG, "CreatFeedbackTable"), e); // mended: was "CreatTransmittedTable"
+                StatisticAnalysisHelper.Exception_Datebase_IOError(String.Format("{0}.{1}", TAG, "CreatFeedbackTable"), e);
             }
         }
     }

@@ -56,7 +56,7 @@ namespace ObtaTia.Database.Table
                     using (ISQLiteStatement statement = Core.Connection.Instance.Prepare(tmp.ToString()))
                     {
                         statement.Bind(1, DateTime.Now.ToString());
-                        statement.Bind(2, String.Format(System.Globalization.CultureInfo.InvariantCulture, "{0},{1}", position.Latitude, position.Longitude)); // mended: invariant, as GeoCodeHelper
+                        statement.Bind(2, String.Format(System.Globalization.CultureInfo.InvariantCulture, "{0},{1}", position.Latitude, position.Longitude));
                         statement.Bind(3, formattedAddress);
                         statement.Step();
                     }

@@ -44,8 +44,8 @@ namespace ObtaTia.Database.Table
             }
             catch (Exception e)
             {
-                Logger.E(TAG, String.Format("{0}.{1}", TAG, "CreatPopularizationViewTable"), e); // mended: was "CreatTransmittedTable"
-                StatisticAnalysisHelper.Exception_Datebase_IOError(String.Format("{0}.{1}", TAG, "CreatPopularizationViewTable"), e); // mended: was "CreatTransmittedTable"
+                Logger.E(TAG, String.Format("{0}.{1}", TAG, "CreatPopularizationViewTable"), e);
+                StatisticAnalysisHelper.Exception_Datebase_IOError(String.Format("{0}.{1}", TAG, "CreatPopularizationViewTable"), e);
             }
         }
 

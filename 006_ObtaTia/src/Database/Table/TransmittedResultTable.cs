@@ -42,7 +42,7 @@ namespace ObtaTia.Database.Table
             }
             catch (Exception e)
             {
-                StatisticAnalysisHelper.Exception_Datebase_IOError(String.Format("{0}.{1}", TAG, "CreatTransmittedResultTable"), e); // mended: was "CreatTransmittedTable"
+                StatisticAnalysisHelper.Exception_Datebase_IOError(String.Format("{0}.{1}", TAG, "CreatTransmittedResultTable"), e);
             }
         }
 
