@@ -127,7 +127,7 @@ namespace Shared.Utilities
 		public static string AdjustedFileSize(double size)
 		{
 			if (size == 0)
-				return string.Empty;
+				return null;
 			int unit = (int)Math.Log(size, 1024);
 			decimal val = ((decimal)size) / (decimal)Math.Pow(1024, unit);
 			return string.Format("{0:n2} {1}", val, SizeAdjustedUnit[unit]);

@@ -20,7 +20,7 @@ namespace ObtaTia.UIControls
         }
 
         public static DependencyProperty CommandProperty =
-            DependencyProperty.Register("Command", typeof(ICommand), typeof(UserDisplayIconButton), null);
+            DependencyProperty.Register("Command", typeof(ICommand), typeof(AllUserDisplayButton), null);
         public ICommand Command
         {
             get { return (ICommand)GetValue(AllUserDisplayButton.CommandProperty); }
@@ -28,7 +28,7 @@ namespace ObtaTia.UIControls
         }
 
         public static DependencyProperty CommandParameterProperty =
-            DependencyProperty.Register("CommandParameter", typeof(object), typeof(UserDisplayIconButton), null);
+            DependencyProperty.Register("CommandParameter", typeof(object), typeof(AllUserDisplayButton), null);
         public object CommandParameter
         {
             get { return (object)GetValue(AllUserDisplayButton.CommandParameterProperty); }

@@ -3,7 +3,6 @@ namespace ObtaTia.ViewModel
     using Channel;
     using DataSources;
     using Managements;
-    using MediaOperation;
     using Model;
     using Shared.Utilities.Network;
     using Pages;

@@ -73,6 +73,17 @@ namespace ObtaTia.ViewModel {
             }
         }
 
+        // Called by the page for each pivot: its list, its header label and the file type that picks its loader.
+        public void RegisterPivot(PivotItem pivot, ListViewBase itemList, UIControls.LabelItem highlightLabel, FileTypeEnum pivotType) {
+            _pivotCallbacks = _pivotCallbacks ?? new Dictionary<object, PivotCallbacks>();
+            _pivotCallbacks[pivot] = new PivotCallbacks {
+                ItemList = itemList,
+                HighlightLabel = highlightLabel,
+                PivotType = pivotType,
+                OnActivated = pivotType switch { FileTypeEnum.Photo => PhotoPivotActivated, FileTypeEnum.Music => MusicPivotActivated, FileTypeEnum.Video => VideoPivotActivated, _ => (Action)FilePivotActivated }
+            };
+        }
+
         // 页面pivot改变时需要修改viewmode对应的control的状态
         public void PivotItemSelectionChanged(PivotItem currentPivot) {
             foreach (var pivot in _pivotCallbacks) {

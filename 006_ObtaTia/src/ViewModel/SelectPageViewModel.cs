@@ -296,6 +296,21 @@ namespace ObtaTia.ViewModel
 
         #endregion //PivotItem event
 
+        /// <summary>
+        /// Called by the page for each pivot: its list, its header label and the file type that picks its loader.
+        /// </summary>
+        public void RegisterPivot(PivotItem pivot, ListViewBase itemList, LabelItem highlightLabel, FileTypeEnum pivotType)
+        {
+            _pivotCallbacks[pivot] = new PivotCallbacks
+            {
+                ItemList = itemList,
+                HighlightLabel = highlightLabel,
+                PivotType = pivotType,
+                OnActivated = pivotType switch { FileTypeEnum.Photo => PhotoPivotActivated, FileTypeEnum.Music => MusicPivotActivated, FileTypeEnum.Video => VideoPivotActivated, _ => (Action)FilePivotActivated },
+                OnChangeSelectionMode = pivotType switch { FileTypeEnum.Photo => PhotoListViewChangeSelectionMode, FileTypeEnum.Music => MusicListViewChangeSelectionMode, FileTypeEnum.Video => VideoListViewChangeSelectionMode, _ => (Action)(() => { }) }
+            };
+        }
+
         public bool PageBackKeyPressed(PivotItem currentPivot)
         {
             if (!PivotIsLocked) return false;

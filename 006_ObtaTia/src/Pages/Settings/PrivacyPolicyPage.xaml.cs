@@ -1,0 +1,30 @@
+using ObtaTia.Common;
+using Windows.UI.Xaml.Controls;
+using Windows.UI.Xaml.Navigation;
+
+namespace ObtaTia.Pages.Settings
+{
+    /// <summary>
+    /// The privacy policy.
+    /// </summary>
+    public sealed partial class PrivacyPolicyPage : Page
+    {
+        private NavigationHelper navigationHelper;
+
+        public PrivacyPolicyPage()
+        {
+            InitializeComponent();
+            this.navigationHelper = new NavigationHelper(this);
+        }
+
+        protected override void OnNavigatedTo(NavigationEventArgs e)
+        {
+            this.navigationHelper.OnNavigatedTo(e);
+        }
+
+        protected override void OnNavigatedFrom(NavigationEventArgs e)
+        {
+            this.navigationHelper.OnNavigatedFrom(e);
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace ObtaTia.ViewModel
+{
+    public enum NetworkingStatusEnum
+    {
+        None,
+        Disable,
+        Disconnected,
+        Connecting,
+        Connected
+    }
+}
