@@ -19,9 +19,7 @@ namespace Shared.BaseClass
         CloudDiscovery,
         ConnectedAP,
         LocalAP,
-        LAN,
-        Disappearing,
-        Manual
+        LAN
     }
 
     public enum PeeringManagerStatusEnum

@@ -96,6 +96,7 @@ namespace ObtaTia
 
             HttpServer.Instance.Start();
             Downloader.Instance.Start();
+            Managements.TransferManagement.Instance.TransferListItemAdded += Downloader.Instance.Start;
         }
 
         protected override async void OnLaunched(LaunchActivatedEventArgs e)

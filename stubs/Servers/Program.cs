@@ -8,6 +8,7 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Text.Json;
 using System.Threading.Tasks;
+using BigGustave;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;
@@ -60,9 +61,21 @@ async Task<IResult> Walls(HttpRequest r, string cat)
 }
 app.MapMethods("/v1/wallpaper/wallpaper", ["GET", "POST"], (HttpRequest r) => Walls(r, null));
 app.MapMethods("/v1/wallpaper/category/{id}/wallpaper", ["GET", "POST"], (HttpRequest r, string id) => Walls(r, id));
-// The image itself, whatever `reso` asks: the original bytes.
-app.MapGet("/v1/wallpaper/image", (string id) =>
-    Send(Cats().SelectMany(c => c.files.Where(f => Id(c.name + "/" + f.Name) == id)).FirstOrDefault()?.FullName ?? ""));
+// The image itself; a PNG asked with `reso` (WxH) is scaled to fit it, each pixel from the nearest one of the original.
+app.MapGet("/v1/wallpaper/image", (string id, string reso) =>
+{
+    var p = Cats().SelectMany(c => c.files.Where(f => Id(c.name + "/" + f.Name) == id)).FirstOrDefault()?.FullName ?? "";
+    var r = (reso ?? "").Split('x').Select(s => int.TryParse(s, out var v) ? v : 0).ToArray();
+    if (r.Length != 2 || r.Min() <= 0 || !p.EndsWith(".png", StringComparison.OrdinalIgnoreCase)) return Send(p);
+    Png png;
+    using (var s = File.OpenRead(p)) png = Png.Open(s);
+    double k = Math.Min((double)r[0] / png.Width, (double)r[1] / png.Height);
+    int w = Math.Max(1, (int)(png.Width * k)), h = Math.Max(1, (int)(png.Height * k));
+    var img = PngBuilder.Create(w, h, true);
+    for (var y = 0; y < h; y++)
+        for (var x = 0; x < w; x++) img.SetPixel(png.GetPixel(Math.Min(png.Width - 1, (int)(x / k)), Math.Min(png.Height - 1, (int)(y / k))), x, y);
+    return Results.Bytes(img.Save(), "image/png");
+});
 
 // Relay: each device's last registration (network id, address, OS); the answer lists the other live devices of its network.
 var devices = new Dictionary<string, (string net, string ip, string os, DateTime seen)>();

@@ -68,7 +68,7 @@ namespace MediaWall.Helper
             }
             catch (Exception)
             {
-                Logger.E(TAG, "GetWallpapers got an exception...");
+                Logger.E(TAG, "GetCategoryies got an exception...");
                 return null;
             }            
         }

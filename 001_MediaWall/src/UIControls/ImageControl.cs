@@ -179,6 +179,8 @@ namespace MediaWall.UIControls
                     }
                     catch (Exception)
                     {
+                        if (file != null) await file.DeleteAsync();
+                        file = null;
                     }
                 }
 

@@ -68,7 +68,7 @@ namespace ObtaTia.Managements
 
             user = new UserModel(presence);
             FoundUsers.Add(user);
-            Logger.I(TAG, "IdentityID({0}) user found...", presence.from);
+            Logger.I(TAG, "IdentityID({0}) user found: {1} at {2}...", presence.from, presence.nickname, presence.ip);
             if (UserListChanged != null)
             {
                 UserListChanged(user);
@@ -118,7 +118,7 @@ namespace ObtaTia.Managements
                 PresenceStatusModeEnum status;
                 user.PresenceStatus = Enum.TryParse(presence.status, true, out status) ? status : PresenceStatusModeEnum.NONE;
             }
-            Logger.I(TAG, "IdentityID({0}) user online...", presence.from);
+            Logger.I(TAG, "IdentityID({0}) user online: {1} at {2}...", presence.from, presence.nickname, presence.ip);
 
             if (UserListChanged != null)
             {

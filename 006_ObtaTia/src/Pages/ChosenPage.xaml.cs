@@ -16,6 +16,7 @@ namespace ObtaTia.Pages
         {
             InitializeComponent();
             this.navigationHelper = new NavigationHelper(this);
+            ChosenListView.ItemsSource = App.AppViewModel.ChosenItemList;
             (this.Resources["ChosenPageViewModel"] as ChosenPageViewModel).BindingListViewObject(ChosenListView);
         }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using ObtaTia.Common;
 using ObtaTia.UIControls;
 using ObtaTia.ViewModel;
@@ -38,7 +39,17 @@ namespace ObtaTia.Pages
                 _curViewModel.RegisterPivot(_pivots[i], lists[i], _labels[i], types[i]);
             }
 
+            // The lists show their grouped sources (bound on the phone).
+            PhotoListView.ItemsSource = Grouped(() => _curViewModel.Photos);
+            MusicListView.ItemsSource = Grouped(() => _curViewModel.Music);
+            VideoListView.ItemsSource = Grouped(() => _curViewModel.Videos);
+            FileListView.ItemsSource = Grouped(() => _curViewModel.Files == null ? null : new[] { _curViewModel.Files });
             SelectPivot(PhotoPivot);
+        }
+
+        private static IEnumerable<object> Grouped(Func<IEnumerable<IEnumerable<object>>> groups)
+        {
+            foreach (var g in groups() ?? new IEnumerable<object>[0]) foreach (var i in g) yield return i;
         }
 
         private void SelectPivot(PivotItem pivot)

@@ -36,6 +36,7 @@ namespace ObtaTia.Pages
         protected override void OnNavigatedFrom(NavigationEventArgs e)
         {
             _curViewModel.UnsubscribeEvent();
+            if (e.NavigationMode == NavigationMode.Back) Managements.PrepareToSendManagement.Clear();
             this.navigationHelper.OnNavigatedFrom(e);
         }
     }

@@ -270,28 +270,13 @@ namespace ObtaTia.ViewModel
             Logger.I(TAG, "UserManagement UsersListChanged : {0} - {1}...", User.NickName, User.Status.ToString());
             DispatchInvoker.Invoke(App.RootFrame, () =>
             {
-                if (PeeringManager.Instance.DiscoveryMode == DiscoveryModeEnum.NoDiscovery || PeeringManager.Instance.DiscoveryMode == DiscoveryModeEnum.Disappearing || PeeringManager.Instance.DiscoveryMode == DiscoveryModeEnum.Manual)
+                if (User.CurrentPresence != null && User.CurrentPresence.presence)
                 {
-                    if (User.CurrentPresence != null && User.CurrentPresence.presence)
-                    {
-                        this.DisplayOnlineUser(User);
-                    }
-                    else
-                    {
-                        this.HideOfflineUser(User);
-                    }
+                    this.DisplayOnlineUser(User);
                 }
                 else
                 {
-                    switch (User.Status)
-                    {
-                        case UserStatusEnum.Offline:
-                            this.HideOfflineUser(User);
-                            break;
-                        case UserStatusEnum.Online:
-                            this.DisplayOnlineUser(User);
-                            break;
-                    }
+                    this.HideOfflineUser(User);
                 }
             });
 

@@ -430,19 +430,27 @@ namespace ObtaTia.ViewModel
             {
                 while (true)
                 {
-                    HttpClient httpClient = new HttpClient();
-                    HttpResponseMessage httpResponse = await httpClient.GetAsync(new Uri(url));
-                    httpResponse.EnsureSuccessStatusCode();
-
-                    using (var inputStream = await httpResponse.Content.ReadAsInputStreamAsync())
+                    try
                     {
-                        var fileName = string.Format("{0}.jpg", MD5Helper.GetImageCacheMd5String(wallpaperModel.wp));
-                        file = await KnownFolders.SavedPictures.CreateFileAsync(fileName, CreationCollisionOption.ReplaceExisting);
+                        HttpClient httpClient = new HttpClient();
+                        HttpResponseMessage httpResponse = await httpClient.GetAsync(new Uri(url));
+                        httpResponse.EnsureSuccessStatusCode();
 
-                        using (var outPutSteam = await file.OpenStreamForWriteAsync())
+                        using (var inputStream = await httpResponse.Content.ReadAsInputStreamAsync())
                         {
-                            await inputStream.AsStreamForRead().CopyToAsync(outPutSteam);
+                            var fileName = string.Format("{0}.jpg", MD5Helper.GetImageCacheMd5String(wallpaperModel.wp));
+                            file = await KnownFolders.SavedPictures.CreateFileAsync(fileName, CreationCollisionOption.ReplaceExisting);
+
+                            using (var outPutSteam = await file.OpenStreamForWriteAsync())
+                            {
+                                await inputStream.AsStreamForRead().CopyToAsync(outPutSteam);
+                            }
                         }
+                    }
+                    catch
+                    {
+                        if (file != null) await file.DeleteAsync(StorageDeleteOption.PermanentDelete);
+                        file = null;
                     }
 
                     retryTime++;

@@ -43,6 +43,7 @@ namespace Windows.Networking
     internal static class Net
     {
         internal static readonly IPAddress Ip = IPAddress.Parse(Env.Get("WINRT_IP", "127.0.0.1"));
+        internal static readonly string[] Broadcast = Env.List("WINRT_BROADCAST");
         static readonly Dictionary<string, string> Hosts = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
         static Net()
@@ -206,7 +207,7 @@ namespace Windows.Networking.Sockets
         {
             if (s == null) Bind(0);
             int port = int.Parse(remoteServiceName);
-            var to = (remoteHostName.CanonicalName == "255.255.255.255" ? Env.List("WINRT_BROADCAST") : new[] { remoteHostName.CanonicalName })
+            var to = (remoteHostName.CanonicalName == "255.255.255.255" ? Net.Broadcast : new[] { remoteHostName.CanonicalName })
                 .Select(h => Net.Resolve(h, port)).Where(e => e != null).ToArray();
             return Task.FromResult<IOutputStream>(new Out(s, to));
         }
@@ -273,14 +274,14 @@ namespace Windows.Networking.Proximity
     }
 
     // Finds the other programs on this machine that run PeerFinder: each announces its name and a TCP port in a
-    // file named by its process id in WINRT_PEERS (default: winrt-peers in the temp folder). A connection
+    // file named by its process id and load in WINRT_PEERS (default: winrt-peers in the temp folder). A connection
     // request is the line "id<TAB>name\n"; the requested side accepts with one byte by calling ConnectAsync.
     public static class PeerFinder
     {
         static Socket l;
         static readonly ConcurrentDictionary<string, Socket> pending = new ConcurrentDictionary<string, Socket>();
         static readonly string Dir = Env.Dir(Env.Get("WINRT_PEERS", Path.Combine(Path.GetTempPath(), "winrt-peers")));
-        static readonly string Me = Environment.ProcessId.ToString();
+        static readonly string Me = Environment.ProcessId + "." + Guid.NewGuid().ToString("N");
 
         public static PeerRole Role { get; set; }
         public static string DisplayName { get; set; } = "";
@@ -296,7 +297,7 @@ namespace Windows.Networking.Proximity
 
         public static void Stop() { l?.Dispose(); l = null; File.Delete(Path.Combine(Dir, Me)); }
 
-        static bool Alive(string id) { try { Process.GetProcessById(int.Parse(id)).Dispose(); return true; } catch (Exception) { return false; } }
+        static bool Alive(string id) { try { Process.GetProcessById(int.Parse(id.Split('.')[0])).Dispose(); return true; } catch (Exception) { return false; } }
 
         public static Task<IReadOnlyList<PeerInformation>> FindAllPeersAsync() => Task.Run(() => (IReadOnlyList<PeerInformation>)Directory.GetFiles(Dir)
             .Select(f => (id: Path.GetFileName(f), f)).Where(x => x.id != Me && Alive(x.id))

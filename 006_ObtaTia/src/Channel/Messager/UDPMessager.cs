@@ -65,12 +65,11 @@ namespace ObtaTia.Channel.Messager
 
             if (_broadcaster != null)
             {
+                if (App.AppViewModel.NetworkingStatus != ViewModel.NetworkingStatusEnum.Disable)
+                {
+                    SendOfflinePresence(false);
+                }
                 _broadcaster.Dispose(); _broadcaster = null;
-            }
-
-            if (App.AppViewModel.NetworkingStatus == ViewModel.NetworkingStatusEnum.Disable)
-            {
-                SendOfflinePresence(false);
             }
         }
 

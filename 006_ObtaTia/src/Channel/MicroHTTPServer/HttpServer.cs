@@ -89,7 +89,6 @@ namespace ObtaTia.Channel.MicroHTTPServer
         /// </summary>
         public void CancelItem(TransferModel item)
         {
-            _continueFlag = false;
             item.TransferState = TransferItemStateEnum.Canceled;
         }
 
@@ -290,7 +289,7 @@ namespace ObtaTia.Channel.MicroHTTPServer
                 Logger.I(TAG, "Start read ... StreamSocket hashcode {0}...", session.GetHashCode().ToString());
 
                 var bufferbytes = new byte[65536];
-                while (_continueFlag)
+                while (_continueFlag && item.TransferState != TransferItemStateEnum.Canceled)
                 {
                     readed = stream.Read(bufferbytes, 0, bufferbytes.Length);
                     if (readed > 0)
@@ -313,7 +312,7 @@ namespace ObtaTia.Channel.MicroHTTPServer
 
                 // Flush buffer in case
                 await session.OutputStream.FlushAsync();
-
+                if (item.TransferState == TransferItemStateEnum.Canceled) return;
                 item.TransferState = TransferItemStateEnum.Done;
                 Logger.I(TAG, "Read complete...{0}/{1}", writted_buffer.ToString(), stream.Length.ToString());
                 // Update applicaton information

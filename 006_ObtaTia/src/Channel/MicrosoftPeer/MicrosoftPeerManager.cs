@@ -65,6 +65,7 @@ namespace ObtaTia.Channel.MicrosoftPeer
 
             if (!PeerManagerStarted)
             {
+                PeerFinder.ConnectionRequested -= PeerFinder_ConnectionRequested;
                 PeerFinder.ConnectionRequested += PeerFinder_ConnectionRequested;
                 PeerFinder.Role = PeerRole.Peer;
                 // The device's friendly name is what nearby phones see for this one in their peer

@@ -67,8 +67,8 @@ namespace ObtaTia.Channel.MicrosoftPeer
         public void Start()
         {
             // Keep listening data from the user.
-            Listening();
             _listening = true;
+            Listening();
         }
 
         public void Stop()
@@ -78,7 +78,7 @@ namespace ObtaTia.Channel.MicrosoftPeer
 
         private async void Listening()
         {
-            if (!_listening)
+            if (_listening)
             {
                 var headerPackage = await ReadData(Session, 6);
 
@@ -131,7 +131,6 @@ namespace ObtaTia.Channel.MicrosoftPeer
                 }
        
 
-                _listening = false;
                 Listening();
 
                 if (MessageRecievedEvent != null)
@@ -246,10 +245,10 @@ namespace ObtaTia.Channel.MicrosoftPeer
                 }
 
             var total = 0L;
-            for (; ; )
+            while (total < message.FileSize)
             {
                 var receiveBuffer = new byte[_buffSize].AsBuffer();
-                var readLength = await Session.InputStream.ReadAsync(receiveBuffer, _buffSize, InputStreamOptions.None);
+                var readLength = await Session.InputStream.ReadAsync(receiveBuffer, (uint)Math.Min(_buffSize, message.FileSize - total), InputStreamOptions.None);
                 if (readLength.Length != 0)
                 {
                     total += readLength.Length;
@@ -260,10 +259,11 @@ namespace ObtaTia.Channel.MicrosoftPeer
                 }
                 else
                 {
-                    Logger.I(TAG, "Downloading finished, {0} / {1} ...", total, message.FileSize);
                     break;
                 }
             }
+            stream.Dispose();
+            Logger.I(TAG, "Downloading finished, {0} / {1} ...", total, message.FileSize);
         }
 
         public async Task SendMessage(PeerMessage message, StorageFile file = null)

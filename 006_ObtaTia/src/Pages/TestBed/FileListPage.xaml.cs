@@ -37,6 +37,7 @@ namespace ObtaTia.Pages.TestBed {
 
         public FileListPage() {
             this.InitializeComponent();
+            this.navigationHelper = new NavigationHelper(this);
         }
 
         #region 导航支持

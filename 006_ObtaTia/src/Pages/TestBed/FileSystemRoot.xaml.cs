@@ -23,6 +23,12 @@ namespace ObtaTia.Pages.TestBed
         private ObservableCollection<LibraryInfoModel> folders = new ObservableCollection<LibraryInfoModel>();
         private ObservableCollection<StorageSpaceModel> spaceInfos = new ObservableCollection<StorageSpaceModel>();
 
+        public FileSystemRoot()
+        {
+            this.InitializeComponent();
+            this.navigationHelper = new NavigationHelper(this);
+        }
+
         private async void MainPage_Loaded(object sender, RoutedEventArgs e)
         {
             Test1();

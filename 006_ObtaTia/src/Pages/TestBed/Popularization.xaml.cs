@@ -29,6 +29,11 @@ namespace ObtaTia.Pages.TestBed
         private NavigationHelper navigationHelper;
         private ObservableDictionary defaultViewModel;
 
+        public Popularization()
+        {
+            this.InitializeComponent();
+            this.navigationHelper = new NavigationHelper(this);
+        }
 
         public NavigationHelper NavigationHelper
         {

@@ -1,0 +1,291 @@
+// Discovery and the control pipe between devices on this machine. Each device is the program loaded anew in its own
+// AssemblyLoadContext after its WINRT_* settings are set (one process is one device in the stand-in), started by its
+// generated Main and driven through its own classes; a tap is the command the page binds.
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Text;
+using System.Threading;
+using Xunit;
+
+namespace ObtaTia.DiscoveryTests
+{
+    internal sealed class PeerDevice : IDisposable
+    {
+        private static readonly object settingsLock = new object();
+        private readonly SharedTests.FreshProcess context = new SharedTests.FreshProcess();
+        private readonly string root = Path.Combine(Path.GetTempPath(), "obtatia-peer-" + Guid.NewGuid().ToString("N"));
+        public readonly string Ip;
+
+        public PeerDevice(string ip, string nickName, string ssid = "HomeWiFi", string broadcast = "", string hosts = "")
+        {
+            Ip = ip;
+            var settings = new Dictionary<string, string> { ["WINRT_APPDATA"] = root, ["WINRT_IP"] = ip, ["WINRT_SSID"] = ssid, ["WINRT_BROADCAST"] = broadcast, ["WINRT_HOSTS"] = hosts };
+            Assembly app;
+            lock (settingsLock)
+            {
+                var saved = settings.Keys.ToDictionary(k => k, Environment.GetEnvironmentVariable);
+                foreach (var s in settings) Environment.SetEnvironmentVariable(s.Key, s.Value);
+                try
+                {
+                    var windows = context.LoadFromAssemblyPath(typeof(Windows.Networking.HostName).Assembly.Location);
+                    foreach (var t in new[] { "Windows.Env", "Windows.Networking.Net", "Windows.Networking.Connectivity.NetworkInformation" })
+                        RuntimeHelpers.RunClassConstructor(windows.GetType(t, true).TypeHandle);
+                    app = context.LoadFromAssemblyPath(typeof(App).Assembly.Location);
+                }
+                finally
+                {
+                    foreach (var s in saved) Environment.SetEnvironmentVariable(s.Key, s.Value);
+                }
+            }
+            new Thread(() => app.EntryPoint.Invoke(null, new object[] { new string[0] })) { IsBackground = true }.Start();
+            Assert.True(Until(() => Frame?.Content?.GetType().Name == "MainPageHub"));
+            Static("Shared.BaseClass.AppSettings").GetProperty("UserNickName").SetValue(null, nickName);
+        }
+
+        public Type Type(string name) => context.Assemblies.Select(a => a.GetType(name)).First(t => t != null);
+        public Type Static(string name) => Type(name);
+        public dynamic Frame => Type("ObtaTia.App").GetProperty("RootFrame").GetValue(null);
+        public dynamic Peering => Type("ObtaTia.Channel.PeeringManager").GetProperty("Instance").GetValue(null);
+        public dynamic PageViewModel(string key) => Frame.Content.Resources[key];
+
+        /// <summary>The users this device's UserManagement lists, read on its UI thread.</summary>
+        public List<dynamic> Users => Ui(() => ((IEnumerable<object>)Type("ObtaTia.Managements.UserManagement").GetProperty("UserList").GetValue(null)).Cast<dynamic>().ToList());
+
+        public dynamic User(string nickName) => Users.FirstOrDefault(u => u.NickName == nickName);
+
+        /// <summary>Runs the action on the device's UI thread and hands back its result or its exception.</summary>
+        public T Ui<T>(Func<T> action)
+        {
+            T result = default(T);
+            Exception error = null;
+            Action run = () => { try { result = action(); } catch (Exception e) { error = e; } };
+            object dispatcher = Frame.Dispatcher;
+            var runAsync = dispatcher.GetType().GetMethod("RunAsync");
+            var parameters = runAsync.GetParameters();
+            var done = (System.Threading.Tasks.Task)runAsync.Invoke(dispatcher, new[] { Enum.ToObject(parameters[0].ParameterType, 0), Delegate.CreateDelegate(parameters[1].ParameterType, run.Target, run.Method) });
+            Assert.True(done.Wait(10000));
+            if (error != null) throw new Exception("On the device's UI thread", error);
+            return result;
+        }
+
+        public void Ui(Action action) => Ui(() => { action(); return 0; });
+
+        /// <summary>The user taps Receive on the hub.</summary>
+        public void GoToReceivePage() => GoTo("ReceivePage", () => PageViewModel("MainPageViewModel").OnReceiveCommand.Execute(null));
+
+        /// <summary>The navigation that "next" on the chosen files makes.</summary>
+        public void GoToSendToPage() => GoTo("SendToPage", () => Frame.NavigateAsync(Type("ObtaTia.Pages.SendToPage")));
+
+        private void GoTo(string page, Action navigate)
+        {
+            Ui(navigate);
+            Assert.True(Until(() => Ui(() => Frame.Content.GetType().Name == page)));
+        }
+
+        /// <summary>The user taps a user of the send page's grid (the element's DataContext is the user).</summary>
+        public void TapUser(dynamic user) => Ui(() =>
+        {
+            dynamic element = Activator.CreateInstance(Type("Windows.UI.Xaml.Controls.Grid"));
+            element.DataContext = user;
+            PageViewModel("SendToPageViewModel").UserGridItemCommand.Execute(element);
+        });
+
+        /// <summary>The nicknames the send page shows.</summary>
+        public List<string> Shown => Ui(() => ((IEnumerable<object>)PageViewModel("SendToPageViewModel").Users).Select(u => (string)((dynamic)u).NickName).ToList());
+
+        public static bool Until(Func<bool> condition, int seconds = 20)
+        {
+            var end = DateTime.UtcNow.AddSeconds(seconds);
+            while (!condition())
+            {
+                if (DateTime.UtcNow > end) return false;
+                Thread.Sleep(100);
+            }
+            return true;
+        }
+
+        public void Dispose()
+        {
+            try { Ui(() => { Peering.Stop(); }); } catch (Exception) { }
+            try { Directory.Delete(root, true); } catch (Exception) { }
+        }
+    }
+
+    public class LanDiscoveryTests
+    {
+        [Fact]
+        public void ASenderListsTheReceiverNotAnotherSenderAndDropsItWhenItGoesBackToTheHub()
+        {
+            const string all = "127.0.0.61,127.0.0.62,127.0.0.63";
+            using (var receiver = new PeerDevice("127.0.0.61", "Rita", broadcast: all))
+            using (var sender = new PeerDevice("127.0.0.62", "Sam", broadcast: all))
+            using (var other = new PeerDevice("127.0.0.63", "Sue", broadcast: all))
+            {
+                receiver.GoToReceivePage();
+                sender.GoToSendToPage();
+                other.GoToSendToPage();
+
+                // The network check starts each page's mode; presence goes both ways, the same mode is left out.
+                Assert.True(PeerDevice.Until(() => sender.Shown.Contains("Rita") && other.Shown.Contains("Rita")), string.Join(",", sender.Shown));
+                Assert.True(PeerDevice.Until(() => receiver.User("Sam") != null && receiver.User("Sue") != null));
+                Assert.Equal("127.0.0.61", (string)sender.User("Rita").UserHostName.CanonicalName);
+                Assert.Equal("LAN", receiver.Ui(() => (string)receiver.Peering.DiscoveryMode.ToString()));
+                Assert.Null(sender.User("Sue"));
+                Assert.Equal(new[] { "Rita" }, sender.Shown);
+
+                // Reset on the receiver: it goes offline and comes back; Rescan on the sender finds it again.
+                var first = sender.User("Rita");
+                receiver.Ui(() => { receiver.Peering.Reset(); });
+                Assert.True(PeerDevice.Until(() => { var u = sender.User("Rita"); return u != null && !ReferenceEquals(u, first); }));
+                var second = sender.User("Rita");
+                sender.Ui(() => { sender.PageViewModel("SendToPageViewModel").RescanCommand.Execute(null); });
+                Assert.True(PeerDevice.Until(() => { var u = sender.User("Rita"); return u != null && !ReferenceEquals(u, second) && sender.Shown.Contains("Rita"); }));
+
+                // Back to the hub: the receiver says it is offline and the senders drop it.
+                receiver.Ui(() => { receiver.Frame.GoBack(); });
+                Assert.True(PeerDevice.Until(() => sender.User("Rita") == null && !sender.Shown.Contains("Rita") && other.User("Rita") == null));
+            }
+        }
+    }
+
+    public class ControlPipeTests
+    {
+        [Fact]
+        public void TappedUsersGetAFramedPipeHeartbeatsHoldItASilentPeerIsDroppedAndAKickOffEndsTheSession()
+        {
+            const string all = "127.0.0.71,127.0.0.72,127.0.0.73";
+            using (var receiver = new PeerDevice("127.0.0.71", "Rob", broadcast: all))
+            using (var sender = new PeerDevice("127.0.0.72", "Sara", broadcast: all))
+            using (var silentUdp = new UdpClient(new IPEndPoint(IPAddress.Parse("127.0.0.73"), 55526)))
+            {
+                var silentListener = new TcpListener(IPAddress.Parse("127.0.0.73"), 55283);
+                silentListener.Start();
+                try
+                {
+                    receiver.GoToReceivePage();
+                    sender.GoToSendToPage();
+                    Assert.True(PeerDevice.Until(() => receiver.User("Sara") != null));
+                    var presence = "{\"msg_type\":\"user_presence\",\"from\":\"WP.silent\",\"nickname\":\"Quiet\",\"presence\":true,\"status\":\"RECEIVE\",\"ip\":\"127.0.0.73\",\"port\":\"2999\",\"os_type\":\"wp\",\"user_icon\":1}";
+                    silentUdp.Send(Encoding.UTF8.GetBytes(presence), new IPEndPoint(IPAddress.Parse("127.0.0.72"), 55526));
+                    Assert.True(PeerDevice.Until(() => sender.Shown.Contains("Rob") && sender.Shown.Contains("Quiet")), string.Join(",", sender.Shown));
+
+                    var rob = sender.User("Rob");
+                    sender.TapUser(rob);
+                    sender.TapUser(sender.User("Quiet"));
+
+                    // The silent peer gets the framed presence (version 1, type 1, little-endian length, JSON) and a heartbeat (type 0).
+                    Assert.True(silentListener.Server.Poll(10_000_000, SelectMode.SelectRead));
+                    using (var silent = silentListener.AcceptTcpClient())
+                    {
+                        silent.ReceiveTimeout = 10000;
+                        var stream = silent.GetStream();
+                        var types = new HashSet<int>();
+                        string json = null;
+                        while (types.Count < 2)
+                        {
+                            var header = new byte[6];
+                            stream.ReadExactly(header);
+                            Assert.Equal(1, header[0]);
+                            types.Add(header[1]);
+                            var body = new byte[BitConverter.ToInt32(header, 2)];
+                            stream.ReadExactly(body);
+                            if (header[1] == 1) json = Encoding.UTF8.GetString(body);
+                        }
+                        Assert.Contains("\"user_presence\"", json);
+                        Assert.Contains("\"force_response\":true", json);
+
+                        // Both sides of the real pipe are online; after more than three heartbeat periods the silent peer is
+                        // dropped and the pipe with heartbeats still holds.
+                        Assert.True(PeerDevice.Until(() => rob.Status.ToString() == "Online" && receiver.User("Sara")?.Status.ToString() == "Online"));
+                        var sara = receiver.User("Sara");
+                        Assert.True(PeerDevice.Until(() => sender.User("Quiet") == null, 50));
+                        Assert.False(sender.Shown.Contains("Quiet"));
+                        Assert.Equal("Connected", (string)rob.Piper.PipeStatus.ToString());
+                        Assert.Equal("Connected", (string)sara.Piper.PipeStatus.ToString());
+                        Assert.Same(rob, sender.User("Rob"));
+
+                        // A kick-off ends the session: the kicked device quits its users and closes their pipes, and the peer's pipe closes.
+                        var kickoff = "{\"msg_type\":\"message\",\"subject\":\"kickoff\",\"from\":\"WP.silent\"}";
+                        silentUdp.Send(Encoding.UTF8.GetBytes(kickoff), new IPEndPoint(IPAddress.Parse("127.0.0.72"), 55526));
+                        Assert.True(PeerDevice.Until(() => rob.Piper == null && sara.Piper == null));
+                    }
+                }
+                finally
+                {
+                    silentListener.Stop();
+                }
+            }
+        }
+    }
+
+    public class HotspotDiscoveryTests
+    {
+        [Fact]
+        public void ADeviceOnAPeersHotspotConnectsToItsGatewayAndBothListEachOther()
+        {
+            // "NM" + mode 3 (11n 2.4 GHz) + icon 1 + C0A889 (192.168.137) + the user name; the gateway .1 is the peer.
+            using (var host = new PeerDevice("127.0.0.82", "Bea"))
+            using (var guest = new PeerDevice("127.0.0.81", "Gil", ssid: "NM31C0A889Bea", hosts: "192.168.137.1=127.0.0.82"))
+            {
+                host.GoToSendToPage();
+                Assert.True(PeerDevice.Until(() => host.Ui(() => host.Peering.PeeringManagerStatus.ToString()) == "Working"));
+                guest.GoToReceivePage();
+
+                Assert.True(PeerDevice.Until(() => guest.User("Bea")?.Status.ToString() == "Online"));
+                Assert.Equal("ConnectedAP", guest.Ui(() => (string)guest.Peering.DiscoveryMode.ToString()));
+                Assert.Equal("127.0.0.82", (string)guest.User("Bea").UserHostName.CanonicalName);
+                Assert.True(PeerDevice.Until(() => host.Shown.Contains("Gil")));
+            }
+        }
+    }
+
+    public class CloudDiscoveryTests
+    {
+        [Fact]
+        public void OnARelayNetworkDevicesRegisterFindEachOtherThroughTheRelayAndUnregisterOnStop()
+        {
+            var port = 18000 + Environment.ProcessId % 1000;
+            var info = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet") { RedirectStandardOutput = true, RedirectStandardError = true };
+            info.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "Servers.dll"));
+            info.ArgumentList.Add("--urls");
+            info.ArgumentList.Add("http://127.0.0.1:" + port);
+            using (var relay = Process.Start(info))
+            {
+                try
+                {
+                    var hosts = "relay.example=127.0.0.1:" + port;
+                    using (var http = new System.Net.Http.HttpClient())
+                    using (var receiver = new PeerDevice("127.0.0.91", "Cleo", ssid: "Evritra", hosts: hosts))
+                    using (var sender = new PeerDevice("127.0.0.92", "Carl", ssid: "Evritra", hosts: hosts))
+                    {
+                        Func<string> others = () => http.GetStringAsync($"http://127.0.0.1:{port}/relayserver/unregister?device_id=probe&net_id=evritra").Result;
+                        Assert.True(PeerDevice.Until(() => { try { others(); return true; } catch (Exception) { return false; } }));
+                        receiver.GoToReceivePage();
+                        sender.GoToSendToPage();
+
+                        // No broadcast reaches anyone here: the relay's peer list is where presence goes.
+                        Assert.True(PeerDevice.Until(() => sender.Shown.Contains("Cleo") && receiver.User("Carl") != null, 30));
+                        Assert.Equal("CloudDiscovery", sender.Ui(() => (string)sender.Peering.DiscoveryMode.ToString()));
+                        Assert.Contains("127.0.0.91", others());
+
+                        receiver.Ui(() => { receiver.Frame.GoBack(); });
+                        Assert.True(PeerDevice.Until(() => !others().Contains("127.0.0.91")));
+                        Assert.Contains("127.0.0.92", others());
+                    }
+                }
+                finally
+                {
+                    relay.Kill(true);
+                    relay.WaitForExit(5000);
+                }
+            }
+        }
+    }
+}

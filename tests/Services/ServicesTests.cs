@@ -1,0 +1,330 @@
+// The outside services as the program uses them: the stand-in server (stubs/Servers) started on a free port of 127.0.0.1
+// with the sample data and 20 more wallpapers, and one device (the program loaded anew in its own AssemblyLoadContext)
+// whose WINRT_HOSTS point at it; a tap is the command the page binds.
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Threading;
+using System.Threading.Tasks;
+using Xunit;
+
+namespace ObtaTia.ServicesTests
+{
+    public sealed class ServicesDevice : IDisposable
+    {
+        public readonly int Port = FreePort();
+        public readonly string Data = Path.Combine(Path.GetTempPath(), "obtatia-servers-" + Guid.NewGuid().ToString("N"));
+        public readonly string Root = Path.Combine(Path.GetTempPath(), "obtatia-services-" + Guid.NewGuid().ToString("N"));
+        public readonly dynamic Hub, HubViewModel;
+        private readonly Process server;
+        private readonly SharedTests.FreshProcess context = new SharedTests.FreshProcess();
+
+        public ServicesDevice()
+        {
+            var sample = Path.Combine(AppContext.BaseDirectory, "ServersData");
+            foreach (var f in Directory.GetFiles(sample, "*", SearchOption.AllDirectories))
+                File.Copy(f, Directory.CreateDirectory(Path.GetDirectoryName(f.Replace(sample, Data))).FullName + "/" + Path.GetFileName(f));
+            Directory.CreateDirectory(Path.Combine(Data, "wallpapers", "Patterns"));
+            for (var i = 0; i < 20; i++)
+            {
+                var f = Path.Combine(Data, "wallpapers", "Patterns", $"p{i:00}.png");
+                File.Copy(Path.Combine(Data, "wallpapers", "Nature", "leaf.png"), f);
+                File.SetLastWriteTimeUtc(f, DateTime.UtcNow.AddDays(-1 - i));
+            }
+            var info = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet") { RedirectStandardOutput = true, RedirectStandardError = true };
+            foreach (var a in new[] { Path.Combine(AppContext.BaseDirectory, "Servers.dll"), "--urls", "http://127.0.0.1:" + Port, "--data", Data }) info.ArgumentList.Add(a);
+            server = Process.Start(info);
+            server.OutputDataReceived += (s, e) => { };
+            server.ErrorDataReceived += (s, e) => { };
+            server.BeginOutputReadLine();
+            server.BeginErrorReadLine();
+            using (var http = new System.Net.Http.HttpClient())
+                Assert.True(Until(() => { try { return http.GetAsync(Url("/r/popularize_US.json")).Result.IsSuccessStatusCode; } catch (Exception) { return false; } }));
+
+            var hosts = string.Join(",", new[] { "service.picasso.adesk.com", "relay.transfer.example", "popularize.example", "maps.googleapis.com", "api.map.baidu.com" }.Select(h => h + "=127.0.0.1:" + Port));
+            var settings = new Dictionary<string, string> { ["WINRT_APPDATA"] = Root, ["WINRT_IP"] = "127.0.0.160", ["WINRT_SSID"] = "HomeWiFi", ["WINRT_HOSTS"] = hosts, ["WINRT_POSITION"] = "10.49,20.26" };
+            var saved = settings.Keys.ToDictionary(k => k, Environment.GetEnvironmentVariable);
+            Assembly app;
+            foreach (var s in settings) Environment.SetEnvironmentVariable(s.Key, s.Value);
+            try
+            {
+                var windows = context.LoadFromAssemblyPath(typeof(Windows.Networking.HostName).Assembly.Location);
+                foreach (var t in new[] { "Windows.Env", "Windows.Networking.Net", "Windows.Networking.Connectivity.NetworkInformation", "Windows.Devices.Geolocation.Geolocator" })
+                    RuntimeHelpers.RunClassConstructor(windows.GetType(t, true).TypeHandle);
+                app = context.LoadFromAssemblyPath(typeof(App).Assembly.Location);
+            }
+            finally
+            {
+                foreach (var s in saved) Environment.SetEnvironmentVariable(s.Key, s.Value);
+            }
+            new Thread(() => app.EntryPoint.Invoke(null, new object[] { new string[0] })) { IsBackground = true }.Start();
+            Assert.True(Until(() => Frame?.Content?.GetType().Name == "MainPageHub"));
+            Hub = Frame.Content;
+            HubViewModel = Hub.Resources["MainPageViewModel"];
+
+            // The user agrees to the privacy policy: the wall's first load and the location capture start.
+            Ui(() =>
+            {
+                object panel = ((IEnumerable<object>)Hub.Content.Children).First(c => c.GetType().Name == "PrivacyPolicyPanel");
+                panel.GetType().GetMethod("Agree_Click", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(panel, new[] { null, Activator.CreateInstance(Type("Windows.UI.Xaml.RoutedEventArgs")) });
+            });
+        }
+
+        private static int FreePort()
+        {
+            var l = new TcpListener(IPAddress.Loopback, 0);
+            l.Start();
+            var port = ((IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            return port;
+        }
+
+        public string Url(string path) => "http://127.0.0.1:" + Port + path;
+        public Type Type(string name) => context.Assemblies.Select(a => a.GetType(name)).First(t => t != null);
+        public dynamic Frame => Type("ObtaTia.App").GetProperty("RootFrame").GetValue(null);
+        public dynamic Wall => ((dynamic)Type("Windows.UI.Xaml.Application").GetProperty("Current").GetValue(null)).Resources["WallpaperViewModel"];
+        public dynamic New(string type) => Activator.CreateInstance(Type(type));
+
+        /// <summary>An element as a tap hands it over: its DataContext is the item.</summary>
+        public dynamic Element(object item) { var e = New("Windows.UI.Xaml.Controls.Grid"); e.DataContext = item; return e; }
+
+        public void Tap(dynamic command, object parameter = null) => Ui(() => { command.DoExecute(parameter); });
+
+        public T Ui<T>(Func<T> action)
+        {
+            T result = default(T);
+            Exception error = null;
+            Action run = () => { try { result = action(); } catch (Exception e) { error = e; } };
+            object dispatcher = Frame.Dispatcher;
+            var runAsync = dispatcher.GetType().GetMethod("RunAsync");
+            var parameters = runAsync.GetParameters();
+            Assert.True(((Task)runAsync.Invoke(dispatcher, new[] { Enum.ToObject(parameters[0].ParameterType, 0), Delegate.CreateDelegate(parameters[1].ParameterType, run.Target, run.Method) })).Wait(10000));
+            if (error != null) throw new Exception("On the device's UI thread", error);
+            return result;
+        }
+
+        public void Ui(Action action) => Ui(() => { action(); return 0; });
+
+        private SQLitePCL.SQLiteConnection db;
+
+        /// <summary>The rows of a query on the device's database, read again while the device writes it.</summary>
+        public List<object[]> Rows(string sql, int columns)
+        {
+            db = db ?? new SQLitePCL.SQLiteConnection(Path.Combine(Root, "Local", "norvomexdbcore.db"));
+            for (var tries = 0; ; tries++)
+                try
+                {
+                    var rows = new List<object[]>();
+                    using (var statement = db.Prepare(sql))
+                        while (statement.Step() == SQLitePCL.SQLiteResult.ROW) rows.Add(Enumerable.Range(0, columns).Select(i => statement[i]).ToArray());
+                    return rows;
+                }
+                catch (InvalidOperationException) when (tries < 50) { Thread.Sleep(100); }
+        }
+
+        public static bool Until(Func<bool> condition, int seconds = 20)
+        {
+            var end = DateTime.UtcNow.AddSeconds(seconds);
+            while (!condition())
+            {
+                if (DateTime.UtcNow > end) return false;
+                Thread.Sleep(100);
+            }
+            return true;
+        }
+
+        public void Dispose()
+        {
+            try { server.Kill(true); server.WaitForExit(5000); } catch (Exception) { }
+            foreach (var d in new[] { Data, Root }) try { Directory.Delete(d, true); } catch (Exception) { }
+        }
+    }
+
+    // One device and one server for all: run apart, as the device's settings are set in the process while it loads.
+    [CollectionDefinition("OutsideServices", DisableParallelization = true)]
+    public class OutsideServicesCollection { }
+
+    [Collection("OutsideServices")]
+    public class OutsideServicesTests : IClassFixture<ServicesDevice>
+    {
+        private readonly ServicesDevice device;
+
+        public OutsideServicesTests(ServicesDevice device) { this.device = device; }
+
+        [Fact]
+        public void AfterConsentTheWallLoadsCategoriesAndTheLatestPageThenTheNextPageThenACategory()
+        {
+            var wall = device.Wall;
+            Func<List<dynamic>> images = () => device.Ui(() => ((IEnumerable<object>)wall.ImageList).Cast<dynamic>().ToList());
+            Assert.True(ServicesDevice.Until(() => device.Ui(() => (int)wall.CategoryList.Count) == 3 && images().Count == 15));
+            Assert.Equal(new[] { "City", "Nature", "Patterns" }, device.Ui(() => ((IEnumerable<object>)wall.CategoryList).Select(c => (string)((dynamic)c).name).ToArray()));
+            var first = images();
+            Assert.Equal(first.Select(w => (long)w.atime).OrderByDescending(t => t), first.Select(w => (long)w.atime));
+
+            // Paging asks for the next page: the 8 older ones.
+            device.Tap(wall.RequestItemsCommand);
+            Assert.True(ServicesDevice.Until(() => images().Count == 23));
+            Assert.Equal(23, images().Select(w => (string)w.id).Distinct().Count());
+
+            // On the wall page the user opens the category list and picks City.
+            device.Tap(device.HubViewModel.OnGotoWallCommand);
+            Assert.True(ServicesDevice.Until(() => device.Ui(() => (string)device.Frame.Content.GetType().Name) == "Wallpaper"));
+            device.Tap(wall.ShowCategoryCommand, device.Ui(() => device.Frame.Content.Content.Children[0]));
+            device.Tap(wall.CategorySelectionChangedCommand, device.Element(device.Ui(() => wall.CategoryList[0])));
+            Assert.True(ServicesDevice.Until(() => images().Select(w => (string)w.desc).SequenceEqual(new[] { "night" })));
+        }
+
+        [Fact]
+        public void OpeningAWallpaperAndDownloadingItSavesItSizedToTheScreenAndRecordsItInTheHistory()
+        {
+            var wall = device.Wall;
+            Func<List<dynamic>> images = () => device.Ui(() => ((IEnumerable<object>)wall.ImageList).Cast<dynamic>().ToList());
+            Assert.True(ServicesDevice.Until(() => images().Count > 0));
+            var item = images()[0];
+            device.Tap(wall.OpenItemCommand, device.Element(item));
+            Assert.True(ServicesDevice.Until(() => device.Ui(() => (string)device.Frame.Content.GetType().Name) == "WallpapperItem"));
+            device.Tap(wall.DownloadFileCommand);
+
+            var saved = Path.Combine(device.Root, "Public", "Pictures", "Saved Pictures", Shared.Utilities.MD5Helper.GetImageCacheMd5String((string)item.wp) + ".jpg");
+            Assert.True(ServicesDevice.Until(() => device.Rows("SELECT FilePath, FileSize FROM TransmittedTable", 2).Any(r => (string)r[0] == saved)));
+            dynamic screen = device.Type("ObtaTia.App").GetProperty("ScreenSize").GetValue(null);
+            var s = 2 * (int)Math.Max((double)screen.Width, (double)screen.Height);
+            var png = File.ReadAllBytes(saved);
+            Assert.Equal(new[] { s, s * 5 / 4 }, new[] { 16, 20 }.Select(i => (png[i] << 24) | (png[i + 1] << 16) | (png[i + 2] << 8) | png[i + 3]));
+            Assert.Equal((double)png.Length, device.Rows("SELECT FilePath, FileSize FROM TransmittedTable", 2).Single(r => (string)r[0] == saved)[1]);
+        }
+
+        [Fact]
+        public void ADownloadThatBreaksOffIsTriedAgainAndKeepsTheWholeImage()
+        {
+            var image = File.ReadAllBytes(Path.Combine(device.Data, "wallpapers", "City", "night.png"));
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var served = Task.Run(async () =>
+            {
+                for (var i = 0; i < 2; i++)
+                    using (var client = await listener.AcceptTcpClientAsync())
+                    using (var stream = client.GetStream())
+                    {
+                        var request = new byte[4096];
+                        await stream.ReadAsync(request, 0, request.Length);
+                        var head = System.Text.Encoding.ASCII.GetBytes($"HTTP/1.1 200 OK\r\nContent-Length: {image.Length}\r\nConnection: close\r\n\r\n");
+                        await stream.WriteAsync(head, 0, head.Length);
+                        await stream.WriteAsync(image, 0, i == 0 ? image.Length / 2 : image.Length);
+                    }
+            });
+            try
+            {
+                dynamic wall = device.Ui(() => device.New("ObtaTia.ViewModel.WallpaperViewModel"));
+                dynamic item = device.New("MediaWall.Models.WallpaperModel");
+                item.wp = $"http://127.0.0.1:{((IPEndPoint)listener.LocalEndpoint).Port}/image?id=broken";
+                device.Ui(() => { wall.ImageList.Add(item); wall.ImageList.Add(device.New("MediaWall.Models.WallpaperModel")); wall.SelectedIndex = 0; });
+                device.Tap(wall.DownloadFileCommand);
+
+                var saved = Path.Combine(device.Root, "Public", "Pictures", "Saved Pictures", Shared.Utilities.MD5Helper.GetImageCacheMd5String((string)item.wp) + ".jpg");
+                Assert.True(ServicesDevice.Until(() => device.Rows("SELECT FilePath FROM TransmittedTable", 1).Any(r => (string)r[0] == saved)));
+                Assert.Equal(image, File.ReadAllBytes(saved));
+                Assert.True(served.Wait(5000));
+            }
+            finally
+            {
+                listener.Stop();
+            }
+        }
+
+        [Fact]
+        public void ImageControlCachesAPreviewUnderItsMd5NameReusesItAndFetchesAnEmptyOneAgain()
+        {
+            string url;
+            using (var http = new System.Net.Http.HttpClient())
+                url = System.Text.Json.JsonDocument.Parse(http.GetStringAsync(device.Url("/v1/wallpaper/wallpaper?limit=30")).Result).RootElement.GetProperty("res").GetProperty("wallpaper")
+                    .EnumerateArray().Single(w => w.GetProperty("desc").GetString() == "sky").GetProperty("preview").GetString();
+            var cached = Path.Combine(device.Root, "Local", "ImageCache", Shared.Utilities.MD5Helper.GetImageCacheMd5String(url));
+            var setSource = device.Type("MediaWall.UIControls.ImageControl").GetMethod("SetSource");
+            Func<dynamic> show = () => device.Ui(() => { var image = device.New("Windows.UI.Xaml.Controls.Image"); setSource.Invoke(null, new object[] { image, url }); return image; });
+            Func<dynamic, bool> showsCache = image => device.Ui(() => image.Source != null && ((Uri)image.Source.UriSource).LocalPath == cached);
+
+            var first = show();
+            Assert.True(ServicesDevice.Until(() => showsCache(first)));
+            Assert.Equal(File.ReadAllBytes(Path.Combine(device.Data, "wallpapers", "Nature", "sky.png")), File.ReadAllBytes(cached));
+
+            // A cached image is shown as it is, without asking again; an empty one is fetched anew.
+            File.WriteAllText(cached, "cached");
+            var second = show();
+            Assert.True(ServicesDevice.Until(() => showsCache(second)));
+            Assert.Equal("cached", File.ReadAllText(cached));
+            File.WriteAllBytes(cached, new byte[0]);
+            var third = show();
+            Assert.True(ServicesDevice.Until(() => showsCache(third) && new FileInfo(cached).Length > 0));
+            Assert.Equal(File.ReadAllBytes(Path.Combine(device.Data, "wallpapers", "Nature", "sky.png")), File.ReadAllBytes(cached));
+        }
+
+        [Fact]
+        public void ThreePromotedAppsShowWithCachedIconsAndATapRecordsItAndOpensItsStorePage()
+        {
+            var hub = device.HubViewModel;
+            Func<List<dynamic>> apps = () => device.Ui(() => hub.PopularizeItemsOnly3 == null ? new List<dynamic>() : ((IEnumerable<object>)hub.PopularizeItemsOnly3).Cast<dynamic>().ToList());
+            Assert.True(ServicesDevice.Until(() => apps().Count == 3 && apps().All(a => (bool)a.ThumbnailDownloaded)));
+            Assert.Equal(new[] { "sample-notes", "sample-tiles", "sample-weather" }, apps().Select(a => (string)a.Id).OrderBy(n => n));
+            foreach (var a in apps())
+            {
+                Assert.Equal(Path.Combine(device.Root, "Local", "PopularizeCache", (string)a.Id), (string)a.Thumbnail);
+                Assert.Equal(File.ReadAllBytes(Path.Combine(device.Data, "promoted", a.Id + ".png")), File.ReadAllBytes((string)a.Thumbnail));
+            }
+            Assert.Equal("Visible", device.Ui(() => hub.PopularizePanelVisibility.ToString()));
+
+            var tapped = apps()[1];
+            var error = Console.Error;
+            var seen = new StringWriter();
+            Console.SetError(TextWriter.Synchronized(seen));
+            try
+            {
+                device.Tap(hub.PopularizationTapCommand, device.Element(tapped));
+                Assert.True(ServicesDevice.Until(() => device.Rows("SELECT StoreID, StoreName FROM PopularizationViewTable", 2).Any(r => (string)r[0] == tapped.Id && (string)r[1] == tapped.Name)));
+                Assert.True(ServicesDevice.Until(() => seen.ToString().Contains("Launcher opens zune:navigate?appid=" + tapped.Id)));
+            }
+            finally
+            {
+                Console.SetError(error);
+            }
+        }
+
+        [Fact]
+        public void FeedbackSentIsStoredAndShownFirstAndARefreshTakesTheRepliesGiven()
+        {
+            device.Ui(() => { device.Frame.Navigate(device.Type("ObtaTia.Pages.Settings.FeedbackPage")); });
+            dynamic feedback = device.Ui(() => device.Frame.Content.Resources["FeedbackViewModel"]);
+            Func<string[]> shown = () => device.Ui(() => ((IEnumerable<object>)feedback.Feedbacks).Select(f => (string)((dynamic)f).content).ToArray());
+            Func<List<object[]>> rows = () => device.Rows("SELECT FeedbackId, Content, Reply, Replied FROM FeedbackTable ORDER BY FeedbackId", 4);
+            foreach (var text in new[] { "The wall is slow", "Thanks for the app" })
+            {
+                device.Ui(() => { feedback.FeedbackContent = text; });
+                device.Tap(feedback.SendFeedbackCommand);
+                Assert.True(ServicesDevice.Until(() => shown().FirstOrDefault() == text && rows().Any(r => (string)r[1] == text)));
+            }
+            Assert.Equal(new[] { "Thanks for the app", "The wall is slow" }, shown().Take(2));
+
+            // The service answers the first; a refresh asks for replies to both and stores the one given.
+            var id = (double)rows().Single(r => (string)r[1] == "The wall is slow")[0];
+            using (var http = new System.Net.Http.HttpClient())
+                Assert.True(http.PostAsync(device.Url($"/relayserver/feedback?feedbackId={id}&reply=Fixed%20soon"), null).Result.IsSuccessStatusCode);
+            device.Tap(feedback.RefreshFeedbackCommand);
+            Assert.True(ServicesDevice.Until(() => rows().Any(r => (string)r[1] == "The wall is slow" && (string)r[2] == "Fixed soon" && (long)r[3] == 1)));
+            Assert.Equal(new object[] { "", 0L }, rows().Single(r => (string)r[1] == "Thanks for the app").Skip(2).ToArray());
+        }
+
+        [Fact]
+        public void AfterConsentThePositionIsStoredWithTheAddressOfTheNearestPlace()
+        {
+            Assert.True(ServicesDevice.Until(() => device.Rows("SELECT Geopoint, GeoCode FROM GeoTrackingInfoTable", 2).Count > 0));
+            Assert.Equal(new object[] { "10.49,20.26", "1 Harbour Road, Port Alder, Eastland" }, device.Rows("SELECT Geopoint, GeoCode FROM GeoTrackingInfoTable", 2).Single());
+            Assert.Equal("1 Harbour Road, Port Alder, Eastland", device.Ui(() => (string)device.HubViewModel.GeoAddressString));
+        }
+    }
+}
