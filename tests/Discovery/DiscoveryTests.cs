@@ -3,79 +3,33 @@
 // generated Main and driven through its own classes; a tap is the command the page binds.
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
-using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
-using System.Runtime.CompilerServices;
 using System.Text;
-using System.Threading;
 using Xunit;
 
 namespace ObtaTia.DiscoveryTests
 {
-    internal sealed class PeerDevice : IDisposable
+    /// <summary>A device on a network of devices on this machine (the shared TestDevice), under a nickname.</summary>
+    internal sealed class PeerDevice : SharedTests.TestDevice
     {
-        private static readonly object settingsLock = new object();
-        private readonly SharedTests.FreshProcess context = new SharedTests.FreshProcess();
-        private readonly string root = Path.Combine(Path.GetTempPath(), "obtatia-peer-" + Guid.NewGuid().ToString("N"));
         public readonly string Ip;
 
-        public PeerDevice(string ip, string nickName, string ssid = "HomeWiFi", string broadcast = "", string hosts = "")
+        public PeerDevice(string ip, string nickName, string ssid = "HomeWiFi", string broadcast = "", string hosts = "") : base("peer")
         {
             Ip = ip;
-            var settings = new Dictionary<string, string> { ["WINRT_APPDATA"] = root, ["WINRT_IP"] = ip, ["WINRT_SSID"] = ssid, ["WINRT_BROADCAST"] = broadcast, ["WINRT_HOSTS"] = hosts };
-            Assembly app;
-            lock (settingsLock)
-            {
-                var saved = settings.Keys.ToDictionary(k => k, Environment.GetEnvironmentVariable);
-                foreach (var s in settings) Environment.SetEnvironmentVariable(s.Key, s.Value);
-                try
-                {
-                    var windows = context.LoadFromAssemblyPath(typeof(Windows.Networking.HostName).Assembly.Location);
-                    foreach (var t in new[] { "Windows.Env", "Windows.Networking.Net", "Windows.Networking.Connectivity.NetworkInformation" })
-                        RuntimeHelpers.RunClassConstructor(windows.GetType(t, true).TypeHandle);
-                    app = context.LoadFromAssemblyPath(typeof(App).Assembly.Location);
-                }
-                finally
-                {
-                    foreach (var s in saved) Environment.SetEnvironmentVariable(s.Key, s.Value);
-                }
-            }
-            new Thread(() => app.EntryPoint.Invoke(null, new object[] { new string[0] })) { IsBackground = true }.Start();
-            Assert.True(Until(() => Frame?.Content?.GetType().Name == "MainPageHub"));
+            Start(new Dictionary<string, string> { ["WINRT_IP"] = ip, ["WINRT_SSID"] = ssid, ["WINRT_BROADCAST"] = broadcast, ["WINRT_HOSTS"] = hosts });
             Static("Shared.BaseClass.AppSettings").GetProperty("UserNickName").SetValue(null, nickName);
         }
 
-        public Type Type(string name) => context.Assemblies.Select(a => a.GetType(name)).First(t => t != null);
         public Type Static(string name) => Type(name);
-        public dynamic Frame => Type("ObtaTia.App").GetProperty("RootFrame").GetValue(null);
         public dynamic Peering => Type("ObtaTia.Channel.PeeringManager").GetProperty("Instance").GetValue(null);
-        public dynamic PageViewModel(string key) => Frame.Content.Resources[key];
 
         /// <summary>The users this device's UserManagement lists, read on its UI thread.</summary>
         public List<dynamic> Users => Ui(() => ((IEnumerable<object>)Type("ObtaTia.Managements.UserManagement").GetProperty("UserList").GetValue(null)).Cast<dynamic>().ToList());
 
         public dynamic User(string nickName) => Users.FirstOrDefault(u => u.NickName == nickName);
-
-        /// <summary>Runs the action on the device's UI thread and hands back its result or its exception.</summary>
-        public T Ui<T>(Func<T> action)
-        {
-            T result = default(T);
-            Exception error = null;
-            Action run = () => { try { result = action(); } catch (Exception e) { error = e; } };
-            object dispatcher = Frame.Dispatcher;
-            var runAsync = dispatcher.GetType().GetMethod("RunAsync");
-            var parameters = runAsync.GetParameters();
-            var done = (System.Threading.Tasks.Task)runAsync.Invoke(dispatcher, new[] { Enum.ToObject(parameters[0].ParameterType, 0), Delegate.CreateDelegate(parameters[1].ParameterType, run.Target, run.Method) });
-            Assert.True(done.Wait(10000));
-            if (error != null) throw new Exception("On the device's UI thread", error);
-            return result;
-        }
-
-        public void Ui(Action action) => Ui(() => { action(); return 0; });
 
         /// <summary>The user taps Receive on the hub.</summary>
         public void GoToReceivePage() => GoTo("ReceivePage", () => PageViewModel("MainPageViewModel").OnReceiveCommand.Execute(null));
@@ -90,31 +44,15 @@ namespace ObtaTia.DiscoveryTests
         }
 
         /// <summary>The user taps a user of the send page's grid (the element's DataContext is the user).</summary>
-        public void TapUser(dynamic user) => Ui(() =>
-        {
-            dynamic element = Activator.CreateInstance(Type("Windows.UI.Xaml.Controls.Grid"));
-            element.DataContext = user;
-            PageViewModel("SendToPageViewModel").UserGridItemCommand.Execute(element);
-        });
+        public void TapUser(dynamic user) => Ui(() => { PageViewModel("SendToPageViewModel").UserGridItemCommand.Execute(Element(user)); });
 
         /// <summary>The nicknames the send page shows.</summary>
         public List<string> Shown => Ui(() => ((IEnumerable<object>)PageViewModel("SendToPageViewModel").Users).Select(u => (string)((dynamic)u).NickName).ToList());
 
-        public static bool Until(Func<bool> condition, int seconds = 20)
-        {
-            var end = DateTime.UtcNow.AddSeconds(seconds);
-            while (!condition())
-            {
-                if (DateTime.UtcNow > end) return false;
-                Thread.Sleep(100);
-            }
-            return true;
-        }
-
-        public void Dispose()
+        public override void Dispose()
         {
             try { Ui(() => { Peering.Stop(); }); } catch (Exception) { }
-            try { Directory.Delete(root, true); } catch (Exception) { }
+            base.Dispose();
         }
     }
 
@@ -252,11 +190,7 @@ namespace ObtaTia.DiscoveryTests
         public void OnARelayNetworkDevicesRegisterFindEachOtherThroughTheRelayAndUnregisterOnStop()
         {
             var port = 18000 + Environment.ProcessId % 1000;
-            var info = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet") { RedirectStandardOutput = true, RedirectStandardError = true };
-            info.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "Servers.dll"));
-            info.ArgumentList.Add("--urls");
-            info.ArgumentList.Add("http://127.0.0.1:" + port);
-            using (var relay = Process.Start(info))
+            using (var relay = PeerDevice.StartServer(port))
             {
                 try
                 {

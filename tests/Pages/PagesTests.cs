@@ -61,7 +61,7 @@ namespace ObtaTia.PagesTests
 
         private static object ReadFresh(FreshProcess fresh, string name, bool call = false)
         {
-            var settings = fresh.LoadFromAssemblyPath(typeof(AppSettings).Assembly.Location).GetType(typeof(AppSettings).FullName);
+            var settings = fresh.Of(typeof(AppSettings));
             if (!call) return settings.GetProperty(name).GetValue(null);
             var task = (Task)settings.GetMethod(name).Invoke(null, null);
             task.Wait(10000);
@@ -218,10 +218,9 @@ namespace ObtaTia.PagesTests
 
             // The second device: the app's assemblies loaded anew, its frame as its App would have it.
             var fresh = new FreshProcess();
-            var app = fresh.LoadFromAssemblyPath(typeof(App).Assembly.Location).GetType(typeof(App).FullName);
-            var rootFrame = app.GetProperty("RootFrame");
+            var rootFrame = fresh.Of(typeof(App)).GetProperty("RootFrame");
             rootFrame.SetValue(null, Activator.CreateInstance(rootFrame.PropertyType));
-            dynamic other = Activator.CreateInstance(app.Assembly.GetType(typeof(MicrosoftPeerManagerViewModel).FullName));
+            dynamic other = Activator.CreateInstance(fresh.Of(typeof(MicrosoftPeerManagerViewModel)));
             other.StartMicrosoftPeerManager();
             other.StartMicrosoftPeerManager();
 

@@ -9,23 +9,22 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
-using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
 using Xunit;
 
 namespace ObtaTia.ServicesTests
 {
-    public sealed class ServicesDevice : IDisposable
+    /// <summary>The stand-in server on a free port with its own copy of the data, and one device (the shared TestDevice)
+    /// whose outside hosts are that server, after the user agreed to the privacy policy.</summary>
+    public sealed class ServicesDevice : SharedTests.TestDevice
     {
         public readonly int Port = FreePort();
         public readonly string Data = Path.Combine(Path.GetTempPath(), "obtatia-servers-" + Guid.NewGuid().ToString("N"));
-        public readonly string Root = Path.Combine(Path.GetTempPath(), "obtatia-services-" + Guid.NewGuid().ToString("N"));
         public readonly dynamic Hub, HubViewModel;
         private readonly Process server;
-        private readonly SharedTests.FreshProcess context = new SharedTests.FreshProcess();
 
-        public ServicesDevice()
+        public ServicesDevice() : base("services")
         {
             var sample = Path.Combine(AppContext.BaseDirectory, "ServersData");
             foreach (var f in Directory.GetFiles(sample, "*", SearchOption.AllDirectories))
@@ -37,34 +36,12 @@ namespace ObtaTia.ServicesTests
                 File.Copy(Path.Combine(Data, "wallpapers", "Nature", "leaf.png"), f);
                 File.SetLastWriteTimeUtc(f, DateTime.UtcNow.AddDays(-1 - i));
             }
-            var info = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet") { RedirectStandardOutput = true, RedirectStandardError = true };
-            foreach (var a in new[] { Path.Combine(AppContext.BaseDirectory, "Servers.dll"), "--urls", "http://127.0.0.1:" + Port, "--data", Data }) info.ArgumentList.Add(a);
-            server = Process.Start(info);
-            server.OutputDataReceived += (s, e) => { };
-            server.ErrorDataReceived += (s, e) => { };
-            server.BeginOutputReadLine();
-            server.BeginErrorReadLine();
+            server = StartServer(Port, "--data", Data);
             using (var http = new System.Net.Http.HttpClient())
                 Assert.True(Until(() => { try { return http.GetAsync(Url("/r/popularize_US.json")).Result.IsSuccessStatusCode; } catch (Exception) { return false; } }));
 
             var hosts = string.Join(",", new[] { "service.picasso.adesk.com", "relay.transfer.example", "popularize.example", "maps.googleapis.com", "api.map.baidu.com" }.Select(h => h + "=127.0.0.1:" + Port));
-            var settings = new Dictionary<string, string> { ["WINRT_APPDATA"] = Root, ["WINRT_IP"] = "127.0.0.160", ["WINRT_SSID"] = "HomeWiFi", ["WINRT_HOSTS"] = hosts, ["WINRT_POSITION"] = "10.49,20.26" };
-            var saved = settings.Keys.ToDictionary(k => k, Environment.GetEnvironmentVariable);
-            Assembly app;
-            foreach (var s in settings) Environment.SetEnvironmentVariable(s.Key, s.Value);
-            try
-            {
-                var windows = context.LoadFromAssemblyPath(typeof(Windows.Networking.HostName).Assembly.Location);
-                foreach (var t in new[] { "Windows.Env", "Windows.Networking.Net", "Windows.Networking.Connectivity.NetworkInformation", "Windows.Devices.Geolocation.Geolocator" })
-                    RuntimeHelpers.RunClassConstructor(windows.GetType(t, true).TypeHandle);
-                app = context.LoadFromAssemblyPath(typeof(App).Assembly.Location);
-            }
-            finally
-            {
-                foreach (var s in saved) Environment.SetEnvironmentVariable(s.Key, s.Value);
-            }
-            new Thread(() => app.EntryPoint.Invoke(null, new object[] { new string[0] })) { IsBackground = true }.Start();
-            Assert.True(Until(() => Frame?.Content?.GetType().Name == "MainPageHub"));
+            Start(new Dictionary<string, string> { ["WINRT_IP"] = "127.0.0.160", ["WINRT_SSID"] = "HomeWiFi", ["WINRT_HOSTS"] = hosts, ["WINRT_POSITION"] = "10.49,20.26" }, "Windows.Devices.Geolocation.Geolocator");
             Hub = Frame.Content;
             HubViewModel = Hub.Resources["MainPageViewModel"];
 
@@ -86,30 +63,9 @@ namespace ObtaTia.ServicesTests
         }
 
         public string Url(string path) => "http://127.0.0.1:" + Port + path;
-        public Type Type(string name) => context.Assemblies.Select(a => a.GetType(name)).First(t => t != null);
-        public dynamic Frame => Type("ObtaTia.App").GetProperty("RootFrame").GetValue(null);
         public dynamic Wall => ((dynamic)Type("Windows.UI.Xaml.Application").GetProperty("Current").GetValue(null)).Resources["WallpaperViewModel"];
-        public dynamic New(string type) => Activator.CreateInstance(Type(type));
-
-        /// <summary>An element as a tap hands it over: its DataContext is the item.</summary>
-        public dynamic Element(object item) { var e = New("Windows.UI.Xaml.Controls.Grid"); e.DataContext = item; return e; }
 
         public void Tap(dynamic command, object parameter = null) => Ui(() => { command.DoExecute(parameter); });
-
-        public T Ui<T>(Func<T> action)
-        {
-            T result = default(T);
-            Exception error = null;
-            Action run = () => { try { result = action(); } catch (Exception e) { error = e; } };
-            object dispatcher = Frame.Dispatcher;
-            var runAsync = dispatcher.GetType().GetMethod("RunAsync");
-            var parameters = runAsync.GetParameters();
-            Assert.True(((Task)runAsync.Invoke(dispatcher, new[] { Enum.ToObject(parameters[0].ParameterType, 0), Delegate.CreateDelegate(parameters[1].ParameterType, run.Target, run.Method) })).Wait(10000));
-            if (error != null) throw new Exception("On the device's UI thread", error);
-            return result;
-        }
-
-        public void Ui(Action action) => Ui(() => { action(); return 0; });
 
         private SQLitePCL.SQLiteConnection db;
 
@@ -128,21 +84,11 @@ namespace ObtaTia.ServicesTests
                 catch (InvalidOperationException) when (tries < 50) { Thread.Sleep(100); }
         }
 
-        public static bool Until(Func<bool> condition, int seconds = 20)
-        {
-            var end = DateTime.UtcNow.AddSeconds(seconds);
-            while (!condition())
-            {
-                if (DateTime.UtcNow > end) return false;
-                Thread.Sleep(100);
-            }
-            return true;
-        }
-
-        public void Dispose()
+        public override void Dispose()
         {
             try { server.Kill(true); server.WaitForExit(5000); } catch (Exception) { }
-            foreach (var d in new[] { Data, Root }) try { Directory.Delete(d, true); } catch (Exception) { }
+            try { Directory.Delete(Data, true); } catch (Exception) { }
+            base.Dispose();
         }
     }
 

@@ -1,29 +1,13 @@
 // The shared parts' jobs: settings kept across processes, the wallpaper request, file types.
 using System;
-using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.Loader;
 using MediaWall.Helper;
 using Shared.BaseClass;
 using Xunit;
 
 namespace SharedTests
 {
-    /// <summary>Loads the app's assemblies anew, as a new process of the same device would.</summary>
-    internal class FreshProcess : AssemblyLoadContext
-    {
-        private readonly string dir = Path.GetDirectoryName(typeof(AppSettings).Assembly.Location);
-
-        public FreshProcess() : base(true) { }
-
-        protected override Assembly Load(AssemblyName name)
-        {
-            string path = Path.Combine(dir, name.Name + ".dll");
-            return File.Exists(path) ? LoadFromAssemblyPath(path) : null;
-        }
-    }
-
     public class SharedPartsTests
     {
         [Fact]
@@ -35,7 +19,7 @@ namespace SharedTests
 
             // A fresh load of the stand-in and the settings class has none of this process's state.
             var fresh = new FreshProcess();
-            Type settings = fresh.LoadFromAssemblyPath(typeof(AppSettings).Assembly.Location).GetType(typeof(AppSettings).FullName);
+            Type settings = fresh.Of(typeof(AppSettings));
             Func<string, object> read = name => settings.GetProperty(name, BindingFlags.Public | BindingFlags.Static).GetValue(null);
 
             Assert.Equal("Anna {1}", read("UserNickName"));

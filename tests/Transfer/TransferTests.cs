@@ -107,6 +107,17 @@ namespace ObtaTia.TransferTests
                     Assert.Equal(50_000, part.Content.Headers.ContentLength);
                     Assert.Equal(File.ReadAllBytes(photo).Skip(150_000), part.Content.ReadAsByteArrayAsync().Result);
 
+                    // A closed range: its length in the header, and only those bytes before the server closes.
+                    using (var raw = new System.Net.Sockets.TcpClient("127.0.0.112", 2999) { ReceiveTimeout = 10000 })
+                    using (var response = new MemoryStream())
+                    {
+                        raw.GetStream().Write(System.Text.Encoding.ASCII.GetBytes("GET " + new Uri(fileUri).PathAndQuery + " HTTP/1.1\r\nRange: bytes=0-99\r\n\r\n"));
+                        raw.GetStream().CopyTo(response);
+                        var text = System.Text.Encoding.Latin1.GetString(response.ToArray());
+                        Assert.Contains("Content-Length:100" + Environment.NewLine, text);
+                        Assert.Equal(File.ReadAllBytes(photo).Take(100), response.ToArray().Skip(text.IndexOf(Environment.NewLine + Environment.NewLine) + 2 * Environment.NewLine.Length));
+                    }
+
                     Assert.Equal(File.ReadAllBytes(photo), http.GetByteArrayAsync(thumbnailUri).Result);
                     Assert.Equal(HttpStatusCode.NotFound, http.GetAsync(fileUri.Replace("metadataid=", "metadataid=x")).Result.StatusCode);
                     Assert.Equal(HttpStatusCode.NotFound, http.GetAsync("http://127.0.0.112:2999/other?a=1").Result.StatusCode);
@@ -117,6 +128,142 @@ namespace ObtaTia.TransferTests
                 Assert.Equal(0, (int)Static(sender, "ObtaTia.Managements.PrepareToSendManagement", "FilesCount"));
             }
             Directory.Delete(dir, true);
+        }
+
+        /// <summary>A share from another app: the stand-in's share-target activation reaches App.OnShareTargetActivated.</summary>
+        private static void Share(PeerDevice device, params string[] paths)
+        {
+            var setting = "OBTATIA_SHARE_" + Guid.NewGuid().ToString("N");
+            Environment.SetEnvironmentVariable(setting, string.Join(";", paths));
+            var source = device.Type("Windows.ApplicationModel.Activation.ActivationSource");
+            var items = source.GetMethod("Items", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { setting });
+            Environment.SetEnvironmentVariable(setting, null);
+            dynamic operation = Activator.CreateInstance(device.Type("Windows.ApplicationModel.DataTransfer.ShareTarget.ShareOperation"), BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { items }, null);
+            var args = Activator.CreateInstance(device.Type("Windows.ApplicationModel.Activation.ShareTargetActivatedEventArgs"), BindingFlags.NonPublic | BindingFlags.Instance, null, new object[] { operation }, null);
+            source.GetMethod("Raise", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new[] { args });
+            Assert.True(PeerDevice.Until(() => device.Ui(() => device.Frame.Content.GetType().Name == "SendToPage" && Static(device, "ObtaTia.Managements.PrepareToSendManagement", "FilesCount") == paths.Length)));
+        }
+
+        private static string Sparse(string dir, string name, long size)
+        {
+            using (var file = File.Create(Path.Combine(dir, name))) file.SetLength(size);
+            return Path.Combine(dir, name);
+        }
+
+        [Fact]
+        public void SharedFilesJoinTheGiftBoxAndACanceledUploadStopsAloneAndStaysOutOfTheHistory()
+        {
+            var dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "obtatia-transfer-" + Guid.NewGuid().ToString("N"))).FullName;
+            const long size = 64L << 20;
+            using (var sender = new PeerDevice("127.0.0.113", "Sid"))
+            using (var peer = new System.Net.Sockets.UdpClient(new IPEndPoint(IPAddress.Parse("127.0.0.114"), 55526)))
+            using (var http = new HttpClient { Timeout = TimeSpan.FromSeconds(20) })
+            {
+                var listener = new System.Net.Sockets.TcpListener(IPAddress.Parse("127.0.0.114"), 55283);
+                listener.Start();
+                Share(sender, Sparse(dir, "kept.bin", size), Sparse(dir, "dropped.bin", size));
+                var presence = "{\"msg_type\":\"user_presence\",\"from\":\"WP.peer\",\"nickname\":\"Pia\",\"presence\":true,\"status\":\"RECEIVE\",\"ip\":\"127.0.0.114\",\"port\":\"2999\",\"os_type\":\"wp\",\"user_icon\":1}";
+                Assert.True(PeerDevice.Until(() => { peer.Send(System.Text.Encoding.UTF8.GetBytes(presence), new IPEndPoint(IPAddress.Parse("127.0.0.113"), 55526)); return sender.Shown.Contains("Pia"); }));
+                sender.TapUser(sender.User("Pia"));
+
+                // The peer answers on the pipe with its framed presence; the sender then offers the files.
+                Assert.True(listener.Server.Poll(10_000_000, System.Net.Sockets.SelectMode.SelectRead));
+                using var pipe = listener.AcceptTcpClient();
+                var json = System.Text.Encoding.UTF8.GetBytes(presence);
+                pipe.GetStream().Write(new byte[] { 1, 1 }.Concat(BitConverter.GetBytes(json.Length)).Concat(json).ToArray());
+                Assert.True(PeerDevice.Until(() => sender.Ui(() => sender.Frame.Content.GetType().Name) == "TransferListPage" && Items(sender).Count == 2));
+
+                // Both uploads are under way (held by the unread socket); the transfer list's cancel hits one of them.
+                var items = Items(sender).ToDictionary(i => (string)i.RawName);
+                var bodies = items.ToDictionary(i => i.Key, i => http.GetAsync((string)i.Value.FileUri, HttpCompletionOption.ResponseHeadersRead).Result.Content.ReadAsStreamAsync().Result);
+                var buffer = new byte[65536];
+                foreach (var body in bodies.Values) body.ReadExactly(buffer);
+                sender.Ui(() =>
+                {
+                    dynamic element = Activator.CreateInstance(sender.Type("Windows.UI.Xaml.Controls.Grid"));
+                    element.DataContext = items["dropped.bin"];
+                    sender.Frame.Content.GetType().GetMethod("ItemButton_Tapped", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(sender.Frame.Content, new object[] { element, null });
+                });
+                long kept = buffer.Length, read;
+                while ((read = bodies["kept.bin"].Read(buffer)) > 0) kept += read;
+                Assert.Equal(size, kept);
+                Assert.ThrowsAny<IOException>(() => { while (bodies["dropped.bin"].Read(buffer) > 0) { } });
+
+                Assert.True(PeerDevice.Until(() => items["kept.bin"].TransferState.ToString() == "Done"));
+                Assert.Equal("Canceled", (string)items["dropped.bin"].TransferState.ToString());
+                Func<List<string>> history = () => sender.Ui(() => ((IEnumerable<object>)((dynamic)Activator.CreateInstance(sender.Type("ObtaTia.Database.Table.TransmittedTable"))).SelectSendAll()).Select(r => (string)((dynamic)r).FileName).ToList());
+                Assert.True(PeerDevice.Until(() => history().Count > 0));
+                Assert.Equal(new[] { "kept.bin" }, history());
+                listener.Stop();
+            }
+            Directory.Delete(dir, true);
+        }
+
+        [Fact]
+        public void AReceivedItemEndsInItsOwnStateWhenItExistsIsCanceledByThePeerIsCutShortOrDoesNotFit()
+        {
+            var dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "obtatia-transfer-" + Guid.NewGuid().ToString("N"))).FullName;
+            const string all = "127.0.0.115,127.0.0.116";
+            using (var receiver = new PeerDevice("127.0.0.115", "Rex", broadcast: all))
+            using (var sender = new PeerDevice("127.0.0.116", "Sid", broadcast: all))
+            {
+                receiver.GoToReceivePage();
+                // The first is pulled while the others wait; the last is larger than the receiver's free space.
+                var free = new DriveInfo(receiver.Root).AvailableFreeSpace;
+                Share(sender, Sparse(dir, "long.bin", 1L << 30), Sparse(dir, "exists.bin", 10), Sparse(dir, "canceled.bin", 10), Sparse(dir, "huge.bin", free + (1L << 30)));
+                Assert.True(PeerDevice.Until(() => sender.Shown.Contains("Rex")));
+                sender.TapUser(sender.User("Rex"));
+                Assert.True(PeerDevice.Until(() => Items(receiver).Count == 4 && Items(receiver)[0].TransferedSize > 0), string.Join(",", Items(receiver).Select(i => (string)i.TransferState.ToString())));
+
+                // The peer says it has one, cancels another over the pipe, and cancels the one being pulled on its transfer list.
+                var offered = Items(receiver).ToDictionary(i => (string)i.RawName);
+                var sent = Items(sender).ToDictionary(i => (string)i.RawName);
+                dynamic rex = sender.User("Rex"), exists = Activator.CreateInstance(sender.Type("Shared.MessageProtocol.JsonMessage.ItemExistsMessage"));
+                exists.message = "{\"item_type\":\"file\",\"item_id\":\"" + offered["exists.bin"].Id + "\"}";
+                rex.Piper.SendMessage(exists);
+                rex.SendCancelItemMessage(offered["canceled.bin"].Record_id, 0);
+                Static(sender, "ObtaTia.Managements.TransferManagement", "Instance").TransferItemCanceled(sent["long.bin"]);
+                var expected = new Dictionary<string, string> { ["long.bin"] = "Failed", ["exists.bin"] = "Exists", ["canceled.bin"] = "Canceled", ["huge.bin"] = "StorageFull" };
+                Assert.True(PeerDevice.Until(() => expected.All(e => offered[e.Key].TransferState.ToString() == e.Value), 30),
+                    string.Join(",", offered.Select(o => o.Key + "=" + o.Value.TransferState.ToString())));
+
+                // Nothing is kept or listed.
+                Assert.Empty(Directory.GetFiles((string)Static(receiver, "ObtaTia.App", "DefaultStorageFolder").Path));
+                Assert.Empty(receiver.Ui(() => ((IEnumerable<object>)((dynamic)Activator.CreateInstance(receiver.Type("ObtaTia.Database.Table.TransmittedTable"))).SelectReceivedAll()).ToList()));
+            }
+            Directory.Delete(dir, true);
+        }
+
+        [Fact]
+        public void SelectPageGroupsTheFirstAlbumsPhotosByDateAndBackFirstCancelsTheSelection()
+        {
+            using (var device = new PeerDevice("127.0.0.117", "Sel"))
+            {
+                string pictures = device.Ui(() => (string)((dynamic)device.Type("Windows.Storage.KnownFolders").GetProperty("PicturesLibrary").GetValue(null)).Path);
+                var roll = Directory.CreateDirectory(Path.Combine(pictures, "Camera Roll")).FullName;
+                foreach (var name in new[] { "a.jpg", "b.jpg" }) File.WriteAllBytes(Path.Combine(roll, name), new byte[] { 1 });
+                Directory.CreateDirectory(Path.Combine(pictures, "Other"));
+                device.Ui(() => { device.Frame.Navigate(device.Type("ObtaTia.Pages.SelectPage")); });
+                dynamic page = device.Ui(() => device.Frame.Content), model = device.Ui(() => page.DataContext);
+                Assert.True(PeerDevice.Until(() => device.Ui(() => model.Photos != null)));
+                var groups = device.Ui(() => ((IEnumerable<object>)model.Photos).Select(g => (string)((dynamic)g).Key + ":" + ((IEnumerable<object>)g).Count()).ToList());
+                Assert.Equal(new[] { File.GetCreationTime(Path.Combine(roll, "a.jpg")).ToString("yyyy-MM-dd") + ":2" }, groups);
+                Assert.Equal("Camera Roll", device.Ui(() => (string)model.SelectedPhotoAlbum.Name));
+
+                // Selection mode on (the list takes the mode as its binding would) and a photo selected: Back clears it and stays.
+                dynamic list = device.Ui(() => page.GetType().GetField("PhotoListView", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(page));
+                device.Ui(() =>
+                {
+                    page.GetType().GetMethod("ChangeSelectionMode_Click", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(page, new object[] { null, null });
+                    list.SelectionMode = model.PhotoSelectionMode;
+                    list.SelectedItems.Add(((IEnumerable<object>)list.ItemsSource).First());
+                });
+                Func<bool> back = () => ((System.Threading.Tasks.Task<bool>)device.Type("Windows.Phone.UI.Input.HardwareButtons").GetMethod("PressBack").Invoke(null, null)).Result;
+                Assert.True(back());
+                Assert.Equal(0, device.Ui(() => (int)list.SelectedItems.Count));
+                Assert.Equal("None", device.Ui(() => (string)list.SelectionMode.ToString()));
+                Assert.Equal("SelectPage", device.Ui(() => (string)device.Frame.Content.GetType().Name));
+            }
         }
     }
 }

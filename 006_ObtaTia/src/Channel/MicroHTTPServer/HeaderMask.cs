@@ -71,10 +71,7 @@ namespace ObtaTia.Channel.MicroHTTPServer
                 {
                     return null;
                 }
-                if (item.RangeStart > 0)
-                {
-                    item.ActualLength = item.RangeEnd - item.RangeStart + 1;
-                }
+                item.ActualLength = item.RangeEnd - item.RangeStart + 1;
             }
             catch (Exception e)
             {

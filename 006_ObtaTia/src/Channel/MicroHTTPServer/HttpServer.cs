@@ -291,7 +291,7 @@ namespace ObtaTia.Channel.MicroHTTPServer
                 var bufferbytes = new byte[65536];
                 while (_continueFlag && item.TransferState != TransferItemStateEnum.Canceled)
                 {
-                    readed = stream.Read(bufferbytes, 0, bufferbytes.Length);
+                    readed = stream.Read(bufferbytes, 0, (int)Math.Min(bufferbytes.Length, (rangeInfo == null ? stream.Length : rangeInfo.RangeEnd + 1) - stream.Position));
                     if (readed > 0)
                     {
                         observablebuffer = bufferbytes.AsBuffer(0, readed);
