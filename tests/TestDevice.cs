@@ -61,9 +61,9 @@ namespace SharedTests
         public readonly string Root;
         private FreshProcess context;
 
-        protected TestDevice(string kind)
+        protected TestDevice(string kind, string root = null)
         {
-            Root = Path.Combine(Path.GetTempPath(), "obtatia-" + kind + "-" + Guid.NewGuid().ToString("N"));
+            Root = root ?? Path.Combine(Path.GetTempPath(), "obtatia-" + kind + "-" + Guid.NewGuid().ToString("N"));
         }
 
         /// <summary>Loads and starts the device; back when its hub shows.</summary>

@@ -88,6 +88,7 @@ namespace ObtaTia
             catch (GetDefaultStorageFolderException ex)
             {
                 StatisticAnalysisHelper.Exception_Get_Default_Storage_Folder_Error(ex);
+                DefaultStorageFolder = await AppSettings.GetDefaultStorageFolder();
             }
 
             ThumbnailFolder = await ApplicationData.Current.LocalFolder.CreateFolderAsync("Thumbnails", CreationCollisionOption.OpenIfExists);

@@ -16,10 +16,10 @@ namespace ObtaTia.DiscoveryTests
     {
         public readonly string Ip;
 
-        public PeerDevice(string ip, string nickName, string ssid = "HomeWiFi", string broadcast = "", string hosts = "") : base("peer")
+        public PeerDevice(string ip, string nickName, string ssid = "HomeWiFi", string broadcast = "", string hosts = "", bool cellular = false, string root = null) : base("peer", root)
         {
             Ip = ip;
-            Start(new Dictionary<string, string> { ["WINRT_IP"] = ip, ["WINRT_SSID"] = ssid, ["WINRT_BROADCAST"] = broadcast, ["WINRT_HOSTS"] = hosts });
+            Start(new Dictionary<string, string> { ["WINRT_IP"] = ip, ["WINRT_SSID"] = ssid, ["WINRT_BROADCAST"] = broadcast, ["WINRT_HOSTS"] = hosts, ["WINRT_CELLULAR"] = cellular ? "1" : "" });
             Static("Shared.BaseClass.AppSettings").GetProperty("UserNickName").SetValue(null, nickName);
         }
 
@@ -168,17 +168,21 @@ namespace ObtaTia.DiscoveryTests
         [Fact]
         public void ADeviceOnAPeersHotspotConnectsToItsGatewayAndBothListEachOther()
         {
-            // "NM" + mode 3 (11n 2.4 GHz) + icon 1 + C0A889 (192.168.137) + the user name; the gateway .1 is the peer.
-            using (var host = new PeerDevice("127.0.0.82", "Bea"))
-            using (var guest = new PeerDevice("127.0.0.81", "Gil", ssid: "NM31C0A889Bea", hosts: "192.168.137.1=127.0.0.82"))
+            // The host is a phone on cellular sharing its own hotspot (its address 192.168.137.1, here at 127.0.0.82).
+            // The guest's Wi-Fi name: "NM" + mode 3 (11n 2.4 GHz) + icon 1 + C0A889 (192.168.137) + the user name; the gateway .1 is the host.
+            const string gateway = "192.168.137.1=127.0.0.82";
+            using (var host = new PeerDevice("192.168.137.1", "Bea", ssid: "Operator", hosts: gateway, cellular: true))
+            using (var guest = new PeerDevice("127.0.0.81", "Gil", ssid: "NM31C0A889Bea", hosts: gateway))
             {
                 host.GoToSendToPage();
                 Assert.True(PeerDevice.Until(() => host.Ui(() => host.Peering.PeeringManagerStatus.ToString()) == "Working"));
+                Assert.Equal("LocalAP", host.Ui(() => (string)host.Peering.DiscoveryMode.ToString()));
+                Assert.Equal("Visible", host.Ui(() => (string)((dynamic)host.Type("ObtaTia.App").GetProperty("AppViewModel").GetValue(null)).LocalAPTipVisibility.ToString()));
                 guest.GoToReceivePage();
 
                 Assert.True(PeerDevice.Until(() => guest.User("Bea")?.Status.ToString() == "Online"));
                 Assert.Equal("ConnectedAP", guest.Ui(() => (string)guest.Peering.DiscoveryMode.ToString()));
-                Assert.Equal("127.0.0.82", (string)guest.User("Bea").UserHostName.CanonicalName);
+                Assert.Equal("192.168.137.1", (string)guest.User("Bea").UserHostName.CanonicalName);
                 Assert.True(PeerDevice.Until(() => host.Shown.Contains("Gil")));
             }
         }

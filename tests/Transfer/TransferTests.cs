@@ -235,6 +235,33 @@ namespace ObtaTia.TransferTests
         }
 
         [Fact]
+        public void WhenTheChosenSaveFolderIsGoneAtTheNextStartAReceivedFileLandsInTheDefaultFolder()
+        {
+            var dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "obtatia-transfer-" + Guid.NewGuid().ToString("N"))).FullName;
+            const string all = "127.0.0.119,127.0.0.120";
+            using (var earlier = new PeerDevice("127.0.0.118", "Rex"))
+            {
+                // The folder is chosen on the SD card, and it is deleted before the device starts again.
+                dynamic card = ((dynamic)earlier.Type("Windows.Storage.StorageFolder").GetMethod("GetFolderFromPathAsync").Invoke(null, new object[] { @"D:\" })).Result;
+                string chosen = ((dynamic)earlier.Type("Shared.BaseClass.AppSettings").GetMethod("SetDefaultStorageFolder").Invoke(null, new object[] { card })).Result.Path;
+                earlier.Ui(() => { earlier.Peering.Stop(); });
+                Directory.Delete(chosen, true);
+                using (var receiver = new PeerDevice("127.0.0.119", "Rex", broadcast: all, root: earlier.Root))
+                using (var sender = new PeerDevice("127.0.0.120", "Sid", broadcast: all))
+                {
+                    receiver.GoToReceivePage();
+                    Share(sender, Sparse(dir, "notes1.txt", 10));
+                    Assert.True(PeerDevice.Until(() => sender.Shown.Contains("Rex")));
+                    sender.TapUser(sender.User("Rex"));
+                    Assert.True(PeerDevice.Until(() => Items(receiver).Count == 1 && Items(receiver)[0].TransferState.ToString() == "Done", 30));
+                    Assert.Equal(Path.Combine(receiver.Root, "Public", "Pictures", "NorvoMex", "notes1.txt"), (string)Items(receiver)[0].FilePath);
+                    Assert.False(Directory.Exists(chosen));
+                }
+            }
+            Directory.Delete(dir, true);
+        }
+
+        [Fact]
         public void SelectPageGroupsTheFirstAlbumsPhotosByDateAndBackFirstCancelsTheSelection()
         {
             using (var device = new PeerDevice("127.0.0.117", "Sel"))

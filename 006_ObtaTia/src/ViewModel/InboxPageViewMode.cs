@@ -73,14 +73,10 @@ namespace ObtaTia.ViewModel {
             }
         }
 
-        /// <summary>
-        /// Called by the page for each pivot: its list, its header label and the file type that picks its loader.
-        /// </summary>
-        public void RegisterPivot(PivotItem pivot, ListViewBase itemList, UIControls.LabelItem highlightLabel, FileTypeEnum pivotType)
-        {
+        // Called by the page for each pivot: its list, its header label and the file type that picks its loader.
+        public void RegisterPivot(PivotItem pivot, ListViewBase itemList, UIControls.LabelItem highlightLabel, FileTypeEnum pivotType) {
             _pivotCallbacks = _pivotCallbacks ?? new Dictionary<object, PivotCallbacks>();
-            _pivotCallbacks[pivot] = new PivotCallbacks
-            {
+            _pivotCallbacks[pivot] = new PivotCallbacks {
                 ItemList = itemList,
                 HighlightLabel = highlightLabel,
                 PivotType = pivotType,

@@ -75,7 +75,6 @@ namespace ObtaTia.ViewModel
             {
                 if (item != null)
                 {
-                    this.Users.Add(item);
                     this.DisplayOnlineUser(item);
                 }
             }

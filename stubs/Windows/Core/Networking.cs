@@ -43,6 +43,8 @@ namespace Windows.Networking
     internal static class Net
     {
         internal static readonly IPAddress Ip = IPAddress.Parse(Env.Get("WINRT_IP", "127.0.0.1"));
+        // The address sockets bind to: WINRT_IP, or the one WINRT_HOSTS maps it to.
+        internal static IPAddress Local => Resolve(Ip.ToString(), 0)?.Address ?? Ip;
         internal static readonly string[] Broadcast = Env.List("WINRT_BROADCAST");
         static readonly Dictionary<string, string> Hosts = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
@@ -67,7 +69,7 @@ namespace Windows.Networking
         {
             var s = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
             if (OperatingSystem.IsLinux()) s.SetRawSocketOption(1, 2, BitConverter.GetBytes(1)); // SO_REUSEADDR alone: rebind over TIME_WAIT
-            s.Bind(new IPEndPoint(Ip, port));
+            s.Bind(new IPEndPoint(Local, port));
             return s;
         }
 
@@ -188,7 +190,7 @@ namespace Windows.Networking.Sockets
         void Bind(int port)
         {
             s = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
-            s.Bind(new IPEndPoint(Net.Ip, port));
+            s.Bind(new IPEndPoint(Net.Local, port));
             Loop(s);
         }
 
@@ -237,19 +239,20 @@ namespace Windows.Networking.Connectivity
 
     public sealed class ConnectionProfile
     {
-        internal ConnectionProfile(string name) { ProfileName = name; }
+        internal ConnectionProfile(string name, bool cellular) { ProfileName = name; IsWwanConnectionProfile = cellular; }
         public string ProfileName { get; }
-        public bool IsWlanConnectionProfile => true;
-        public bool IsWwanConnectionProfile => false;
+        public bool IsWlanConnectionProfile => !IsWwanConnectionProfile;
+        public bool IsWwanConnectionProfile { get; }
     }
 
-    // One Wi-Fi profile named WINRT_SSID with the address WINRT_IP; none when WINRT_SSID is empty.
+    // One profile named WINRT_SSID with the address WINRT_IP, Wi-Fi or with WINRT_CELLULAR=1 cellular; none when WINRT_SSID is empty.
     public static class NetworkInformation
     {
         static readonly string Ssid = Env.Get("WINRT_SSID");
+        static readonly bool Cellular = Env.Get("WINRT_CELLULAR") == "1";
         public static event NetworkStatusChangedEventHandler NetworkStatusChanged;
-        public static ConnectionProfile GetInternetConnectionProfile() => Ssid == "" ? null : new ConnectionProfile(Ssid);
-        public static IReadOnlyList<ConnectionProfile> GetConnectionProfiles() => Ssid == "" ? new ConnectionProfile[0] : new[] { new ConnectionProfile(Ssid) };
+        public static ConnectionProfile GetInternetConnectionProfile() => Ssid == "" ? null : new ConnectionProfile(Ssid, Cellular);
+        public static IReadOnlyList<ConnectionProfile> GetConnectionProfiles() => Ssid == "" ? new ConnectionProfile[0] : new[] { new ConnectionProfile(Ssid, Cellular) };
         public static IReadOnlyList<HostName> GetHostNames() => Ssid == "" ? new HostName[0] : new[] { new HostName(Net.Ip.ToString()) };
     }
 }
@@ -291,7 +294,7 @@ namespace Windows.Networking.Proximity
         {
             if (l != null) return;
             l = Net.Listen(0);
-            File.WriteAllLines(Path.Combine(Dir, Me), new[] { DisplayName, Net.Ip.ToString(), ((IPEndPoint)l.LocalEndPoint).Port.ToString() });
+            File.WriteAllLines(Path.Combine(Dir, Me), new[] { DisplayName, Net.Local.ToString(), ((IPEndPoint)l.LocalEndPoint).Port.ToString() });
             Accept(l);
         }
 
