@@ -102,6 +102,19 @@ namespace ObtaTia.PagesTests
         }
 
         [Fact]
+        public void ATapOnACommandGridOrACommandStackPanelRunsItsCommandWithItsParameter()
+        {
+            var run = new System.Collections.Generic.List<object>();
+            var command = new Shared.MvvmHelper.Command(p => run.Add(p));
+            var tapped = typeof(UIElement).GetField("Tapped", BindingFlags.Instance | BindingFlags.NonPublic);
+            foreach (UIElement panel in new UIElement[] { new UIControls.CommandGrid { Command = command, CommandParameter = "grid" }, new UIControls.CommandStackPanel { Command = command, CommandParameter = "panel" } })
+            {
+                ((TappedEventHandler)tapped.GetValue(panel))?.Invoke(panel, new TappedRoutedEventArgs());
+            }
+            Assert.Equal(new object[] { "grid", "panel" }, run);
+        }
+
+        [Fact]
         public void TotalsFollowTheCountersPerTypeAndOverall()
         {
             var changed = new System.Collections.Concurrent.ConcurrentBag<string>();

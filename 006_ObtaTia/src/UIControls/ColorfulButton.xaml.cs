@@ -37,7 +37,7 @@ namespace ObtaTia.UIControls
         }
 
         public static DependencyProperty NextStepIconImageProperty =
-            DependencyProperty.Register("NextStepIconImage", typeof(ImageSource), typeof(ColorfulButton), new PropertyMetadata("/Images/user_control_has_next_step.png"));
+            DependencyProperty.Register("NextStepIconImage", typeof(ImageSource), typeof(ColorfulButton), new PropertyMetadata(new Windows.UI.Xaml.Media.Imaging.BitmapImage(new System.Uri("ms-appx:///Images/user_control_has_next_step.png"))));
         public ImageSource NextStepIconImage
         {
             get { return (ImageSource)GetValue(ColorfulButton.NextStepIconImageProperty); }

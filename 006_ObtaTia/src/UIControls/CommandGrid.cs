@@ -7,6 +7,11 @@ namespace ObtaTia.UIControls
 {
     public class CommandGrid : Grid
     {
+        public CommandGrid()
+        {
+            this.Tapped += myTapped;
+        }
+
         public static DependencyProperty IsBackgroundProperty =
             DependencyProperty.Register("IsBackground", typeof(bool), typeof(CommandGrid), new PropertyMetadata(false));
         public bool IsBackground

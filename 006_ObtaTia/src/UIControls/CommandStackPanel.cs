@@ -7,7 +7,10 @@ namespace ObtaTia.UIControls
 {
     public class CommandStackPanel : StackPanel
     {
-
+        public CommandStackPanel()
+        {
+            this.Tapped += myTapped;
+        }
 
         public static readonly DependencyProperty CommandProperty =
             DependencyProperty.Register("Command", typeof(ICommand), typeof(CommandStackPanel), null);
