@@ -127,6 +127,29 @@ namespace ObtaTia.StartTests
         }
     }
 
+    [Collection("HostedApp")]
+    public class NetworkTipTests
+    {
+        [Fact]
+        public void TheSendPageTipFollowsTheNetworkName()
+        {
+            Assert.IsType<MainPageHub>(HostedApp.Hub);
+            var model = App.AppViewModel;
+            var name = model.NetworkInterfaceNameString;
+            var shown = "SendtoPagenetworkTipString=" + LocalizedStrings.GetString("SendToPage_WIFIState_Connected_Tips");
+            var changed = new ConcurrentQueue<string>();
+            System.ComponentModel.PropertyChangedEventHandler record = (s, e) => changed.Enqueue(e.PropertyName + "=" + model.SendtoPagenetworkTipString);
+            model.NetworkInterfaceNameString = LocalizedStrings.GetString("Tabpage_Device_WIFIState_Close");
+            model.PropertyChanged += record;
+            model.NetworkInterfaceNameString = "TipWiFi";
+            var end = DateTime.UtcNow.AddSeconds(10);
+            while (!changed.Contains(shown) && DateTime.UtcNow < end) Thread.Sleep(50);
+            model.PropertyChanged -= record;
+            model.NetworkInterfaceNameString = name;
+            Assert.Contains(shown, changed);
+        }
+    }
+
     public class NetworkCheckTests
     {
         /// <summary>Connected with the Wi-Fi profile; Connecting while the profile has no IPv4 address; Disable without a profile.</summary>

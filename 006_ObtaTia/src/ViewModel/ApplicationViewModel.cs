@@ -525,12 +525,12 @@ namespace ObtaTia.ViewModel
                 if (value == LocalizedStrings.GetString("Tabpage_Device_WIFIState_Close") || value == LocalizedStrings.GetString("Tabpage_Device_WIFIState_None"))
                 {
                     this.ReceivedPagenetworkTipString = LocalizedStrings.GetString("ReceivePage_WIFIState_None_Tips");
-                    this._sendtoPagenetworkTipString = LocalizedStrings.GetString("SendToPage_WIFIState_None_Tips");
+                    this.SendtoPagenetworkTipString = LocalizedStrings.GetString("SendToPage_WIFIState_None_Tips");
                 }
                 else
                 {
                     this.ReceivedPagenetworkTipString = LocalizedStrings.GetString("ReceivePage_WIFIState_Connected_Tips");
-                    this._sendtoPagenetworkTipString = LocalizedStrings.GetString("SendToPage_WIFIState_Connected_Tips");
+                    this.SendtoPagenetworkTipString = LocalizedStrings.GetString("SendToPage_WIFIState_Connected_Tips");
                 }
 
                 this._networkInterfaceNameString = value;
@@ -572,6 +572,7 @@ namespace ObtaTia.ViewModel
                 {
                     // “连接中”
                     this._networkInterfaceNameString = LocalizedStrings.GetString("Tabpage_Device_WIFIState_Connecting");
+                    NotifyPropertyChanged("NetworkInterfaceNameString");
                 }
                 else
                 {
