@@ -262,6 +262,72 @@ namespace ObtaTia.TransferTests
         }
 
         [Fact]
+        public void ASendPageTapWhereNoUserIsDoesNothingAndAReceiverTappedTwiceBeforeItAnswersIsOfferedTheFilesOnce()
+        {
+            var dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "obtatia-transfer-" + Guid.NewGuid().ToString("N"))).FullName;
+            using (var sender = new PeerDevice("127.0.0.141", "Sid"))
+            using (var peer = new System.Net.Sockets.UdpClient(new IPEndPoint(IPAddress.Parse("127.0.0.142"), 55526)))
+            {
+                var listener = new System.Net.Sockets.TcpListener(IPAddress.Parse("127.0.0.142"), 55283);
+                listener.Start();
+                try
+                {
+                    Share(sender, Sparse(dir, "once.bin", 10));
+                    sender.Ui(() => { sender.PageViewModel("SendToPageViewModel").UserGridItemCommand.Execute(sender.Element("no user here")); });
+
+                    var presence = "{\"msg_type\":\"user_presence\",\"from\":\"WP.twice\",\"nickname\":\"Tia\",\"presence\":true,\"status\":\"RECEIVE\",\"ip\":\"127.0.0.142\",\"port\":\"2999\",\"os_type\":\"wp\",\"user_icon\":1}";
+                    Assert.True(PeerDevice.Until(() => { peer.Send(System.Text.Encoding.UTF8.GetBytes(presence), new IPEndPoint(IPAddress.Parse("127.0.0.141"), 55526)); return sender.Shown.Contains("Tia"); }));
+                    var tia = sender.User("Tia");
+                    sender.TapUser(tia);
+                    Assert.True(listener.Server.Poll(10_000_000, System.Net.Sockets.SelectMode.SelectRead));
+                    using var pipe = listener.AcceptTcpClient();
+                    Assert.True(PeerDevice.Until(() => tia.Piper != null));
+                    sender.TapUser(tia);
+
+                    // The peer answers with its presence: the waiting tap sends one offer, however often it was made.
+                    var json = System.Text.Encoding.UTF8.GetBytes(presence);
+                    pipe.GetStream().Write(new byte[] { 1, 1 }.Concat(BitConverter.GetBytes(json.Length)).Concat(json).ToArray());
+                    var offers = 0;
+                    Func<int> read = () =>
+                    {
+                        while (pipe.Available > 0)
+                        {
+                            var header = new byte[6];
+                            pipe.GetStream().ReadExactly(header);
+                            var body = new byte[BitConverter.ToInt32(header, 2)];
+                            pipe.GetStream().ReadExactly(body);
+                            if (System.Text.Encoding.UTF8.GetString(body).Contains("\"content_items\"")) offers++;
+                        }
+                        return offers;
+                    };
+                    Assert.True(PeerDevice.Until(() => read() > 0));
+                    PeerDevice.Until(() => read() > 1, 3);
+                    Assert.Equal(1, offers);
+                }
+                finally
+                {
+                    listener.Stop();
+                }
+            }
+            Directory.Delete(dir, true);
+        }
+
+        [Fact]
+        public void SelectPageTappedIntoSelectionModeBeforeItsPhotosAreLoadedOrWithAnAlbumWithoutPhotosStaysAsItIs()
+        {
+            using (var device = new PeerDevice("127.0.0.143", "Sel"))
+            {
+                // The only album is the app's own empty folder; the first tap comes before it is loaded, the second after.
+                dynamic page = null, model = null;
+                Action tap = () => page.GetType().GetMethod("ChangeSelectionMode_Click", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(page, new object[] { null, null });
+                device.Ui(() => { device.Frame.Navigate(device.Type("ObtaTia.Pages.SelectPage")); page = device.Frame.Content; model = page.DataContext; tap(); });
+                Assert.True(PeerDevice.Until(() => device.Ui(() => model.SelectedPhotoAlbum != null && model.MaskPanelVisibility.ToString() == "Collapsed")));
+                device.Ui(tap);
+                Assert.Equal("None", device.Ui(() => (string)model.PhotoSelectionMode.ToString()));
+            }
+        }
+
+        [Fact]
         public void SelectPageGroupsTheFirstAlbumsPhotosByDateAndBackFirstCancelsTheSelection()
         {
             using (var device = new PeerDevice("127.0.0.117", "Sel"))

@@ -78,7 +78,7 @@ namespace ObtaTia.ViewModel
             get { return _photoSelectionMode; }
             set
             {
-                if (value != ListViewSelectionMode.None && Photos.Count <= 0) return;
+                if (value != ListViewSelectionMode.None && (Photos == null || Photos.Count <= 0)) return;
                 if (_photoSelectionMode == value) return;
                 _photoSelectionMode = value;
                 NotifyPropertyChanged("PhotoSelectionMode");

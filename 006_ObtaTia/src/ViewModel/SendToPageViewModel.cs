@@ -308,6 +308,7 @@ namespace ObtaTia.ViewModel
             var user = element.DataContext as UserModel;
             if (user.Status == UserStatusEnum.Offline)
             {
+                user.UserStatusEvent -= OnUserStatusEvent;
                 user.UserStatusEvent += OnUserStatusEvent;
                 user.ConnectTo();
 
@@ -330,11 +331,12 @@ namespace ObtaTia.ViewModel
             MaskPanelVisibility = Visibility.Visible;
             var element = obj as FrameworkElement;
 
-            if (element.DataContext == null && element.GetType() != typeof(UserModel))
+            if (element.DataContext == null || element.DataContext.GetType() != typeof(UserModel))
                 return;
             UserModel user = element.DataContext as UserModel;
             if (user.Status == UserStatusEnum.Offline)
             {
+                user.UserStatusEvent -= OnUserStatusEvent;
                 user.UserStatusEvent += OnUserStatusEvent;
                 user.ConnectTo();
                 StatisticAnalysisHelper.Event_Report_Transfer_Connection_Try(TransferTypeEnum.Send);
@@ -355,6 +357,7 @@ namespace ObtaTia.ViewModel
         {
             if (user.Status == UserStatusEnum.Online)
             {
+                user.UserStatusEvent -= OnUserStatusEvent;
                 SendFileToSelectedUser(user);
             }
         }
