@@ -92,6 +92,95 @@ namespace ObtaTia.ServicesTests
         }
     }
 
+    /// <summary>A device whose feedback service is the test's own listener, which answers each request when the test says.</summary>
+    internal sealed class FeedbackDevice : SharedTests.TestDevice
+    {
+        public readonly TcpListener Service = new TcpListener(IPAddress.Loopback, 0);
+
+        public FeedbackDevice() : base("feedback")
+        {
+            Service.Start();
+            Start(new Dictionary<string, string> { ["WINRT_IP"] = "127.0.0.161", ["WINRT_SSID"] = "HomeWiFi", ["WINRT_HOSTS"] = "relay.transfer.example=127.0.0.1:" + ((IPEndPoint)Service.LocalEndpoint).Port });
+        }
+
+        /// <summary>The next request: its client and its text, read whole (the head, and the body its Content-Length gives).</summary>
+        public (TcpClient, string) Request()
+        {
+            Assert.True(Service.Server.Poll(20_000_000, SelectMode.SelectRead));
+            var client = Service.AcceptTcpClient();
+            client.ReceiveTimeout = 10000;
+            var text = "";
+            var buffer = new byte[4096];
+            Func<bool> whole = () =>
+            {
+                var head = text.IndexOf("\r\n\r\n");
+                var length = System.Text.RegularExpressions.Regex.Match(text, "Content-Length: *(\\d+)", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+                return head >= 0 && text.Length - head - 4 >= (length.Success ? int.Parse(length.Groups[1].Value) : 0);
+            };
+            int read;
+            while (!whole() && (read = client.GetStream().Read(buffer, 0, buffer.Length)) > 0)
+                text += System.Text.Encoding.ASCII.GetString(buffer, 0, read);
+            return (client, text);
+        }
+
+        public static void Answer(TcpClient client, string json)
+        {
+            using (client)
+                client.GetStream().Write(System.Text.Encoding.UTF8.GetBytes($"HTTP/1.1 200 OK\r\nContent-Type: application/json\r\nContent-Length: {System.Text.Encoding.UTF8.GetByteCount(json)}\r\nConnection: close\r\n\r\n{json}"));
+        }
+
+        public override void Dispose()
+        {
+            Service.Stop();
+            base.Dispose();
+        }
+    }
+
+    public class FeedbackRefreshTests
+    {
+        [Fact]
+        public void FeedbackSentWhileARefreshWaitsForAReplyIsShownAndTheRefreshGoesOn()
+        {
+            using (var device = new FeedbackDevice())
+            {
+                // Errors the device's UI thread would not survive are kept here instead.
+                var errors = new System.Collections.Concurrent.ConcurrentQueue<Exception>();
+                dynamic app = device.Type("Windows.UI.Xaml.Application").GetProperty("Current").GetValue(null);
+                var unhandled = device.Type("Windows.UI.Xaml.Application").GetEvent("UnhandledException");
+                Action<object, dynamic> keep = (sender, e) => { errors.Enqueue(e.Exception); e.Handled = true; };
+                unhandled.AddEventHandler(app, Delegate.CreateDelegate(unhandled.EventHandlerType, keep.Target, keep.Method));
+
+                // A feedback sent earlier and not yet answered: opening the page asks the service for its reply.
+                device.Ui(() =>
+                {
+                    dynamic earlier = device.New("ObtaTia.Model.FeedbackModel");
+                    earlier.feedbackId = 1.0;
+                    earlier.content = "Is there a dark theme?";
+                    device.New("ObtaTia.Database.Table.FeedbackTable").Add(earlier);
+                });
+                Assert.True(FeedbackDevice.Until(() => device.Ui(() => (int)device.New("ObtaTia.Database.Table.FeedbackTable").SelectAll().Count) == 1));
+                device.Ui(() => { device.Frame.Navigate(device.Type("ObtaTia.Pages.Settings.FeedbackPage")); });
+                dynamic feedback = device.Ui(() => device.Frame.Content.Resources["FeedbackViewModel"]);
+                var (asked, question) = device.Request();
+                Assert.Contains("feedbackId=1", question);
+
+                // While it waits, the user sends another; the service takes it at once, then answers the first.
+                device.Ui(() => { feedback.FeedbackContent = "Thanks"; feedback.SendFeedbackCommand.DoExecute(null); });
+                var (sent, form) = device.Request();
+                Assert.Contains("content=Thanks", form);
+                FeedbackDevice.Answer(sent, "{\"feedbackId\":2,\"content\":\"Thanks\",\"reply\":\"\"}");
+                Func<string[]> shown = () => device.Ui(() => ((IEnumerable<object>)feedback.Feedbacks).Select(f => (string)((dynamic)f).content).ToArray());
+                Assert.True(FeedbackDevice.Until(() => shown().SequenceEqual(new[] { "Thanks", "Is there a dark theme?" })));
+                FeedbackDevice.Answer(asked, "{\"feedbackId\":1,\"content\":\"Is there a dark theme?\",\"reply\":\"Soon\"}");
+
+                Func<string> reply = () => device.Ui(() => (string)((IEnumerable<object>)device.New("ObtaTia.Database.Table.FeedbackTable").SelectAll()).Cast<dynamic>().Single(f => f.feedbackId == 1.0).reply);
+                Assert.True(FeedbackDevice.Until(() => reply() == "Soon"));
+                Thread.Sleep(500);
+                Assert.Empty(errors);
+            }
+        }
+    }
+
     // One device and one server for all: run apart, as the device's settings are set in the process while it loads.
     [CollectionDefinition("OutsideServices", DisableParallelization = true)]
     public class OutsideServicesCollection { }

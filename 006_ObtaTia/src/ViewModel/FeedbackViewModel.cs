@@ -127,7 +127,7 @@ namespace ObtaTia.ViewModel
             NotifyPropertyChanged("Feedbacks");
             // Each unreplied item waits for its own service call before the next is asked, so time
             // grows with the number of unanswered items.
-            foreach (var temp in this.Feedbacks)
+            foreach (var temp in new List<FeedbackModel>(this.Feedbacks))
             {
                 if (temp.replied == true)
                     continue;
