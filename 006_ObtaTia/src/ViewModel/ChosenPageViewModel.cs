@@ -176,6 +176,7 @@ namespace ObtaTia.ViewModel
 
             if (args.Files != null && args.Files.Count != 0)
             {
+                MaskPanelVisibility = Visibility.Visible;
                 foreach (var files in args.Files)
                 {
                     StorageFile sFile = files;
@@ -303,6 +304,7 @@ namespace ObtaTia.ViewModel
             if (_flyoutBaseTmp != null)
             {
                 CommandBarVisibility = Visibility.Collapsed;
+                _flyoutBaseTmp.Closed -= _flyoutBaseTmp_Closed;
                 _flyoutBaseTmp.Closed += _flyoutBaseTmp_Closed;
                 _flyoutBaseTmp.Placement = Windows.UI.Xaml.Controls.Primitives.FlyoutPlacementMode.Full;
                 _flyoutBaseTmp.ShowAt(parent);

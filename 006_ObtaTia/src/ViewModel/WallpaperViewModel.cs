@@ -432,8 +432,8 @@ namespace ObtaTia.ViewModel
                 {
                     try
                     {
-                        HttpClient httpClient = new HttpClient();
-                        HttpResponseMessage httpResponse = await httpClient.GetAsync(new Uri(url));
+                        using HttpClient httpClient = new HttpClient();
+                        using HttpResponseMessage httpResponse = await httpClient.GetAsync(new Uri(url));
                         httpResponse.EnsureSuccessStatusCode();
 
                         using (var inputStream = await httpResponse.Content.ReadAsInputStreamAsync())
