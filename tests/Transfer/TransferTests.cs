@@ -292,5 +292,27 @@ namespace ObtaTia.TransferTests
                 Assert.Equal("SelectPage", device.Ui(() => (string)device.Frame.Content.GetType().Name));
             }
         }
+
+        [Fact]
+        public void SelectedAlbumsThumbnailLoadingStartedAgainAfterAStopLoadsEveryPhoto()
+        {
+            using (var device = new PeerDevice("127.0.0.131", "Alb"))
+            {
+                string pictures = device.Ui(() => (string)((dynamic)device.Type("Windows.Storage.KnownFolders").GetProperty("PicturesLibrary").GetValue(null)).Path);
+                var roll = Directory.CreateDirectory(Path.Combine(pictures, "Camera Roll")).FullName;
+                for (var i = 0; i < 100; i++) File.WriteAllBytes(Path.Combine(roll, i + ".jpg"), new byte[] { 1 });
+                device.Ui(() => { device.Frame.Navigate(device.Type("ObtaTia.Pages.SelectPage")); });
+                dynamic model = device.Ui(() => device.Frame.Content.DataContext);
+                Assert.True(PeerDevice.Until(() => device.Ui(() => model.Photos != null)));
+                dynamic album = device.Ui(() => model.SelectedPhotoAlbum);
+                var photos = ((IEnumerable<object>)album.Files).Cast<dynamic>().ToList();
+
+                // The first run is stopped while it loads, the second loads every photo's size and thumbnail.
+                device.Ui(() => { album.StartGetThumbnailAsync(false); });
+                Assert.True(System.Threading.SpinWait.SpinUntil(() => photos[0].FileSize > 0, 10000));
+                device.Ui(() => { album.StopGetThumbnailAsync(); album.StartGetThumbnailAsync(false); });
+                Assert.True(PeerDevice.Until(() => photos.All(p => p.FileSize == 1 && p.Thumbnail != null)));
+            }
+        }
     }
 }

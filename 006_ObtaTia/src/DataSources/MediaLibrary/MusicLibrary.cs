@@ -90,7 +90,7 @@ namespace ObtaTia.DataSources.MediaLibrary
             }
 
             _TokenSource = new System.Threading.CancellationTokenSource();
-            _Task = new Task(async () =>
+            var getInfo = new Task<Task>(async () =>
             {
                 try
                 {
@@ -102,10 +102,11 @@ namespace ObtaTia.DataSources.MediaLibrary
                 }
                 catch (Exception ex)
                 {
-
+                    Logger.E(TAG, "Get ID3 info stopped ex : {0}", ex.Message);
                 }
 
             }, _TokenSource.Token);
+            _Task = getInfo.Unwrap();
 
             _Task.ContinueWith((task) =>
             {
@@ -116,7 +117,7 @@ namespace ObtaTia.DataSources.MediaLibrary
                 Logger.I(TAG, logOut);
             });
 
-            _Task.Start();
+            getInfo.Start();
         }
 
         public static void StopGetMusicID3Info()

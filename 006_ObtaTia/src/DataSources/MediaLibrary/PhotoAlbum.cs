@@ -126,8 +126,9 @@ namespace ObtaTia.DataSources.MediaLibrary
 
                 return this.Files;
             }
-            catch (Exception)
+            catch (Exception ex)
             { 
+                Logger.E(TAG, "Get files of album({0}) failed ex : {1}", this.Name, ex.Message);
             }
 
             return null;
@@ -159,7 +160,8 @@ namespace ObtaTia.DataSources.MediaLibrary
                 Logger.W(TAG, "photo is null");
                 return;
             }
-            this._TokenSource = new CancellationTokenSource();
+            CancellationTokenSource tokenSource = new CancellationTokenSource();
+            this._TokenSource = tokenSource;
             this._Task = new Task(async () =>
             {
                 Logger.I(TAG, "Task [{0}] : 被创建...", this._Task.Id.ToString());
@@ -167,7 +169,7 @@ namespace ObtaTia.DataSources.MediaLibrary
                 {
                     for (Int32 i = 0; i < this.PhotoByAlbum.Count; ++i)
                     {
-                        if (this._TokenSource.Token.IsCancellationRequested)
+                        if (tokenSource.Token.IsCancellationRequested)
                         {
                             Logger.I(TAG, "Task [{0}] : 终止Task...", this._Task.Id.ToString());
                             break;
@@ -179,7 +181,7 @@ namespace ObtaTia.DataSources.MediaLibrary
                 {
                     for (Int32 j = this.PhotoByAlbum.Count - 1; j >= 0; --j)
                     {
-                        if (this._TokenSource.Token.IsCancellationRequested)
+                        if (tokenSource.Token.IsCancellationRequested)
                         {
                             Logger.I(TAG, "Task [{0}] : 终止Task...", this._Task.Id.ToString());
                             break;
@@ -188,8 +190,11 @@ namespace ObtaTia.DataSources.MediaLibrary
                     }
                 }
                 
-                this._TokenSource = null;
-            }, this._TokenSource.Token);
+                if (this._TokenSource == tokenSource)
+                {
+                    this._TokenSource = null;
+                }
+            }, tokenSource.Token);
             this._Task.Start();
             Logger.I(TAG, "Task [{0}] : 被启动...", this._Task.Id.ToString());
         }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
+using Shared.Utilities;
 using Windows.Storage;
 
 namespace ObtaTia.DataSources.MediaLibrary
@@ -57,6 +58,7 @@ namespace ObtaTia.DataSources.MediaLibrary
             }
             catch (Exception ex)
             {
+                Logger.E("PhotoLibrary", "Get picture folders failed ex : {0}", ex.Message);
                 return null;
             }
         }

@@ -70,6 +70,8 @@ namespace ObtaTia.Pages.TestBed
             }
             DateTime nowTime = DateTime.Now;
             messageList.Items.Add(string.Format("{0}:{1}", (nowTime - startTime).TotalSeconds.ToString(), "获取 PhonePictures 文件夹"));
+            if (allPictures == null)
+                return;
             startTime = DateTime.Now;
             var list1 = (await allPictures.GetFilesAsync()).ToList();
             nowTime = DateTime.Now;
@@ -94,6 +96,8 @@ namespace ObtaTia.Pages.TestBed
             }
             nowTime = DateTime.Now;
             messageList.Items.Add(string.Format("{0}:{1}", (nowTime - startTime).TotalSeconds.ToString(), "获取 SDCardPictures 文件夹"));
+            if (allPictures == null)
+                return;
             startTime = DateTime.Now;
             var list4 = (await allPictures.GetFilesAsync()).ToList();
             nowTime = DateTime.Now;
