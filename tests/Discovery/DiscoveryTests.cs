@@ -91,6 +91,37 @@ namespace ObtaTia.DiscoveryTests
                 Assert.True(PeerDevice.Until(() => sender.User("Rita") == null && !sender.Shown.Contains("Rita") && other.User("Rita") == null));
             }
         }
+
+        [Fact]
+        public void AFailedSendLeavesThePresenceSocketListening()
+        {
+            using (var receiver = new PeerDevice("127.0.0.64", "Ria", broadcast: "127.0.0.65"))
+            using (var peer = new UdpClient(new IPEndPoint(IPAddress.Parse("127.0.0.65"), 55526)))
+            {
+                receiver.GoToReceivePage();
+                peer.Client.ReceiveTimeout = 10000;
+                var from = new IPEndPoint(IPAddress.Any, 0);
+                Assert.Contains("\"status\":\"RECEIVE\"", Encoding.UTF8.GetString(peer.Receive(ref from)));
+
+                // A send to an address the socket may not reach fails; a sender's presence is still heard.
+                receiver.Ui(() => { ((dynamic)receiver.Type("ObtaTia.Channel.Messager.UDPMessager").GetProperty("Instance").GetValue(null)).SendMessage(receiver.New("Shared.MessageProtocol.JsonMessage.PresenceMessage"), "127.255.255.255"); });
+                var presence = "{\"msg_type\":\"user_presence\",\"from\":\"WP.sol\",\"nickname\":\"Sol\",\"presence\":true,\"status\":\"SEND\",\"ip\":\"127.0.0.65\",\"port\":\"2999\",\"os_type\":\"wp\",\"user_icon\":1}";
+                peer.Send(Encoding.UTF8.GetBytes(presence), new IPEndPoint(IPAddress.Parse("127.0.0.64"), 55526));
+                Assert.True(PeerDevice.Until(() => receiver.User("Sol") != null));
+            }
+        }
+
+        [Fact]
+        public void ADeviceWhoseAddressIsZeroClosesItsPresenceSocketOnce()
+        {
+            // Its Wi-Fi address reads 0.0.0.0 (networking gone); its sockets are at 127.0.0.66.
+            using (var device = new PeerDevice("0.0.0.0", "Zed", hosts: "0.0.0.0=127.0.0.66"))
+            {
+                device.GoToReceivePage();
+                Assert.True(PeerDevice.Until(() => device.Ui(() => device.Peering.PeeringManagerStatus.ToString()) == "Working"));
+                Assert.True(PeerDevice.Until(() => { try { new UdpClient(new IPEndPoint(IPAddress.Parse("127.0.0.66"), 55526)).Dispose(); return true; } catch (SocketException) { return false; } }));
+            }
+        }
     }
 
     public class ControlPipeTests
@@ -159,6 +190,28 @@ namespace ObtaTia.DiscoveryTests
                 {
                     silentListener.Stop();
                 }
+            }
+        }
+    }
+
+    public class PipePortTests
+    {
+        [Fact]
+        public void WhenThePipePortIsTakenPeeringEndsStoppedAndTheDeviceGoesOn()
+        {
+            var taken = new TcpListener(IPAddress.Parse("127.0.0.74"), 55283);
+            taken.Start();
+            try
+            {
+                using (var device = new PeerDevice("127.0.0.74", "Tak"))
+                {
+                    device.GoToReceivePage();
+                    Assert.True(PeerDevice.Until(() => device.Ui(() => device.Peering.DiscoveryMode.ToString() == "LAN" && device.Peering.PeeringManagerStatus.ToString() == "Stopped")));
+                }
+            }
+            finally
+            {
+                taken.Stop();
             }
         }
     }

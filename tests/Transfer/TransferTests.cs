@@ -121,6 +121,7 @@ namespace ObtaTia.TransferTests
                     Assert.Equal(File.ReadAllBytes(photo), http.GetByteArrayAsync(thumbnailUri).Result);
                     Assert.Equal(HttpStatusCode.NotFound, http.GetAsync(fileUri.Replace("metadataid=", "metadataid=x")).Result.StatusCode);
                     Assert.Equal(HttpStatusCode.NotFound, http.GetAsync("http://127.0.0.112:2999/other?a=1").Result.StatusCode);
+                    Assert.Equal(HttpStatusCode.NotFound, http.GetAsync("http://127.0.0.112:2999/download?msgid=1").Result.StatusCode);
                 }
 
                 // Back from the transfer list and the send page: the gift box is emptied.
@@ -151,7 +152,7 @@ namespace ObtaTia.TransferTests
         }
 
         [Fact]
-        public void SharedFilesJoinTheGiftBoxAndACanceledUploadStopsAloneAndStaysOutOfTheHistory()
+        public void SharedFilesJoinTheGiftBoxAndACanceledOrCutUploadStopsAloneAndStaysOutOfTheHistory()
         {
             var dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "obtatia-transfer-" + Guid.NewGuid().ToString("N"))).FullName;
             const long size = 64L << 20;
@@ -161,7 +162,7 @@ namespace ObtaTia.TransferTests
             {
                 var listener = new System.Net.Sockets.TcpListener(IPAddress.Parse("127.0.0.114"), 55283);
                 listener.Start();
-                Share(sender, Sparse(dir, "kept.bin", size), Sparse(dir, "dropped.bin", size));
+                Share(sender, Sparse(dir, "kept.bin", size), Sparse(dir, "dropped.bin", size), Sparse(dir, "cut.bin", size), Sparse(dir, "photo.jpg", 32L << 20));
                 var presence = "{\"msg_type\":\"user_presence\",\"from\":\"WP.peer\",\"nickname\":\"Pia\",\"presence\":true,\"status\":\"RECEIVE\",\"ip\":\"127.0.0.114\",\"port\":\"2999\",\"os_type\":\"wp\",\"user_icon\":1}";
                 Assert.True(PeerDevice.Until(() => { peer.Send(System.Text.Encoding.UTF8.GetBytes(presence), new IPEndPoint(IPAddress.Parse("127.0.0.113"), 55526)); return sender.Shown.Contains("Pia"); }));
                 sender.TapUser(sender.User("Pia"));
@@ -171,11 +172,11 @@ namespace ObtaTia.TransferTests
                 using var pipe = listener.AcceptTcpClient();
                 var json = System.Text.Encoding.UTF8.GetBytes(presence);
                 pipe.GetStream().Write(new byte[] { 1, 1 }.Concat(BitConverter.GetBytes(json.Length)).Concat(json).ToArray());
-                Assert.True(PeerDevice.Until(() => sender.Ui(() => sender.Frame.Content.GetType().Name) == "TransferListPage" && Items(sender).Count == 2));
+                Assert.True(PeerDevice.Until(() => sender.Ui(() => sender.Frame.Content.GetType().Name) == "TransferListPage" && Items(sender).Count == 4));
 
-                // Both uploads are under way (held by the unread socket); the transfer list's cancel hits one of them.
+                // Three uploads are under way (held by the unread socket); the transfer list's cancel hits one of them.
                 var items = Items(sender).ToDictionary(i => (string)i.RawName);
-                var bodies = items.ToDictionary(i => i.Key, i => http.GetAsync((string)i.Value.FileUri, HttpCompletionOption.ResponseHeadersRead).Result.Content.ReadAsStreamAsync().Result);
+                var bodies = items.Where(i => i.Key.EndsWith(".bin")).ToDictionary(i => i.Key, i => http.GetAsync((string)i.Value.FileUri, HttpCompletionOption.ResponseHeadersRead).Result.Content.ReadAsStreamAsync().Result);
                 var buffer = new byte[65536];
                 foreach (var body in bodies.Values) body.ReadExactly(buffer);
                 sender.Ui(() =>
@@ -189,7 +190,17 @@ namespace ObtaTia.TransferTests
                 Assert.Equal(size, kept);
                 Assert.ThrowsAny<IOException>(() => { while (bodies["dropped.bin"].Read(buffer) > 0) { } });
 
-                Assert.True(PeerDevice.Until(() => items["kept.bin"].TransferState.ToString() == "Done"));
+                // A thumbnail's reader goes away mid-send; then the server stops, which cuts the third upload short.
+                using (var raw = new System.Net.Sockets.TcpClient("127.0.0.113", 2999))
+                {
+                    raw.GetStream().Write(System.Text.Encoding.ASCII.GetBytes("GET " + new Uri((string)items["photo.jpg"].ThumbnailUri).PathAndQuery + " HTTP/1.1\r\n\r\n"));
+                    raw.GetStream().ReadExactly(buffer, 0, 100);
+                    raw.LingerState = new System.Net.Sockets.LingerOption(true, 0);
+                }
+                Static(sender, "ObtaTia.Channel.MicroHTTPServer.HttpServer", "Instance").Stop();
+                Assert.ThrowsAny<IOException>(() => { while (bodies["cut.bin"].Read(buffer) > 0) { } });
+
+                Assert.True(PeerDevice.Until(() => items["kept.bin"].TransferState.ToString() == "Done" && items["cut.bin"].TransferState.ToString() == "Failed"));
                 Assert.Equal("Canceled", (string)items["dropped.bin"].TransferState.ToString());
                 Func<List<string>> history = () => sender.Ui(() => ((IEnumerable<object>)((dynamic)Activator.CreateInstance(sender.Type("ObtaTia.Database.Table.TransmittedTable"))).SelectSendAll()).Select(r => (string)((dynamic)r).FileName).ToList());
                 Assert.True(PeerDevice.Until(() => history().Count > 0));

@@ -176,7 +176,15 @@ namespace ObtaTia.Channel
                 _listener = new StreamSocketListener();
                 _listener.Control.QualityOfService = SocketQualityOfService.Normal;
                 _listener.ConnectionReceived += _listener_ConnectionReceived;
-                await _listener.BindServiceNameAsync("55283");
+                try
+                {
+                    await _listener.BindServiceNameAsync("55283");
+                }
+                catch (Exception ex)
+                {
+                    Logger.W(TAG, "Got a exception : {0}...", ex.Message);
+                    PeeringManagerStatus = PeeringManagerStatusEnum.Stopped;
+                }
             }
         }
 

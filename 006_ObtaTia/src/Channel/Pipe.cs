@@ -81,6 +81,7 @@ namespace ObtaTia.Channel
             catch (Exception ex)
             {
                 Logger.E(TAG, "Connect to {0} failed ex : {1}", userHost.CanonicalName, ex.Message);
+                session.Dispose();
             }
 
             return null;

@@ -65,10 +65,7 @@ namespace ObtaTia.Channel.Messager
 
             if (_broadcaster != null)
             {
-                if (App.AppViewModel.NetworkingStatus != ViewModel.NetworkingStatusEnum.Disable)
-                {
-                    SendOfflinePresence(false);
-                }
+                SendOfflinePresence(false);
                 _broadcaster.Dispose(); _broadcaster = null;
             }
         }
@@ -207,7 +204,7 @@ namespace ObtaTia.Channel.Messager
 
             if (message.ip.Equals("0.0.0.0"))
             {
-                Stop();
+                if (presence) Stop();
                 Logger.I(TAG, "Can not send UDP message, because networking is disable...");
                 return;
             }
@@ -271,10 +268,6 @@ namespace ObtaTia.Channel.Messager
             }
             catch (Exception ex)
             {
-                if (_broadcaster != null)
-                {
-                    _broadcaster.Dispose(); _broadcaster = null;
-                }
                 Logger.I(TAG, "Send Broadcast to {0} : {1} err : {2}", IPAddress, UDP_BROADCAST_PORT, ex.Message);
             }
         }

@@ -127,7 +127,7 @@ namespace ObtaTia.Channel.MicroHTTPServer
                 switch (req.RequareMethod)
                 {
                     case "download":
-                        ProcessDownloadFileRequesting(session, req, header);
+                        await ProcessDownloadFileRequesting(session, req, header);
                         break;
                     case "loadusericon":
                         ProcessGetUserIconRequesting(session);
@@ -149,7 +149,7 @@ namespace ObtaTia.Channel.MicroHTTPServer
         {
         }
 
-        private async void ProcessDownloadFileRequesting(StreamSocket session, Requesting req, Dictionary<string, string> header)
+        private async Task ProcessDownloadFileRequesting(StreamSocket session, Requesting req, Dictionary<string, string> header)
         {
 
 
@@ -236,20 +236,29 @@ namespace ObtaTia.Channel.MicroHTTPServer
 
         private async void SendThumbnail(StreamSocket session, Stream stream)
         {
-            var total_bufferBytes = HeaderHelper.GetNormalResponseHead(stream.Length);
-            var total_buffer = total_bufferBytes.AsBuffer();
-            await session.OutputStream.WriteAsync(total_buffer);
-            await session.OutputStream.FlushAsync();
+            try
+            {
+                var total_bufferBytes = HeaderHelper.GetNormalResponseHead(stream.Length);
+                var total_buffer = total_bufferBytes.AsBuffer();
+                await session.OutputStream.WriteAsync(total_buffer);
+                await session.OutputStream.FlushAsync();
 
-            var bufferbytes = new byte[stream.Length];
-            stream.Read(bufferbytes, 0, bufferbytes.Length);
-            var buffer = bufferbytes.AsBuffer();
-            await session.OutputStream.WriteAsync(buffer);
-            await session.OutputStream.FlushAsync();
-
-            session.Dispose();
-            session = null;
-            stream.Dispose();
+                var bufferbytes = new byte[stream.Length];
+                stream.Read(bufferbytes, 0, bufferbytes.Length);
+                var buffer = bufferbytes.AsBuffer();
+                await session.OutputStream.WriteAsync(buffer);
+                await session.OutputStream.FlushAsync();
+            }
+            catch (Exception ex)
+            {
+                Logger.I(TAG, "Send thumbnail faild... exMessage : {0}...", ex.Message);
+            }
+            finally
+            {
+                session.Dispose();
+                session = null;
+                stream.Dispose();
+            }
         }
 
         /// <summary>
@@ -313,6 +322,11 @@ namespace ObtaTia.Channel.MicroHTTPServer
                 // Flush buffer in case
                 await session.OutputStream.FlushAsync();
                 if (item.TransferState == TransferItemStateEnum.Canceled) return;
+                if (!_continueFlag)
+                {
+                    item.TransferState = TransferItemStateEnum.Failed;
+                    return;
+                }
                 item.TransferState = TransferItemStateEnum.Done;
                 Logger.I(TAG, "Read complete...{0}/{1}", writted_buffer.ToString(), stream.Length.ToString());
                 // Update applicaton information
@@ -335,6 +349,7 @@ namespace ObtaTia.Channel.MicroHTTPServer
             {
                 session.Dispose();
                 session = null;
+                stream.Dispose();
 
                 if (UploadedChanged != null)
                     UploadedChanged(item);

@@ -593,10 +593,10 @@ namespace ObtaTia.Channel.MicroHTTPServer
             // 搜索扩展名对应的内容类型
             var tmpRetTypeName = "";
             // Lowercasing makes the lookup case-insensitive against the all-lowercase keys:
-            // ".JPEG" becomes ".jpeg" and finds image/jpeg. String.ToLower() with no arguments
-            // follows the current culture's casing rules. TryGetValue returns false for any key
-            // not present, and on a hit it writes the stored type into tmpRetTypeName.
-            if (!_MIME_LIST.TryGetValue(tmpFileExtensionName.ToLower(), out tmpRetTypeName))
+            // ".JPEG" becomes ".jpeg" and finds image/jpeg. String.ToLowerInvariant() follows the
+            // invariant culture's casing rules, whatever the current culture. TryGetValue returns
+            // false for any key not present, and on a hit it writes the stored type into tmpRetTypeName.
+            if (!_MIME_LIST.TryGetValue(tmpFileExtensionName.ToLowerInvariant(), out tmpRetTypeName))
             {
                 // On a miss, TryGetValue sets the out variable to null. Without this reassignment,
                 // the final string.Format("{0}", null) would produce an empty string instead of

@@ -59,7 +59,7 @@ namespace ObtaTia.Channel.MicroHTTPServer
                 {
                     foreach (var pair in pairs)
                     {
-                        queryString.Add(pair.Split('=')[0], pair.Split('=')[1]);
+                        queryString[pair.Split('=')[0]] = pair.Contains("=") ? pair.Split('=')[1] : string.Empty;
                     }
                 }
                 catch (Exception e)
