@@ -243,6 +243,17 @@ namespace ObtaTia.PagesTests
                 Assert.True(Until(() => copies().Length == before + i && copies().All(f => new FileInfo(f).Length == content.Length)), string.Join(", ", copies()));
             }
             Assert.All(copies(), f => Assert.Equal(content, File.ReadAllText(f)));
+
+            // The other device's connection closes: both ends stop listening, and a file it then sends fails.
+            dynamic gone = other.PeerConnectedUsers[0];
+            ((IDisposable)((object)gone).GetType().GetProperty("Session", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(gone)).Dispose();
+            dynamic item = Activator.CreateInstance(fresh.Of(typeof(TransferModel)));
+            item.FilePath = sent.Path;
+            item.TransferState = (dynamic)Enum.ToObject(fresh.Of(typeof(TransferItemStateEnum)), (int)TransferItemStateEnum.Waiting);
+            ((dynamic)fresh.Of(typeof(ObtaTia.Managements.TransferManagement)).GetProperty("Instance").GetValue(null)).TransferItems.Add(item);
+            ((object)gone).GetType().GetMethod("SendRaws", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(gone, null);
+            Assert.True(Until(() => item.TransferState.ToString() != "Waiting"));
+            Assert.Equal("Failed", item.TransferState.ToString());
             me.StopMicrosoftPeerManager();
             other.StopMicrosoftPeerManager();
         }

@@ -81,11 +81,19 @@ namespace ObtaTia.Channel.MicrosoftPeer
             if (_listening)
             {
                 var headerPackage = await ReadData(Session, 6);
+                if (headerPackage == null)
+                {
+                    return;
+                }
 
                 var basePacket = Shared.MessageProtocol.MessagePacket.BasePacket.Create(headerPackage);
                 var bodyPackage = (GeneralPacket)basePacket;
 
                 var data = await ReadData(Session, (uint)bodyPackage.length);
+                if (data == null)
+                {
+                    return;
+                }
                 var rawBuffer = data;
                 bodyPackage.SetBody(rawBuffer);
 
@@ -144,9 +152,18 @@ namespace ObtaTia.Channel.MicrosoftPeer
         {
             var buffer = new byte[length].AsBuffer();
 
-            await session.InputStream.ReadAsync(buffer, length, InputStreamOptions.None);
+            try
+            {
+                buffer = await session.InputStream.ReadAsync(buffer, length, InputStreamOptions.None);
+            }
+            catch (Exception e)
+            {
+                Logger.W(TAG, "ReadData failed - {0}", e.Message);
+                return null;
+            }
 
-            return buffer.ToArray();
+            // Fewer bytes than asked for: the peer closed the connection.
+            return buffer.Length == length ? buffer.ToArray() : null;
         }
 
         private async void SendThumbnails()
@@ -176,9 +193,7 @@ namespace ObtaTia.Channel.MicrosoftPeer
                 }
 
 
-                await this.SendMessage(message, file);
-
-                transferItem.ThumbState = ThumbnailStateEnum.Done;
+                transferItem.ThumbState = await this.SendMessage(message, file) ? ThumbnailStateEnum.Done : ThumbnailStateEnum.Failed;
 
                 this.SendThumbnails();
             }
@@ -216,9 +231,7 @@ namespace ObtaTia.Channel.MicrosoftPeer
                 }
 
 
-                await this.SendMessage(message, file);
-
-                transferItem.TransferState = TransferItemStateEnum.Done;
+                transferItem.TransferState = await this.SendMessage(message, file) ? TransferItemStateEnum.Done : TransferItemStateEnum.Failed;
 
                 this.SendRaws();
             }
@@ -245,32 +258,39 @@ namespace ObtaTia.Channel.MicrosoftPeer
                 }
 
             var total = 0L;
-            while (total < message.FileSize)
+            try
             {
-                var receiveBuffer = new byte[_buffSize].AsBuffer();
-                var readLength = await Session.InputStream.ReadAsync(receiveBuffer, (uint)Math.Min(_buffSize, message.FileSize - total), InputStreamOptions.None);
-                if (readLength.Length != 0)
+                while (total < message.FileSize)
                 {
-                    total += readLength.Length;
+                    var receiveBuffer = new byte[_buffSize].AsBuffer();
+                    var readLength = await Session.InputStream.ReadAsync(receiveBuffer, (uint)Math.Min(_buffSize, message.FileSize - total), InputStreamOptions.None);
+                    if (readLength.Length != 0)
+                    {
+                        total += readLength.Length;
 
-                    await stream.WriteAsync(receiveBuffer.ToArray(), 0, (int)readLength.Length);
-                    this.TransferingPercentage = string.Format("{0} bytes", total);
-                    this.NotifyPropertyChanged("TransferingPercentage");
+                        await stream.WriteAsync(receiveBuffer.ToArray(), 0, (int)readLength.Length);
+                        this.TransferingPercentage = string.Format("{0} bytes", total);
+                        this.NotifyPropertyChanged("TransferingPercentage");
+                    }
+                    else
+                    {
+                        break;
+                    }
                 }
-                else
-                {
-                    break;
-                }
+            }
+            catch (Exception e)
+            {
+                Logger.W(TAG, "Downloading failed - {0}", e.Message);
             }
             stream.Dispose();
             Logger.I(TAG, "Downloading finished, {0} / {1} ...", total, message.FileSize);
         }
 
-        public async Task SendMessage(PeerMessage message, StorageFile file = null)
+        public async Task<bool> SendMessage(PeerMessage message, StorageFile file = null)
         {
+            Stream stream = null;
             try
             {
-                Stream stream = null;
                 if (file != null)
                 {
                     stream = await file.OpenStreamForReadAsync();
@@ -313,10 +333,19 @@ namespace ObtaTia.Channel.MicrosoftPeer
                         }
                     }
                 }
+                return true;
             }
             catch (Exception e)
             {
                 Logger.W(TAG, "WriteData faild - {0}", e.Message);
+                return false;
+            }
+            finally
+            {
+                if (stream != null)
+                {
+                    stream.Dispose();
+                }
             }
         }
 
