@@ -119,9 +119,9 @@ namespace ObtaTia.Channel.MicrosoftPeer
                         PeerFoundUsers.Add(r);
                     }
                 });
-
-                PeerManagerStatus = PeerManagerStatusEnum.Finished;
             }
+
+            PeerManagerStatus = PeerManagerStatusEnum.Finished;
         }
 
         public async void ConnectToUser(object Args)
