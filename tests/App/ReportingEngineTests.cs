@@ -1,9 +1,11 @@
 // The usage-reporting engine (007) as the facade joins it: reports land in sessions, sessions are
 // stored in their wire form, oversize data is trimmed and planned into batches, invalid JSON is refused.
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using App.Sessions;
 using Serialization;
@@ -42,6 +44,13 @@ namespace AppReportingTests
         public Task<Uri> GetIdentityUriAsync() { return Task.FromResult(new Uri("http://127.0.0.1/report?default")); }
         public Task<Uri> GetSuffixedUriAsync(string suffix) { return Task.FromResult(new Uri("http://127.0.0.1/report?" + suffix)); }
         public Task<string> BuildIdentityQueryAsync() { return Task.FromResult("q"); }
+    }
+
+    /// <summary>Holds what is posted to it until the test runs it, so a test sees what an async void method throws.</summary>
+    internal class PumpedContext : SynchronizationContext
+    {
+        public readonly BlockingCollection<Action> Posted = new BlockingCollection<Action>();
+        public override void Post(SendOrPostCallback callback, object state) { Posted.Add(() => callback(state)); }
     }
 
     public class ReportingEngineTests
@@ -143,6 +152,22 @@ namespace AppReportingTests
             YandexMetrica.ReportEvent("bad", "{\"unescaped \"quote\":\"x\"}");
             YandexMetrica.ReportError("flush", null);
             Assert.DoesNotContain(await sessions.LoadAllSessionsAsync(), s => s.Events.Any(e => e.Name == "bad"));
+        }
+
+        [Fact]
+        public async Task TrackingSwitchedOffBeforeTheFirstFixStopsQuietly()
+        {
+            var context = new PumpedContext();
+            var previous = SynchronizationContext.Current;
+            var tracker = new LocationTracker();
+            SynchronizationContext.SetSynchronizationContext(context);
+            tracker.Tracking = true;
+            tracker.Tracking = false;
+            SynchronizationContext.SetSynchronizationContext(previous);
+
+            Action posted;
+            while (context.Posted.TryTake(out posted, 1000)) posted(); // the rest of the start, after its first fix
+            Assert.Null(await tracker.GetPositionAsync());
         }
     }
 }

@@ -171,10 +171,11 @@ namespace Serialization {
 		/// <summary>
 		/// Because this is async void, the Tracking setter returns before any position exists.
 		/// Accuracy and threshold are set before the first request, and PositionChanged is
-		/// subscribed only after the initial refresh has finished or failed.
+		/// subscribed only after the initial refresh has finished or failed, and only while this
+		/// geolocator is still the tracking one.
 		/// </summary>
 		private async void StartTracking() {
-			geolocator = new Windows.Devices.Geolocation.Geolocator();
+			var locator = geolocator = new Windows.Devices.Geolocation.Geolocator();
 			// The same 1000 is used for desired accuracy and movement threshold, so events come
 			// only after a move of about a kilometre.
 			geolocator.DesiredAccuracyInMeters = ((System.UInt32?)MovementThresholdMeters);
@@ -184,8 +185,9 @@ namespace Serialization {
 			// refresh itself.
 			await System.Threading.Tasks.Task.Run(new System.Func<System.Threading.Tasks.Task>(this.RunRefreshPositionAsync));
 
-
-			geolocator.PositionChanged += new Windows.Foundation.TypedEventHandler<Windows.Devices.Geolocation.Geolocator, Windows.Devices.Geolocation.PositionChangedEventArgs>(this.OnPositionChanged);
+			// Tracking may have been switched off, or off and on again, during the refresh.
+			if(geolocator == locator)
+				geolocator.PositionChanged += new Windows.Foundation.TypedEventHandler<Windows.Devices.Geolocation.Geolocator, Windows.Devices.Geolocation.PositionChangedEventArgs>(this.OnPositionChanged);
 		}
 
 		private async System.Threading.Tasks.Task RefreshPositionAsync() {
@@ -194,7 +196,8 @@ namespace Serialization {
 				// position, which is still null right after start.
 				var geoposition = await geolocator.GetGeopositionAsync(maximumAge, timeout);
 				var coords = geoposition.Coordinate;
-				position = new Snapshot.GeoPosition(coords);
+				if(tracking) // a fix that arrives after the stop must not bring the position back
+					position = new Snapshot.GeoPosition(coords);
 			}
 			catch {
 			}
