@@ -262,6 +262,50 @@ namespace ObtaTia.TransferTests
         }
 
         [Fact]
+        public void AStopWhileNothingIsPulledLeavesTheNextReceivedFileToEndDone()
+        {
+            var dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "obtatia-transfer-" + Guid.NewGuid().ToString("N"))).FullName;
+            const string all = "127.0.0.201,127.0.0.202";
+            using (var receiver = new PeerDevice("127.0.0.201", "Rex", broadcast: all))
+            using (var sender = new PeerDevice("127.0.0.202", "Sid", broadcast: all))
+            {
+                receiver.GoToReceivePage();
+                receiver.Ui(() => { Static(receiver, "ObtaTia.Utilities.Downloader", "Instance").Stop(); });
+                Share(sender, Sparse(dir, "later.txt", 10));
+                Assert.True(PeerDevice.Until(() => sender.Shown.Contains("Rex")));
+                sender.TapUser(sender.User("Rex"));
+                Assert.True(PeerDevice.Until(() => Items(receiver).Count == 1 && Items(receiver)[0].TransferState.ToString() == "Done", 30),
+                    string.Join(",", Items(receiver).Select(i => (string)i.TransferState.ToString())));
+            }
+            Directory.Delete(dir, true);
+        }
+
+        [Fact]
+        public void StopAllAskedWhileTheUiThreadAddsItemsCancelsEveryWaitingItem()
+        {
+            using (var device = new PeerDevice("127.0.0.203", "Sto"))
+            {
+                dynamic management = Static(device, "ObtaTia.Managements.TransferManagement", "Instance");
+                dynamic waiting = Enum.Parse(device.Type("Shared.BaseClass.TransferItemStateEnum"), "Waiting");
+                var model = device.Type("ObtaTia.Model.TransferModel");
+                var stop = device.Ui(() =>
+                {
+                    System.Threading.Tasks.Task task = null;
+                    for (int n = 0; n < 50_000; n++)
+                    {
+                        dynamic item = Activator.CreateInstance(model);
+                        item.TransferState = waiting;
+                        management.TransferItems.Add(item);
+                        if (n == 20_000) task = management.StopAllItem();
+                    }
+                    return task;
+                });
+                Assert.True(stop.Wait(10000));
+                Assert.Equal(new[] { "Canceled" }, Items(device).Select(i => (string)i.TransferState.ToString()).Distinct());
+            }
+        }
+
+        [Fact]
         public void SelectPageGroupsTheFirstAlbumsPhotosByDateAndBackFirstCancelsTheSelection()
         {
             using (var device = new PeerDevice("127.0.0.117", "Sel"))

@@ -12,6 +12,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
+using Windows.UI.Core;
 
 namespace ObtaTia.Managements
 {
@@ -155,7 +156,7 @@ namespace ObtaTia.Managements
                                 transferItem.ThumbnailPath = fileInfoItem.Thumbnail;
                             }
 
-                            if (transferItem.User.CurrentPresence.os_type == "windows")
+                            if (transferItem.User.CurrentPresence != null && transferItem.User.CurrentPresence.os_type == "windows")
                             {
                                 transferItem.FileType = FileInfoHelper.GetFileType(transferItem.ExtName);
                             }
@@ -272,9 +273,9 @@ namespace ObtaTia.Managements
             item.TransferState = (TransferItemStateEnum.Canceled);
         }
 
-        public Task StopAllItem()
+        public async Task StopAllItem()
         {
-            return Task.Run(() =>
+            await App.RootFrame.Dispatcher.RunAsync(CoreDispatcherPriority.Normal, () =>
             {
                 var notCompletedItems = TransferItems.Where(item => item.TransferState == TransferItemStateEnum.Waiting);
                 foreach (var item in notCompletedItems)

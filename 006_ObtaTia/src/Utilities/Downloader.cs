@@ -37,8 +37,8 @@ namespace ObtaTia.Utilities
 
         /// <summary>
         /// Set by CancelCurrent and read between chunks in DownloadingFile, which clears it when it
-        /// acts on it. If no download is copying, the flag stays set and stops the next download
-        /// before its first chunk.
+        /// acts on it and before each item turns Downloading, so a cancel made while no download is
+        /// copying does not stop the next one.
         /// </summary>
         private bool _isCanceling = false;
         /// <summary>
@@ -128,13 +128,13 @@ namespace ObtaTia.Utilities
 
                 try
                 {
-                    HttpClient client = new HttpClient();
+                    using HttpClient client = new HttpClient();
                     // Appends a norvomextoken query value made from a new GUID, so each request
                     // URI is different. This assumes ThumbnailUri already contains a query string.
                     Uri uri = new Uri(string.Format("{0}&norvomextoken={1}", item.ThumbnailUri, Guid.NewGuid().ToString()));
                     item.ThumbState = ThumbnailStateEnum.Downloading;
 
-                    var response = await client.GetAsync(uri);
+                    using var response = await client.GetAsync(uri);
 
                     // Needs a 200 OK response that also has a content-length header, otherwise the
                     // item is marked for a later retry.
@@ -338,6 +338,7 @@ namespace ObtaTia.Utilities
             count = 0;
             Logger.I(TAG, "There is enough free space for downloading...");
 
+            this._isCanceling = false;
             item.TransferState = TransferItemStateEnum.Downloading;
             Logger.I(TAG, "Change transfer state...");
 
@@ -365,7 +366,11 @@ namespace ObtaTia.Utilities
 
             if (fileStream == null)
             {
+                inputStream.Dispose();
+                response.Dispose();
+                client.Dispose();
                 item.TransferState = TransferItemStateEnum.Failed;
+                await file.DeleteAsync(StorageDeleteOption.PermanentDelete);
                 Logger.I(TAG, "Open file as a stream for writting failed");
                 return;
             }
@@ -441,6 +446,7 @@ namespace ObtaTia.Utilities
             }
             catch (UnauthorizedAccessException ex)
             {
+                item.TransferState = TransferItemStateEnum.Failed;
                 Logger.E(TAG, "Download file failed, ex : {0}", ex.Message);
             }
             catch (Exception ex)
