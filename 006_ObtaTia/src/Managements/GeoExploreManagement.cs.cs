@@ -66,6 +66,7 @@ namespace ObtaTia.Managements
             }
 
             try{
+                GeoExploreManagement.CacheFile = await GeoExploreManagement.CacheFolder.CreateFileAsync(GeoCacheFilePath, Windows.Storage.CreationCollisionOption.OpenIfExists);
                 await Windows.Storage.FileIO.WriteTextAsync(GeoExploreManagement.CacheFile, content);
             }
             catch (Exception ex){

@@ -194,6 +194,9 @@ namespace ObtaTia.Utilities
                     {
                     }
                 } while (i < TryMaxCount);
+
+                if (!app.ThumbnailDownloaded && storageFile != null)
+                    await storageFile.DeleteAsync();
             }
             #endregion
         }
@@ -208,6 +211,8 @@ namespace ObtaTia.Utilities
                     i++;
                     CacheFolder = await ApplicationData.Current.LocalFolder.GetFolderAsync(CachePath);
                     await CacheFolder.DeleteAsync();
+                    CacheFolder = null;
+                    PopularizeList = null;
                     break;
                 }
                 catch (Exception)

@@ -155,7 +155,7 @@ namespace ObtaTia.Utilities
 
             // Sent as an App event rather than a User event; the exception message is the key and
             // the SSID the value, e.g. {"bad data":"Net1"}.
-            YandexReportAppEvent(EVENT_SSIDHELPER_DECODE_FAILED, string.Format("{{\"{0}\":\"{1}\"}}", ex.Message, SSID));
+            YandexReportAppEvent(EVENT_SSIDHELPER_DECODE_FAILED, new Dictionary<string, string> { { ex.Message, SSID } });
         }
         #endregion
 
