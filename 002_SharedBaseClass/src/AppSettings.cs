@@ -509,6 +509,7 @@ namespace Shared.BaseClass
     public class GetDefaultStorageFolderException : System.Exception
     {
         public GetDefaultStorageFolderException(System.Exception ex)
+            : base(ex.Message, ex)
         {
         }
     }

@@ -64,7 +64,8 @@ namespace Shared.BaseClass
             AppVerDisplayString = string.Format("{0}.{1}.{2}.{3}", version.Major.ToString(), version.Minor.ToString(),
                 version.Build.ToString(), version.Revision.ToString());
             AppVerString = AppVerDisplayString.Replace('.','0');
-            AppVer = Convert.ToInt32(AppVerString);
+            int appVer;
+            AppVer = int.TryParse(AppVerString, out appVer) ? appVer : 0;
         }
 
         public string DeviceID { get; private set; }

@@ -16,7 +16,7 @@ namespace Shared.MvvmHelper
                 // Not a framework element or is null
                 if (fe == null)
                 {
-                    return null;
+                    continue;
                 }
 
                 if (child is T && fe.Name == ctrlName)

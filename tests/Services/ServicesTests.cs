@@ -212,6 +212,51 @@ namespace ObtaTia.ServicesTests
         }
 
         [Fact]
+        public void AnImageGivenANewSourceKeepsItWhenTheEarlierOneArrivesLater()
+        {
+            string url;
+            using (var http = new System.Net.Http.HttpClient())
+                url = System.Text.Json.JsonDocument.Parse(http.GetStringAsync(device.Url("/v1/wallpaper/wallpaper?limit=30")).Result).RootElement.GetProperty("res").GetProperty("wallpaper")
+                    .EnumerateArray().Single(w => w.GetProperty("desc").GetString() == "night").GetProperty("preview").GetString();
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var late = $"http://127.0.0.1:{((IPEndPoint)listener.LocalEndpoint).Port}/image?id=late";
+            var answer = new TaskCompletionSource();
+            var served = Task.Run(async () =>
+            {
+                using (var client = await listener.AcceptTcpClientAsync())
+                using (var stream = client.GetStream())
+                {
+                    await stream.ReadAsync(new byte[4096], 0, 4096);
+                    await answer.Task;
+                    var body = File.ReadAllBytes(Path.Combine(device.Data, "wallpapers", "Nature", "leaf.png"));
+                    var head = System.Text.Encoding.ASCII.GetBytes($"HTTP/1.1 200 OK\r\nContent-Length: {body.Length}\r\nConnection: close\r\n\r\n");
+                    await stream.WriteAsync(head, 0, head.Length);
+                    await stream.WriteAsync(body, 0, body.Length);
+                }
+            });
+            try
+            {
+                // A recycled image: its first source is still loading when the list gives it another.
+                var setSource = device.Type("MediaWall.UIControls.ImageControl").GetMethod("SetSource");
+                dynamic image = device.Ui(() => device.New("Windows.UI.Xaml.Controls.Image"));
+                Func<string, bool> shows = u => device.Ui(() => image.Source != null
+                    && ((Uri)image.Source.UriSource).LocalPath == Path.Combine(device.Root, "Local", "ImageCache", Shared.Utilities.MD5Helper.GetImageCacheMd5String(u)));
+                device.Ui(() => { setSource.Invoke(null, new object[] { image, late }); });
+                device.Ui(() => { setSource.Invoke(null, new object[] { image, url }); });
+                Assert.True(ServicesDevice.Until(() => shows(url)));
+                answer.SetResult();
+                Assert.True(served.Wait(5000));
+                Assert.False(ServicesDevice.Until(() => shows(late), 3));
+                Assert.True(shows(url));
+            }
+            finally
+            {
+                listener.Stop();
+            }
+        }
+
+        [Fact]
         public void ThreePromotedAppsShowWithCachedIconsAndATapRecordsItAndOpensItsStorePage()
         {
             var hub = device.HubViewModel;

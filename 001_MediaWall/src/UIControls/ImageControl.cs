@@ -125,7 +125,7 @@ namespace MediaWall.UIControls
                 if (!string.IsNullOrEmpty(uri))
                 {
                     StorageFile file = await StorageFile.GetFileFromPathAsync(uri);
-                    if (null != file)
+                    if (null != file && imageurl == GetSource(image))
                     {
                         image.Source = new BitmapImage(new Uri(uri));
                         Logger.I(TAG, "Loading image : {0}", imageurl);
@@ -165,7 +165,8 @@ namespace MediaWall.UIControls
                     try
                     {
                         tried += 1;
-                        var response = await new HttpClient().GetAsync(new Uri(imageurl));
+                        using var httpClient = new HttpClient();
+                        using var response = await httpClient.GetAsync(new Uri(imageurl));
                         response.EnsureSuccessStatusCode();
                         using (IInputStream stream = await response.Content.ReadAsInputStreamAsync())
                         {

@@ -60,8 +60,8 @@ namespace Shared.MessageProtocol.MessagePacket
         static async Task<byte[]> ReadData(StreamSocket session, uint length)
         {
             var buffer = new byte[length].AsBuffer();
-            await session.InputStream.ReadAsync(buffer, length, InputStreamOptions.None);
-            return buffer.ToArray();
+            IBuffer result = await session.InputStream.ReadAsync(buffer, length, InputStreamOptions.None);
+            return result.ToArray();
         }
     }
 }
