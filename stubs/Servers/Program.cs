@@ -5,6 +5,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Text.Json;
 using System.Threading.Tasks;
@@ -14,12 +15,29 @@ using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.StaticFiles;
 
-// Settings: --urls (default http://127.0.0.1:8780), --data (default "data" in the working folder, which
+// Settings: --urls (default http://127.0.0.1:8780;https://127.0.0.1:8781), --data (default "data" in the working folder, which
 // `dotnet run` sets to this folder): wallpapers/<category>/<image>
 // (a category holding a file ".adult" is left out when adult=false), promoted/popularize_<region>.json
-// and promoted/<appId>.png, places.csv (lat,lon,address).
+// and promoted/<appId>.png, places.csv (lat,lon,address); --cert (default appdata/servers.pfx in the working folder):
+// the HTTPS certificate for relay.transfer.example, made once, with its public part beside it (servers.crt) for the
+// devices to trust (WINRT_TRUSTED_CERT).
 var b = WebApplication.CreateBuilder(args);
-if (b.Configuration["urls"] == null) b.WebHost.UseUrls("http://127.0.0.1:8780");
+if (b.Configuration["urls"] == null) b.WebHost.UseUrls("http://127.0.0.1:8780;https://127.0.0.1:8781");
+var pfx = Path.GetFullPath(b.Configuration["cert"] ?? "appdata/servers.pfx");
+if (!File.Exists(pfx))
+{
+    using var key = ECDsa.Create(ECCurve.NamedCurves.nistP256);
+    var request = new CertificateRequest("CN=relay.transfer.example", key, HashAlgorithmName.SHA256);
+    var names = new SubjectAlternativeNameBuilder();
+    names.AddDnsName("relay.transfer.example");
+    request.CertificateExtensions.Add(names.Build());
+    using var made = request.CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddYears(5));
+    Directory.CreateDirectory(Path.GetDirectoryName(pfx));
+    File.WriteAllText(Path.ChangeExtension(pfx, ".crt"), made.ExportCertificatePem());
+    File.WriteAllBytes(pfx, made.Export(X509ContentType.Pfx));
+}
+var cert = X509CertificateLoader.LoadPkcs12FromFile(pfx, null);
+b.WebHost.ConfigureKestrel(k => k.ConfigureHttpsDefaults(h => h.ServerCertificate = cert));
 var app = b.Build();
 var data = Path.GetFullPath(app.Configuration["data"] ?? "data");
 var inv = CultureInfo.InvariantCulture;

@@ -1,4 +1,4 @@
-// The outside services as the program uses them: the stand-in server (stubs/Servers) started on a free port of 127.0.0.1
+// The outside services as the program uses them: the stand-in server (stubs/Servers) started on free ports of 127.0.0.1 (HTTP, and HTTPS for feedback)
 // with the sample data and 20 more wallpapers, and one device (the program loaded anew in its own AssemblyLoadContext)
 // whose WINRT_HOSTS point at it; a tap is the command the page binds.
 using System;
@@ -19,7 +19,7 @@ namespace ObtaTia.ServicesTests
     /// whose outside hosts are that server, after the user agreed to the privacy policy.</summary>
     public sealed class ServicesDevice : SharedTests.TestDevice
     {
-        public readonly int Port = FreePort();
+        public readonly int Port = FreePort(), TlsPort = FreePort();
         public readonly string Data = Path.Combine(Path.GetTempPath(), "obtatia-servers-" + Guid.NewGuid().ToString("N"));
         public readonly dynamic Hub, HubViewModel;
         private readonly Process server;
@@ -36,12 +36,14 @@ namespace ObtaTia.ServicesTests
                 File.Copy(Path.Combine(Data, "wallpapers", "Nature", "leaf.png"), f);
                 File.SetLastWriteTimeUtc(f, DateTime.UtcNow.AddDays(-1 - i));
             }
-            server = StartServer(Port, "--data", Data);
+            server = StartServer(Port, "--data", Data, "--urls", $"http://127.0.0.1:{Port};https://127.0.0.1:{TlsPort}", "--cert", Path.Combine(Data, "servers.pfx"));
             using (var http = new System.Net.Http.HttpClient())
                 Assert.True(Until(() => { try { return http.GetAsync(Url("/r/popularize_US.json")).Result.IsSuccessStatusCode; } catch (Exception) { return false; } }));
 
-            var hosts = string.Join(",", new[] { "service.picasso.adesk.com", "relay.transfer.example", "popularize.example", "maps.googleapis.com", "api.map.baidu.com" }.Select(h => h + "=127.0.0.1:" + Port));
-            Start(new Dictionary<string, string> { ["WINRT_IP"] = "127.0.0.160", ["WINRT_SSID"] = "HomeWiFi", ["WINRT_HOSTS"] = hosts, ["WINRT_POSITION"] = "10.49,20.26" }, "Windows.Devices.Geolocation.Geolocator");
+            // Feedback goes over HTTPS to the server's TLS port, whose certificate the device trusts.
+            var hosts = string.Join(",", new[] { "service.picasso.adesk.com", "popularize.example", "maps.googleapis.com", "api.map.baidu.com" }.Select(h => h + "=127.0.0.1:" + Port)) + ",relay.transfer.example=127.0.0.1:" + TlsPort;
+            Start(new Dictionary<string, string> { ["WINRT_IP"] = "127.0.0.160", ["WINRT_SSID"] = "HomeWiFi", ["WINRT_HOSTS"] = hosts, ["WINRT_POSITION"] = "10.49,20.26", ["WINRT_TRUSTED_CERT"] = Path.Combine(Data, "servers.crt") },
+                "Windows.Devices.Geolocation.Geolocator", "Windows.Web.Http.HttpClient");
             Hub = Frame.Content;
             HubViewModel = Hub.Resources["MainPageViewModel"];
 

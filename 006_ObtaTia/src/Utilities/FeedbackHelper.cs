@@ -11,7 +11,7 @@ namespace ObtaTia.Utilities
 {
     public class FeedbackHelper
     {
-        private const string FEEDBACK_HOST = "http://relay.transfer.example";
+        private const string FEEDBACK_HOST = "https://relay.transfer.example";
         private const string URL_FEEDBACK = "/relayserver/feedback";
 
         public async Task<FeedbackModel> PostUserFeedback(string reply, string email = "")

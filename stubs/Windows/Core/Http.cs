@@ -2,7 +2,9 @@
 using System;
 using System.Collections.Generic;
 using System.Net;
+using System.Net.Security;
 using System.Net.Sockets;
+using System.Security.Cryptography.X509Certificates;
 using System.Threading.Tasks;
 using Windows.Networking;
 using Windows.Storage.Streams;
@@ -58,17 +60,30 @@ namespace Windows.Web.Http
     }
 
     // The request URI's host is mapped through WINRT_HOSTS; each connection binds to WINRT_IP and fails outside 127.0.0.0/8.
+    // An HTTPS request keeps its host name, which the server's certificate must match; WINRT_TRUSTED_CERT names a
+    // certificate file that the device trusts as a root, as a phone trusts an installed certificate.
     public sealed class HttpClient : IDisposable
     {
         static readonly N.HttpClient C = new N.HttpClient(new N.SocketsHttpHandler
         {
             UseProxy = false,
             AutomaticDecompression = DecompressionMethods.All,
-            ConnectCallback = async (c, ct) => new NetworkStream(await Net.Connect(c.DnsEndPoint.Host, c.DnsEndPoint.Port, ct), true)
+            ConnectCallback = async (c, ct) => new NetworkStream(await Net.Connect(c.DnsEndPoint.Host, c.DnsEndPoint.Port, ct), true),
+            SslOptions = Trusted(Env.Get("WINRT_TRUSTED_CERT"))
         });
+
+        static SslClientAuthenticationOptions Trusted(string file)
+        {
+            var o = new SslClientAuthenticationOptions();
+            if (file == "") return o;
+            o.CertificateChainPolicy = new X509ChainPolicy { TrustMode = X509ChainTrustMode.CustomRootTrust };
+            o.CertificateChainPolicy.CustomTrustStore.Add(X509CertificateLoader.LoadCertificateFromFile(file));
+            return o;
+        }
 
         static Uri Map(Uri u)
         {
+            if (u.Scheme == Uri.UriSchemeHttps) return u;
             var ep = Net.Resolve(u.Host, u.Port);
             return ep == null ? u : new UriBuilder(u) { Host = ep.Address.ToString(), Port = ep.Port }.Uri;
         }
