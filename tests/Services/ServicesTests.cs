@@ -1,4 +1,4 @@
-// The outside services as the program uses them: the stand-in server (stubs/Servers) started on a free port of 127.0.0.1
+// The outside services as the program uses them: the stand-in server (stubs/Servers) started on free ports of 127.0.0.1 (HTTP, and HTTPS for feedback)
 // with the sample data and 20 more wallpapers, and one device (the program loaded anew in its own AssemblyLoadContext)
 // whose WINRT_HOSTS point at it; a tap is the command the page binds.
 using System;
@@ -19,7 +19,7 @@ namespace ObtaTia.ServicesTests
     /// whose outside hosts are that server, after the user agreed to the privacy policy.</summary>
     public sealed class ServicesDevice : SharedTests.TestDevice
     {
-        public readonly int Port = FreePort();
+        public readonly int Port = FreePort(), TlsPort = FreePort();
         public readonly string Data = Path.Combine(Path.GetTempPath(), "obtatia-servers-" + Guid.NewGuid().ToString("N"));
         public readonly dynamic Hub, HubViewModel;
         private readonly Process server;
@@ -36,12 +36,14 @@ namespace ObtaTia.ServicesTests
                 File.Copy(Path.Combine(Data, "wallpapers", "Nature", "leaf.png"), f);
                 File.SetLastWriteTimeUtc(f, DateTime.UtcNow.AddDays(-1 - i));
             }
-            server = StartServer(Port, "--data", Data);
+            server = StartServer(Port, "--data", Data, "--urls", $"http://127.0.0.1:{Port};https://127.0.0.1:{TlsPort}", "--cert", Path.Combine(Data, "servers.pfx"));
             using (var http = new System.Net.Http.HttpClient())
                 Assert.True(Until(() => { try { return http.GetAsync(Url("/r/popularize_US.json")).Result.IsSuccessStatusCode; } catch (Exception) { return false; } }));
 
-            var hosts = string.Join(",", new[] { "service.picasso.adesk.com", "relay.transfer.example", "popularize.example", "maps.googleapis.com", "api.map.baidu.com" }.Select(h => h + "=127.0.0.1:" + Port));
-            Start(new Dictionary<string, string> { ["WINRT_IP"] = "127.0.0.160", ["WINRT_SSID"] = "HomeWiFi", ["WINRT_HOSTS"] = hosts, ["WINRT_POSITION"] = "10.49,20.26" }, "Windows.Devices.Geolocation.Geolocator");
+            // Feedback goes over HTTPS to the server's TLS port, whose certificate the device trusts.
+            var hosts = string.Join(",", new[] { "service.picasso.adesk.com", "popularize.example", "maps.googleapis.com", "api.map.baidu.com" }.Select(h => h + "=127.0.0.1:" + Port)) + ",relay.transfer.example=127.0.0.1:" + TlsPort;
+            Start(new Dictionary<string, string> { ["WINRT_IP"] = "127.0.0.160", ["WINRT_SSID"] = "HomeWiFi", ["WINRT_HOSTS"] = hosts, ["WINRT_POSITION"] = "10.49,20.26", ["WINRT_TRUSTED_CERT"] = Path.Combine(Data, "servers.crt") },
+                "Windows.Devices.Geolocation.Geolocator", "Windows.Web.Http.HttpClient");
             Hub = Frame.Content;
             HubViewModel = Hub.Resources["MainPageViewModel"];
 
@@ -298,6 +300,51 @@ namespace ObtaTia.ServicesTests
             var third = show();
             Assert.True(ServicesDevice.Until(() => showsCache(third) && new FileInfo(cached).Length > 0));
             Assert.Equal(File.ReadAllBytes(Path.Combine(device.Data, "wallpapers", "Nature", "sky.png")), File.ReadAllBytes(cached));
+        }
+
+        [Fact]
+        public void AnImageGivenANewSourceKeepsItWhenTheEarlierOneArrivesLater()
+        {
+            string url;
+            using (var http = new System.Net.Http.HttpClient())
+                url = System.Text.Json.JsonDocument.Parse(http.GetStringAsync(device.Url("/v1/wallpaper/wallpaper?limit=30")).Result).RootElement.GetProperty("res").GetProperty("wallpaper")
+                    .EnumerateArray().Single(w => w.GetProperty("desc").GetString() == "night").GetProperty("preview").GetString();
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var late = $"http://127.0.0.1:{((IPEndPoint)listener.LocalEndpoint).Port}/image?id=late";
+            var answer = new TaskCompletionSource();
+            var served = Task.Run(async () =>
+            {
+                using (var client = await listener.AcceptTcpClientAsync())
+                using (var stream = client.GetStream())
+                {
+                    await stream.ReadAsync(new byte[4096], 0, 4096);
+                    await answer.Task;
+                    var body = File.ReadAllBytes(Path.Combine(device.Data, "wallpapers", "Nature", "leaf.png"));
+                    var head = System.Text.Encoding.ASCII.GetBytes($"HTTP/1.1 200 OK\r\nContent-Length: {body.Length}\r\nConnection: close\r\n\r\n");
+                    await stream.WriteAsync(head, 0, head.Length);
+                    await stream.WriteAsync(body, 0, body.Length);
+                }
+            });
+            try
+            {
+                // A recycled image: its first source is still loading when the list gives it another.
+                var setSource = device.Type("MediaWall.UIControls.ImageControl").GetMethod("SetSource");
+                dynamic image = device.Ui(() => device.New("Windows.UI.Xaml.Controls.Image"));
+                Func<string, bool> shows = u => device.Ui(() => image.Source != null
+                    && ((Uri)image.Source.UriSource).LocalPath == Path.Combine(device.Root, "Local", "ImageCache", Shared.Utilities.MD5Helper.GetImageCacheMd5String(u)));
+                device.Ui(() => { setSource.Invoke(null, new object[] { image, late }); });
+                device.Ui(() => { setSource.Invoke(null, new object[] { image, url }); });
+                Assert.True(ServicesDevice.Until(() => shows(url)));
+                answer.SetResult();
+                Assert.True(served.Wait(5000));
+                Assert.False(ServicesDevice.Until(() => shows(late), 3));
+                Assert.True(shows(url));
+            }
+            finally
+            {
+                listener.Stop();
+            }
         }
 
         [Fact]
