@@ -175,7 +175,7 @@ namespace ObtaTia.DiscoveryTests
                         Assert.True(PeerDevice.Until(() => rob.Status.ToString() == "Online" && receiver.User("Sara")?.Status.ToString() == "Online"));
                         var sara = receiver.User("Sara");
                         Assert.True(PeerDevice.Until(() => sender.User("Quiet") == null, 50));
-                        Assert.False(sender.Shown.Contains("Quiet"));
+                        Assert.True(PeerDevice.Until(() => !sender.Shown.Contains("Quiet")));
                         Assert.Equal("Connected", (string)rob.Piper.PipeStatus.ToString());
                         Assert.Equal("Connected", (string)sara.Piper.PipeStatus.ToString());
                         Assert.Same(rob, sender.User("Rob"));

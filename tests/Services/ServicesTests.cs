@@ -94,23 +94,39 @@ namespace ObtaTia.ServicesTests
         }
     }
 
-    /// <summary>A device whose feedback service is the test's own listener, which answers each request when the test says.</summary>
+    /// <summary>A device whose feedback service is the test's own HTTPS listener, with a certificate the device trusts,
+    /// which answers each request when the test says.</summary>
     internal sealed class FeedbackDevice : SharedTests.TestDevice
     {
         public readonly TcpListener Service = new TcpListener(IPAddress.Loopback, 0);
+        private readonly System.Security.Cryptography.X509Certificates.X509Certificate2 certificate;
 
         public FeedbackDevice() : base("feedback")
         {
+            using (var key = System.Security.Cryptography.ECDsa.Create())
+            {
+                var request = new System.Security.Cryptography.X509Certificates.CertificateRequest("CN=relay.transfer.example", key, System.Security.Cryptography.HashAlgorithmName.SHA256);
+                var names = new System.Security.Cryptography.X509Certificates.SubjectAlternativeNameBuilder();
+                names.AddDnsName("relay.transfer.example");
+                request.CertificateExtensions.Add(names.Build());
+                using (var made = request.CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddDays(1)))
+                    certificate = System.Security.Cryptography.X509Certificates.X509CertificateLoader.LoadPkcs12(made.Export(System.Security.Cryptography.X509Certificates.X509ContentType.Pfx), null);
+            }
+            var trusted = Path.Combine(Directory.CreateDirectory(Root).FullName, "service.crt");
+            File.WriteAllText(trusted, certificate.ExportCertificatePem());
             Service.Start();
-            Start(new Dictionary<string, string> { ["WINRT_IP"] = "127.0.0.161", ["WINRT_SSID"] = "HomeWiFi", ["WINRT_HOSTS"] = "relay.transfer.example=127.0.0.1:" + ((IPEndPoint)Service.LocalEndpoint).Port });
+            Start(new Dictionary<string, string> { ["WINRT_IP"] = "127.0.0.161", ["WINRT_SSID"] = "HomeWiFi", ["WINRT_HOSTS"] = "relay.transfer.example=127.0.0.1:" + ((IPEndPoint)Service.LocalEndpoint).Port, ["WINRT_TRUSTED_CERT"] = trusted },
+                "Windows.Web.Http.HttpClient");
         }
 
-        /// <summary>The next request: its client and its text, read whole (the head, and the body its Content-Length gives).</summary>
-        public (TcpClient, string) Request()
+        /// <summary>The next request: its connection and its text, read whole (the head, and the body its Content-Length gives).</summary>
+        public (Stream, string) Request()
         {
             Assert.True(Service.Server.Poll(20_000_000, SelectMode.SelectRead));
             var client = Service.AcceptTcpClient();
             client.ReceiveTimeout = 10000;
+            var tls = new System.Net.Security.SslStream(client.GetStream());
+            tls.AuthenticateAsServer(certificate);
             var text = "";
             var buffer = new byte[4096];
             Func<bool> whole = () =>
@@ -120,15 +136,15 @@ namespace ObtaTia.ServicesTests
                 return head >= 0 && text.Length - head - 4 >= (length.Success ? int.Parse(length.Groups[1].Value) : 0);
             };
             int read;
-            while (!whole() && (read = client.GetStream().Read(buffer, 0, buffer.Length)) > 0)
+            while (!whole() && (read = tls.Read(buffer, 0, buffer.Length)) > 0)
                 text += System.Text.Encoding.ASCII.GetString(buffer, 0, read);
-            return (client, text);
+            return (tls, text);
         }
 
-        public static void Answer(TcpClient client, string json)
+        public static void Answer(Stream connection, string json)
         {
-            using (client)
-                client.GetStream().Write(System.Text.Encoding.UTF8.GetBytes($"HTTP/1.1 200 OK\r\nContent-Type: application/json\r\nContent-Length: {System.Text.Encoding.UTF8.GetByteCount(json)}\r\nConnection: close\r\n\r\n{json}"));
+            using (connection)
+                connection.Write(System.Text.Encoding.UTF8.GetBytes($"HTTP/1.1 200 OK\r\nContent-Type: application/json\r\nContent-Length: {System.Text.Encoding.UTF8.GetByteCount(json)}\r\nConnection: close\r\n\r\n{json}"));
         }
 
         public override void Dispose()
