@@ -65,6 +65,14 @@ namespace ObtaTia.ServicesTests
         }
 
         public string Url(string path) => "http://127.0.0.1:" + Port + path;
+
+        /// <summary>The preview address the wallpaper API gives for the wallpaper of that description.</summary>
+        public string Preview(string desc)
+        {
+            using (var http = new System.Net.Http.HttpClient())
+                return System.Text.Json.JsonDocument.Parse(http.GetStringAsync(Url("/v1/wallpaper/wallpaper?limit=30")).Result).RootElement.GetProperty("res").GetProperty("wallpaper")
+                    .EnumerateArray().Single(w => w.GetProperty("desc").GetString() == desc).GetProperty("preview").GetString();
+        }
         public dynamic Wall => ((dynamic)Type("Windows.UI.Xaml.Application").GetProperty("Current").GetValue(null)).Resources["WallpaperViewModel"];
 
         public void Tap(dynamic command, object parameter = null) => Ui(() => { command.DoExecute(parameter); });
@@ -294,10 +302,7 @@ namespace ObtaTia.ServicesTests
         [Fact]
         public void ImageControlCachesAPreviewUnderItsMd5NameReusesItAndFetchesAnEmptyOneAgain()
         {
-            string url;
-            using (var http = new System.Net.Http.HttpClient())
-                url = System.Text.Json.JsonDocument.Parse(http.GetStringAsync(device.Url("/v1/wallpaper/wallpaper?limit=30")).Result).RootElement.GetProperty("res").GetProperty("wallpaper")
-                    .EnumerateArray().Single(w => w.GetProperty("desc").GetString() == "sky").GetProperty("preview").GetString();
+            string url = device.Preview("sky");
             var cached = Path.Combine(device.Root, "Local", "ImageCache", Shared.Utilities.MD5Helper.GetImageCacheMd5String(url));
             var setSource = device.Type("MediaWall.UIControls.ImageControl").GetMethod("SetSource");
             Func<dynamic> show = () => device.Ui(() => { var image = device.New("Windows.UI.Xaml.Controls.Image"); setSource.Invoke(null, new object[] { image, url }); return image; });
@@ -321,10 +326,7 @@ namespace ObtaTia.ServicesTests
         [Fact]
         public void AnImageGivenANewSourceKeepsItWhenTheEarlierOneArrivesLater()
         {
-            string url;
-            using (var http = new System.Net.Http.HttpClient())
-                url = System.Text.Json.JsonDocument.Parse(http.GetStringAsync(device.Url("/v1/wallpaper/wallpaper?limit=30")).Result).RootElement.GetProperty("res").GetProperty("wallpaper")
-                    .EnumerateArray().Single(w => w.GetProperty("desc").GetString() == "night").GetProperty("preview").GetString();
+            string url = device.Preview("night");
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
             var late = $"http://127.0.0.1:{((IPEndPoint)listener.LocalEndpoint).Port}/image?id=late";
