@@ -1,6 +1,6 @@
 /*
  * Downloads offered files from the URIs on shared transfer items: a thumbnail loop and a full-file
- * loop each pick the first item in the Prepare state from TransferManagement's list and process
+ * loop each pick the first item in the Waiting state from TransferManagement's list and process
  * items one at a time. For each full file it checks the server response and length, creates the
  * file in the library folder for its type, checks free space, then copies the body in 64 KB chunks
  * while raising progress events and watching a cancel flag. Completed files are counted, stored in
@@ -99,7 +99,7 @@ namespace ObtaTia.Utilities
         }
 
         /// <summary>
-        /// Clearing the shared list means neither loop finds another Prepare item, so both stop
+        /// Clearing the shared list means neither loop finds another Waiting item, so both stop
         /// after their current item.
         /// </summary>
         public void CancelAll()
@@ -109,8 +109,8 @@ namespace ObtaTia.Utilities
         }
 
         /// <summary>
-        /// Item states go from Prepare to Downloading, then to Downloaded or ReDownload. A failed
-        /// item is set to ReDownload and is no longer Prepare, so this loop does not pick it again.
+        /// Item states go from Waiting to Downloading, then to Done or Failed. A failed
+        /// item is set to Failed and is no longer Waiting, so this loop does not pick it again.
         /// </summary>
         private async void DownloadThumbnail()
         {
@@ -118,7 +118,7 @@ namespace ObtaTia.Utilities
 
             while (_downloadingThumbnail)
             {
-                var item = TransferManagement.Instance.TransferItems.FirstOrDefault(item1 => item1.ThumbState == ThumbnailStateEnum.Waiting);
+                var item = TransferManagement.Instance.TransferItems.FirstOrDefault(waiting => waiting.ThumbState == ThumbnailStateEnum.Waiting);
 
                 if (item == null)
                 {
@@ -187,7 +187,7 @@ namespace ObtaTia.Utilities
         }
 
         /// <summary>
-        /// Items are processed one at a time. Each file is awaited before the next Prepare item is
+        /// Items are processed one at a time. Each file is awaited before the next Waiting item is
         /// searched for, so the list is scanned again after every file.
         /// </summary>
         private async void DownloadRaw()
@@ -196,7 +196,7 @@ namespace ObtaTia.Utilities
 
             while (_downloadingRaw)
             {
-                var item = TransferManagement.Instance.TransferItems.FirstOrDefault(item1 => item1.TransferState == TransferItemStateEnum.Waiting);
+                var item = TransferManagement.Instance.TransferItems.FirstOrDefault(waiting => waiting.TransferState == TransferItemStateEnum.Waiting);
 
                 if (item == null)
                 {
@@ -214,7 +214,7 @@ namespace ObtaTia.Utilities
         }
 
         /// <summary>
-        /// On every early return the item is left in ErrorOccurred or NotEnoughStorage, so the raw
+        /// On every early return the item is left in Failed or StorageFull, so the raw
         /// loop will not take it again.
         /// </summary>
         private async Task DownloadingFile(TransferModel item)
@@ -321,7 +321,7 @@ namespace ObtaTia.Utilities
 
             // This check always runs after the earlier length check has ruled out a zero FileSize.
             // So when the free-space lookup returns 0, the file is always refused as
-            // NotEnoughStorage.
+            // StorageFull.
             var freeSapce = this.GetStorageFreeSapceSize(file.Path);
 
             if (freeSapce < item.FileSize)
@@ -521,20 +521,20 @@ namespace ObtaTia.Utilities
             {
                 String tag = path.Substring(0, 1);
 
-                StorageSpaceModel m;
+                StorageSpaceModel storageSpace;
 
                 if (path.StartsWith("C:\\Data\\Users\\Public"))
                 {
-                    m = App.StorageSpacePhone;
+                    storageSpace = App.StorageSpacePhone;
                 }
                 else
                 {
-                    m = App.StorageSpaceSDCard;
+                    storageSpace = App.StorageSpaceSDCard;
                 }
 
-                if (m != null)
+                if (storageSpace != null)
                 {
-                    return m.FreeSpaceByte;
+                    return storageSpace.FreeSpaceByte;
                 }
                 else
                 {
