@@ -178,7 +178,7 @@ namespace ObtaTia.Channel
                 _listener.ConnectionReceived += _listener_ConnectionReceived;
                 try
                 {
-                    await _listener.BindServiceNameAsync("55283");
+                    await _listener.BindServiceNameAsync(Consts.TCP_MESSAGE_LISTEN_PORT);
                 }
                 catch (Exception ex)
                 {

@@ -67,7 +67,7 @@ namespace ObtaTia.Channel
             StreamSocket session = new StreamSocket();
             try
             {
-                await session.ConnectAsync(userHost, "55283");
+                await session.ConnectAsync(userHost, Consts.TCP_MESSAGE_LISTEN_PORT);
                 Pipe pipe = new Pipe(session);
 
                 Logger.I(TAG, "Connected to user({0}:{1}) success from local({2}:{3})",
@@ -196,7 +196,7 @@ namespace ObtaTia.Channel
                 }
             }, null, Timeout.Infinite, Timeout.Infinite);
 
-            _heartBeatTimer.Change(0, 1000 * 10);
+            _heartBeatTimer.Change(0, Consts.TCP_HEARTBEAT_LOOPTIME);
         }
 
         public void SendMessage(BaseMessage message)

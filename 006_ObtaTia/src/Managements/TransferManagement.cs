@@ -190,7 +190,7 @@ namespace ObtaTia.Managements
             string downloadBaseUri;
             if (identity == DeviceInfos.Instance.DeviceID)
             {
-                downloadBaseUri = string.Format("http://{0}:{1}/{2}", NetworkInfo.GetLocalHostName().CanonicalName, 2999, "download");
+                downloadBaseUri = string.Format("http://{0}:{1}/{2}", NetworkInfo.GetLocalHostName().CanonicalName, Consts.HTTP_SERVER_DEFALUT_PORT, "download");
             }
             else
             {

@@ -39,7 +39,7 @@ namespace ObtaTia.Utilities
 			try
 			{
 				response = await httpClient.PostAsync(uri, httpFormContent);
-				if (!response.IsSuccessStatusCode && (int)response.StatusCode != 200)
+				if (!response.IsSuccessStatusCode && response.StatusCode != HttpStatusCode.Ok)
 				{
 					return null;
 				}
@@ -49,7 +49,7 @@ namespace ObtaTia.Utilities
 				return null;
 			}
 
-			if (response.IsSuccessStatusCode && (int)response.StatusCode == 200)
+			if (response.IsSuccessStatusCode && response.StatusCode == HttpStatusCode.Ok)
 			{
                 return JsonSerializer.ReadToObject<FeedbackModel>(response.Content.ToString());
 			}
@@ -73,7 +73,7 @@ namespace ObtaTia.Utilities
 				return null;
 			}
 
-			if (response.IsSuccessStatusCode && (int)response.StatusCode == 200)
+			if (response.IsSuccessStatusCode && response.StatusCode == HttpStatusCode.Ok)
 			{
                 return JsonSerializer.ReadToObject<FeedbackModel>(response.Content.ToString());
 			}

@@ -93,7 +93,7 @@ namespace ObtaTia.Utilities
                     HttpClient httpClient = new HttpClient();
                     HttpResponseMessage httpResponse = await httpClient.GetAsync(new Uri(uri));
 
-                    if (!httpResponse.IsSuccessStatusCode || (int)httpResponse.StatusCode != 200)
+                    if (!httpResponse.IsSuccessStatusCode || httpResponse.StatusCode != HttpStatusCode.Ok)
                         throw new TimeoutException();
 
                     IInputStream getContent = await httpResponse.Content.ReadAsInputStreamAsync();
@@ -175,7 +175,7 @@ namespace ObtaTia.Utilities
                         HttpClient httpClient = new HttpClient();
                         HttpResponseMessage httpResponse = await httpClient.GetAsync(new Uri(uri));
 
-                        if (!httpResponse.IsSuccessStatusCode || (int)httpResponse.StatusCode != 200)
+                        if (!httpResponse.IsSuccessStatusCode || httpResponse.StatusCode != HttpStatusCode.Ok)
                             throw new TimeoutException();
 
                         storageFile = await CacheFolder.CreateFileAsync(app.Id, CreationCollisionOption.ReplaceExisting);

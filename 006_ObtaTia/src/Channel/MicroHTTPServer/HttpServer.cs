@@ -61,7 +61,7 @@ namespace ObtaTia.Channel.MicroHTTPServer
                 };
                 try
                 {
-                    await _listener.BindServiceNameAsync("2999");
+                    await _listener.BindServiceNameAsync(Consts.HTTP_SERVER_DEFALUT_PORT.ToString());
 
                 }
                 catch (Exception ex)
