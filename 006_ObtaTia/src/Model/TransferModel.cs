@@ -309,7 +309,7 @@ namespace ObtaTia.Model
         {
             String DataString = String.Empty;
             String type = FileType.ToString().ToUpper();
-            String translate = this.TransferState.ToString().ToUpper();
+            String transferState = this.TransferState.ToString().ToUpper();
             if (this.TransferState == TransferItemStateEnum.Failed)
             {
                 DataString = String.Format("{{\"{0}\":{1}}}", type, 
@@ -318,7 +318,7 @@ namespace ObtaTia.Model
             }
             else
             {
-                DataString = String.Format("{{\"{0}\":\"{1}\"}}", type, translate);
+                DataString = String.Format("{{\"{0}\":\"{1}\"}}", type, transferState);
             }
 
             return DataString;

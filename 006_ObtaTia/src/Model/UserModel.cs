@@ -341,12 +341,12 @@ namespace ObtaTia.Model
             {
                 case ProtocolTypeEnum.USER_PRESENCE:
                     {
-                        PresenceMessage presenceManager = JsonSerializer.ReadToObject<PresenceMessage>(data.MessageBody);
-                        if (presenceManager == null) return;
+                        PresenceMessage presenceMessage = JsonSerializer.ReadToObject<PresenceMessage>(data.MessageBody);
+                        if (presenceMessage == null) return;
 
-                        if (NeedRefill) RefillUserInfo(presenceManager);
+                        if (NeedRefill) RefillUserInfo(presenceMessage);
 
-                        if (presenceManager.presence)
+                        if (presenceMessage.presence)
                         {
                             if (PipeRole == PipeRoleEnum.Server)
                             {
@@ -356,7 +356,7 @@ namespace ObtaTia.Model
 
                              Status = UserStatusEnum.Online;
 
-                            UserManagement.UserOnline(presenceManager);
+                            UserManagement.UserOnline(presenceMessage);
                         }
                         else
                         {
@@ -374,9 +374,9 @@ namespace ObtaTia.Model
                         if (user == null)
                         {
                             var userBuilder = new StringBuilder();
-                            foreach (var var in UserManagement.UserList)
+                            foreach (var foundUser in UserManagement.UserList)
                             {
-                                userBuilder.AppendLine($"{var.NickName} - {var.From} : {var.Status.ToString()} : {var.UserHostName.CanonicalName}");
+                                userBuilder.AppendLine($"{foundUser.NickName} - {foundUser.From} : {foundUser.Status.ToString()} : {foundUser.UserHostName.CanonicalName}");
                             }
 
                             StatisticAnalysisHelper.Exception_Received_Content_Items_Message_From_Null_User(message.from, userBuilder.ToString());

@@ -156,9 +156,9 @@ namespace ObtaTia.Channel.Messager
                         OnlineMsg.ip = Message.From;
                         if (Managements.UserManagement.UserFound(OnlineMsg) && OnlineMsg.force_response)
                         {
-                            PresenceMessage offlineMsg = new PresenceMessage(PeeringManager.Instance.PresenceStatusMode, true, false);
-                            offlineMsg.status = this._PresenceStatusMode.ToString();
-                            SendMessage(offlineMsg, OnlineMsg.ip);
+                            PresenceMessage responseMsg = new PresenceMessage(PeeringManager.Instance.PresenceStatusMode, true, false);
+                            responseMsg.status = this._PresenceStatusMode.ToString();
+                            SendMessage(responseMsg, OnlineMsg.ip);
                         }
                     }
                     else

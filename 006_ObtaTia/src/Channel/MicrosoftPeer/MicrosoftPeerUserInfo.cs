@@ -317,13 +317,13 @@ namespace ObtaTia.Channel.MicrosoftPeer
 
                         if (length > 0)
                         {
-                            var package1 = block.AsBuffer(0, length);
+                            var chunk = block.AsBuffer(0, length);
 
-                            var result = await Session.OutputStream.WriteAsync(package1);
+                            var result = await Session.OutputStream.WriteAsync(chunk);
 
                             total += length;
                             this.TransferingPercentage = string.Format("{0}%", total * 100 / message.FileSize);
-                            Logger.I(TAG, "Uploading {0}/{1} - {2} - iBuffer {3} / writted {4}", total.ToString(), stream.Length, message.FileSize, package1.Length, result);
+                            Logger.I(TAG, "Uploading {0}/{1} - {2} - iBuffer {3} / writted {4}", total.ToString(), stream.Length, message.FileSize, chunk.Length, result);
                         }
                         else
                         {
