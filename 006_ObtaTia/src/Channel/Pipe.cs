@@ -149,7 +149,7 @@ namespace ObtaTia.Channel
         {
             try
             {
-                MessageData data = await MessageProcessor.ProcessMessage(_session); ;
+                MessageData data = await MessageProcessor.ProcessMessage(_session);
                 _sendHeartbeatCount = data.Protocol == ProtocolTypeEnum.HEART_BEATS ? 0 : _sendHeartbeatCount;
 
                 if (MessageRecieved != null)

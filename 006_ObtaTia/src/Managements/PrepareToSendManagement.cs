@@ -125,26 +125,25 @@ namespace ObtaTia.Managements
             List<Shared.MessageProtocol.JsonMessage.MessageBody.NorvoMexemMessageBody> messageBodys = new List<Shared.MessageProtocol.JsonMessage.MessageBody.NorvoMexemMessageBody>();
             foreach (var item in PrepareToUploadList)
             {
-                var i = item;
                 messageBodys.Add(new Shared.MessageProtocol.JsonMessage.MessageBody.NorvoMexemMessageBody
                 {
-                    id = i.Key,
-                    type = i.Value.FileType.ToString().ToLower(),
-                    filepath = i.Value.File.Path,
+                    id = item.Key,
+                    type = item.Value.FileType.ToString().ToLower(),
+                    filepath = item.Value.File.Path,
                     has_item = true,
-                    albumname = i.Value.Album,
+                    albumname = item.Value.Album,
                     url = "http://dumy",
-                    record_id = i.Key,// 指出这个资源是否已经发送给对方
+                    record_id = item.Key,// 指出这个资源是否已经发送给对方
                     sender = DeviceInfos.Instance.DeviceID,
-                    rawfilename = i.Value.Name,
-                    filesize = i.Value.FileSize,
+                    rawfilename = item.Value.Name,
+                    filesize = item.Value.FileSize,
                     has_thumbnail = true,
-                    rawfile_ext = i.Value.FileExtension,
-                    showname = i.Value.DisplayName,
-                    name = i.Value.DisplayName,
+                    rawfile_ext = item.Value.FileExtension,
+                    showname = item.Value.DisplayName,
+                    name = item.Value.DisplayName,
                     autoopen = false,
                     filename = "dumy",
-                    duration = (long)i.Value.Duration.TotalMilliseconds,
+                    duration = (long)item.Value.Duration.TotalMilliseconds,
                 });
             }
 

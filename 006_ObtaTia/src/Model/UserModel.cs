@@ -392,7 +392,7 @@ namespace ObtaTia.Model
 
                         DispatchInvoker.Invoke(App.RootFrame, () =>
                             {
-                                if (!((Frame)App.RootFrame).CurrentSourcePageType.Equals(typeof(Pages.TransferListPage)))
+                                if (!App.RootFrame.CurrentSourcePageType.Equals(typeof(Pages.TransferListPage)))
                                 {
                                     App.RootFrame.NavigateAsync(typeof(Pages.TransferListPage));
                                     Logger.I(TAG, "Navigate to TransferListPage...");

@@ -57,8 +57,7 @@ namespace ObtaTia.Utilities
                 CacheFile = await CacheFolder.GetFileAsync(string.Format(FileNameMask, region.Code));
 
                 string json = await FileIO.ReadTextAsync(CacheFile);
-                string jsons = json;
-                PopularizeList = JsonSerializer.ReadToObject<PopularizeInfo>(jsons);
+                PopularizeList = JsonSerializer.ReadToObject<PopularizeInfo>(json);
 
                 if (Convert.ToDateTime(PopularizeList.PopularizeDate) < DateTime.Now)
                 {

@@ -261,7 +261,7 @@ namespace ObtaTia.Channel.Messager
                         for (int i = 0; i < 3; i++)
                         {
                             writer.WriteBytes(sendData);
-                            uint n = await writer.StoreAsync();
+                            await writer.StoreAsync();
                         }
                     }
                 }

@@ -99,9 +99,7 @@ namespace ObtaTia.Channel.MicroHTTPServer
             {
                 var reader = new DataReader(session.InputStream);
 
-                string strBuffer = await StreamReadLine(reader);
-
-                string requestUri = strBuffer;
+                string requestUri = await StreamReadLine(reader);
 
                 var req = new Requesting(requestUri);
 

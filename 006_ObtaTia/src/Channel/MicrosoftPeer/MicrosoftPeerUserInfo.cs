@@ -94,10 +94,9 @@ namespace ObtaTia.Channel.MicrosoftPeer
                 {
                     return;
                 }
-                var rawBuffer = data;
-                bodyPackage.SetBody(rawBuffer);
+                bodyPackage.SetBody(data);
 
-                var message = JsonSerializer.ReadToObject<PeerMessage>(rawBuffer);
+                var message = JsonSerializer.ReadToObject<PeerMessage>(data);
 
                 switch (message.PeerMessageType)
                 {

@@ -85,7 +85,7 @@ namespace ObtaTia.DataSources.MediaLibrary
             {
                 this.PhotoByAlbum = new List<Model.FileInfoModel>();
             }
-            var _ = await this.GetFilesAsync();
+            await this.GetFilesAsync();
             
             if (this.PhotoByAlbum.Count > 0)
             {

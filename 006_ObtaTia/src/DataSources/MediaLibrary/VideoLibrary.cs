@@ -60,7 +60,7 @@ namespace ObtaTia.DataSources.MediaLibrary
 
                     foreach (var item in g.Items)
                     {
-                        ((List<object>)gil).Add(item);
+                        gil.Add(item);
                     }
 
                     result.Add(gil);
