@@ -478,7 +478,7 @@ namespace ObtaTia.Utilities
 
             // Reports only items in a final state. Items that returned early above never reach
             // this report.
-            if (item.TransferState != TransferItemStateEnum.Downloading && (item.TransferState != TransferItemStateEnum.Waiting) && (item.TransferState != TransferItemStateEnum.Waiting) && (item.TransferState != TransferItemStateEnum.None))
+            if (item.TransferState != TransferItemStateEnum.Downloading && (item.TransferState != TransferItemStateEnum.Waiting) && (item.TransferState != TransferItemStateEnum.None))
             {
                 StatisticAnalysisHelper.Event_Report_Transmission_Item_Info(item.GetAnalysisString(Channel.PeeringManager.Instance.DiscoveryMode));
             }

@@ -203,7 +203,7 @@ namespace ObtaTia.Channel.MicroHTTPServer
                         default:
                             break;
                     }
-                    if (item.TransferState != TransferItemStateEnum.Canceled && item.TransferState != TransferItemStateEnum.Uploading && item.TransferState != TransferItemStateEnum.Canceled && item.TransferState != TransferItemStateEnum.Waiting)
+                    if (item.TransferState != TransferItemStateEnum.Canceled && item.TransferState != TransferItemStateEnum.Uploading && item.TransferState != TransferItemStateEnum.Waiting)
                         StatisticAnalysisHelper.Event_Report_Transmission_Item_Info(item.GetAnalysisString(PeeringManager.Instance.DiscoveryMode));
                     break;
                 default:
