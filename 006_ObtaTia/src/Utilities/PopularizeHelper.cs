@@ -57,8 +57,7 @@ namespace ObtaTia.Utilities
                 CacheFile = await CacheFolder.GetFileAsync(string.Format(FileNameMask, region.Code));
 
                 string json = await FileIO.ReadTextAsync(CacheFile);
-                string jsons = json;
-                PopularizeList = JsonSerializer.ReadToObject<PopularizeInfo>(jsons);
+                PopularizeList = JsonSerializer.ReadToObject<PopularizeInfo>(json);
 
                 if (Convert.ToDateTime(PopularizeList.PopularizeDate) < DateTime.Now)
                 {
@@ -93,7 +92,7 @@ namespace ObtaTia.Utilities
                     HttpClient httpClient = new HttpClient();
                     HttpResponseMessage httpResponse = await httpClient.GetAsync(new Uri(uri));
 
-                    if (!httpResponse.IsSuccessStatusCode || (int)httpResponse.StatusCode != 200)
+                    if (!httpResponse.IsSuccessStatusCode || httpResponse.StatusCode != HttpStatusCode.Ok)
                         throw new TimeoutException();
 
                     IInputStream getContent = await httpResponse.Content.ReadAsInputStreamAsync();
@@ -175,7 +174,7 @@ namespace ObtaTia.Utilities
                         HttpClient httpClient = new HttpClient();
                         HttpResponseMessage httpResponse = await httpClient.GetAsync(new Uri(uri));
 
-                        if (!httpResponse.IsSuccessStatusCode || (int)httpResponse.StatusCode != 200)
+                        if (!httpResponse.IsSuccessStatusCode || httpResponse.StatusCode != HttpStatusCode.Ok)
                             throw new TimeoutException();
 
                         storageFile = await CacheFolder.CreateFileAsync(app.Id, CreationCollisionOption.ReplaceExisting);

@@ -61,7 +61,7 @@ namespace ObtaTia.Channel.MicroHTTPServer
                 };
                 try
                 {
-                    await _listener.BindServiceNameAsync("2999");
+                    await _listener.BindServiceNameAsync(Consts.HTTP_SERVER_DEFALUT_PORT.ToString());
 
                 }
                 catch (Exception ex)
@@ -99,9 +99,7 @@ namespace ObtaTia.Channel.MicroHTTPServer
             {
                 var reader = new DataReader(session.InputStream);
 
-                string strBuffer = await StreamReadLine(reader);
-
-                string requestUri = strBuffer;
+                string requestUri = await StreamReadLine(reader);
 
                 var req = new Requesting(requestUri);
 
@@ -205,7 +203,7 @@ namespace ObtaTia.Channel.MicroHTTPServer
                         default:
                             break;
                     }
-                    if (item.TransferState != TransferItemStateEnum.Canceled && item.TransferState != TransferItemStateEnum.Uploading && item.TransferState != TransferItemStateEnum.Canceled && item.TransferState != TransferItemStateEnum.Waiting)
+                    if (item.TransferState != TransferItemStateEnum.Canceled && item.TransferState != TransferItemStateEnum.Uploading && item.TransferState != TransferItemStateEnum.Waiting)
                         StatisticAnalysisHelper.Event_Report_Transmission_Item_Info(item.GetAnalysisString(PeeringManager.Instance.DiscoveryMode));
                     break;
                 default:
