@@ -91,7 +91,7 @@ namespace ObtaTia.ViewModel
                     {
                         if (dataType.Equals(typeof(FileInfoModel)))
                         {
-                            await Launcher.LaunchFileAsync((data as FileInfoModel).File as IStorageFile);
+                            await Launcher.LaunchFileAsync((data as FileInfoModel).File);
                         }
 
                         if (dataType.Equals(typeof(TransmittedMode)))
@@ -253,8 +253,7 @@ namespace ObtaTia.ViewModel
             this._timerLoopCount += 1;
             Logger.I(TAG, "Networking looping check, timer inetval : {0} ...", this._timerInterval.ToString());
 
-            ApplicationViewModel appViewModel = this;
-            appViewModel.CurrentConnectionProfile = await NetworkInfo.GetConectionProfile();
+            this.CurrentConnectionProfile = await NetworkInfo.GetConectionProfile();
 
             if (this.CurrentConnectionProfile != null)
             {
@@ -277,7 +276,7 @@ namespace ObtaTia.ViewModel
                     this.LocalHostInfo = NetworkInfo.GetLocalHostName();
 
                     // 若获取到的手机IP值实际为开启的AP值
-                    if (this.LocalHostInfo != null && this.LocalHostInfo.CanonicalName.Contains("192.168.137.1"))
+                    if (this.LocalHostInfo != null && this.LocalHostInfo.CanonicalName.Contains(Consts.LOCAL_INTERNET_SHARING_NETGATE))
                     {
                         this.NetworkingStatus = NetworkingStatusEnum.Connected;
                         this.NetworkInterfaceNameString = LocalizedStrings.GetString("Tabpage_Using_LocalAP"); // "当前正在使用本机热点";
@@ -354,8 +353,7 @@ namespace ObtaTia.ViewModel
         /// <param name="sender"></param>
         private async void NetworkInformation_NetworkStatusChanged(object sender)
         {
-            var appViewModel = this;
-            appViewModel.CurrentConnectionProfile = await NetworkInfo.GetConectionProfile();
+            this.CurrentConnectionProfile = await NetworkInfo.GetConectionProfile();
 
             if (this.CurrentConnectionProfile != null)
             {
