@@ -177,10 +177,9 @@ namespace ObtaTia.ViewModel
             if (args.Files != null && args.Files.Count != 0)
             {
                 MaskPanelVisibility = Visibility.Visible;
-                foreach (var files in args.Files)
+                foreach (var file in args.Files)
                 {
-                    StorageFile sFile = files;
-                    FileInfoModel fileInfo = new FileInfoModel(sFile);
+                    FileInfoModel fileInfo = new FileInfoModel(file);
                     App.AppViewModel.ChosenItemList.Add(fileInfo);
                     await fileInfo.GetFileInfo();
                 }
@@ -336,12 +335,12 @@ namespace ObtaTia.ViewModel
 
         private async void ChosenItem(object listViewBase)
         {
-            ListViewBase tmpListView = listViewBase as ListViewBase;
-            if (tmpListView != null && tmpListView.SelectedItems.Count > 0)
+            ListViewBase listView = listViewBase as ListViewBase;
+            if (listView != null && listView.SelectedItems.Count > 0)
             {
                 MaskPanelVisibility = Visibility.Visible;
 
-                foreach (FileInfoModel item in tmpListView.SelectedItems)
+                foreach (FileInfoModel item in listView.SelectedItems)
                 {
                     App.AppViewModel.ChosenItemList.Add(item);
                     await item.GetFileInfo();

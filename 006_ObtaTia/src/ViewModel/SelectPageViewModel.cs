@@ -51,13 +51,13 @@ namespace ObtaTia.ViewModel
         {
             get
             {
-                var ret = (PhotoSelectionMode != ListViewSelectionMode.None) ||
+                var isLocked = (PhotoSelectionMode != ListViewSelectionMode.None) ||
                             (MusicSelectionMode != ListViewSelectionMode.None) ||
                             (VideoSelectionMode != ListViewSelectionMode.None) ||
                             (Files != null && Files.Count > 0);
                 foreach (var pair in _pivotCallbacks)
                 {
-                    if (pair.Value.HighlightLabel.IsHighlight == Visibility.Visible && ret)
+                    if (pair.Value.HighlightLabel.IsHighlight == Visibility.Visible && isLocked)
                     {
                         pair.Value.HighlightLabel.IsEnabledVisibility = Visibility.Visible;
                     }
@@ -67,8 +67,8 @@ namespace ObtaTia.ViewModel
                     }
                 }
 
-                SendButtonVisibility = ret ? Visibility.Visible : Visibility.Collapsed;
-                return ret;
+                SendButtonVisibility = isLocked ? Visibility.Visible : Visibility.Collapsed;
+                return isLocked;
             }
         }
 
@@ -218,19 +218,19 @@ namespace ObtaTia.ViewModel
 
         #region ListViewItem event
 
-        private void ListViewItemTapped(object obj)
+        private void ListViewItemTapped(object args)
         {
-            if (obj == null) return;
+            if (args == null) return;
             if (currentCallbacks.ItemList.Items.Count <= 0) return;
-            var item = (obj as TappedRoutedEventArgs).OriginalSource as FrameworkElement;
-            var selectitem = item.DataContext;
+            var element = (args as TappedRoutedEventArgs).OriginalSource as FrameworkElement;
+            var tappedItem = element.DataContext;
             try
             {
-                if (selectitem == null || !selectitem.GetType().Equals(typeof(FileInfoModel))) return;
+                if (tappedItem == null || !tappedItem.GetType().Equals(typeof(FileInfoModel))) return;
                 if (currentCallbacks.ItemList.SelectionMode != ListViewSelectionMode.Multiple)
                 {
                     currentCallbacks.ItemList.SelectionMode = ListViewSelectionMode.Multiple;
-                    currentCallbacks.ItemList.SelectedItems.Add(selectitem);
+                    currentCallbacks.ItemList.SelectedItems.Add(tappedItem);
                 }
 
                 if (currentCallbacks.ItemList.SelectedItems.Count == 0)
