@@ -32,14 +32,14 @@ namespace ObtaTia.ViewModel
         /// <summary>
         /// 显示GridView存放格子序号的集合
         /// </summary>
-        private List<int> _notDisplayedUsers;      
+        private List<int> _emptyGridSlots;      
 
         /// <summary>
         /// 目前正在显示的用户用户Key(User.From)
         /// </summary>
         private Dictionary<string, int> _displayedUsers;
 
-        private Visibility allUserGridAllVisibility = Visibility.Collapsed;
+        private Visibility allUserGridVisibility = Visibility.Collapsed;
         private Visibility allUserListVisibility = Visibility.Collapsed;
         private Visibility _maskPanelVisibility = Visibility.Collapsed;
         private UserModel _displayedUser1;
@@ -57,7 +57,7 @@ namespace ObtaTia.ViewModel
         public SendToPageViewModel()
         {
             this._displayedUsers = new Dictionary<string, int>();
-            this._notDisplayedUsers = new List<int>
+            this._emptyGridSlots = new List<int>
             {
                 1, 2, 3, 4, 5, 6, 7
             };         
@@ -170,12 +170,12 @@ namespace ObtaTia.ViewModel
         /// </summary>
         public Visibility AllUserGridVisibility
         {
-            get { return this.allUserGridAllVisibility; }
+            get { return this.allUserGridVisibility; }
             set
             {
-                if (value == this.allUserGridAllVisibility)
+                if (value == this.allUserGridVisibility)
                     return;
-                this.allUserGridAllVisibility = value;
+                this.allUserGridVisibility = value;
                 this.NotifyPropertyChanged("AllUserGridVisibility");
             }
         }
@@ -264,18 +264,18 @@ namespace ObtaTia.ViewModel
 
         #region Event Handler
 
-        private void UserManagement_UserListChanged(UserModel User)
+        private void UserManagement_UserListChanged(UserModel user)
         {
-            Logger.I(TAG, "UserManagement UsersListChanged : {0} - {1}...", User.NickName, User.Status.ToString());
+            Logger.I(TAG, "UserManagement UsersListChanged : {0} - {1}...", user.NickName, user.Status.ToString());
             DispatchInvoker.Invoke(App.RootFrame, () =>
             {
-                if (User.CurrentPresence != null && User.CurrentPresence.presence)
+                if (user.CurrentPresence != null && user.CurrentPresence.presence)
                 {
-                    this.DisplayOnlineUser(User);
+                    this.DisplayOnlineUser(user);
                 }
                 else
                 {
-                    this.HideOfflineUser(User);
+                    this.HideOfflineUser(user);
                 }
             });
 
@@ -324,12 +324,12 @@ namespace ObtaTia.ViewModel
             AllUserListVisibility = Visibility.Collapsed;
         }
 
-        private void OnUserGridTap(object obj)
+        private void OnUserGridTap(object args)
         {
-            if (obj == null)
+            if (args == null)
                 return;
             MaskPanelVisibility = Visibility.Visible;
-            var element = obj as FrameworkElement;
+            var element = args as FrameworkElement;
 
             if (element.DataContext == null || element.DataContext.GetType() != typeof(UserModel))
                 return;
@@ -409,7 +409,7 @@ namespace ObtaTia.ViewModel
             if (message == null)
                 return;
 
-            if (!((Frame)App.RootFrame).CurrentSourcePageType.Equals(typeof(TransferListPage)))
+            if (!App.RootFrame.CurrentSourcePageType.Equals(typeof(TransferListPage)))
             {
                 App.RootFrame.NavigateAsync(typeof(TransferListPage));
                 Logger.I(TAG, "Navigate to TransferListPage...");
@@ -443,7 +443,7 @@ namespace ObtaTia.ViewModel
             }
 
             //没有地方再放-不再需要排序
-            if (this._notDisplayedUsers.Count == 0)
+            if (this._emptyGridSlots.Count == 0)
             {
                 //显示item详情
                 if (this.AllUserGridVisibility == Visibility.Collapsed)
@@ -456,7 +456,7 @@ namespace ObtaTia.ViewModel
             this.Users.Add(user);
 
             //查找大图为空的索引，
-            var index = this._notDisplayedUsers[new Random().Next(this._notDisplayedUsers.Count - 1)];
+            var index = this._emptyGridSlots[new Random().Next(this._emptyGridSlots.Count - 1)];
 
             switch (index)
             {
@@ -484,7 +484,7 @@ namespace ObtaTia.ViewModel
             }
             user.IsDisplayedInGrid = true;
             this._displayedUsers.Add(user.From, index);
-            this._notDisplayedUsers.Remove(index);
+            this._emptyGridSlots.Remove(index);
 
         }
 
@@ -531,9 +531,9 @@ namespace ObtaTia.ViewModel
             }
 
             this._displayedUsers.Remove(user.From);
-            this._notDisplayedUsers.Add(index);
+            this._emptyGridSlots.Add(index);
 
-            if (this._notDisplayedUsers.Count != 0)
+            if (this._emptyGridSlots.Count != 0)
             {
                 this.AllUserGridVisibility = Visibility.Collapsed;
             }
