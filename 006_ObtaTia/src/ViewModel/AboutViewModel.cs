@@ -62,7 +62,7 @@ namespace ObtaTia.ViewModel {
         }
 
         private async void Twitter() {
-            await Launcher.LaunchUriAsync(new Uri("https://twitter.com/exampleapp")); ;
+            await Launcher.LaunchUriAsync(new Uri("https://twitter.com/exampleapp"));
         }
 
         private async void OpenHomePage() {

@@ -127,20 +127,20 @@ namespace ObtaTia.ViewModel
             NotifyPropertyChanged("Feedbacks");
             // Each unreplied item waits for its own service call before the next is asked, so time
             // grows with the number of unanswered items.
-            foreach (var temp in new List<FeedbackModel>(this.Feedbacks))
+            foreach (var feedback in new List<FeedbackModel>(this.Feedbacks))
             {
-                if (temp.replied == true)
+                if (feedback.replied == true)
                     continue;
                 else//check is there any new reply?
                 {
-                    var newModel = await helper.GetUserFeedback(temp.feedbackId);
+                    var newModel = await helper.GetUserFeedback(feedback.feedbackId);
                     // A reply made only of whitespace is treated as no reply, and the item stays
                     // unreplied for the next refresh.
                     if (newModel != null && !string.IsNullOrEmpty(newModel.reply.Trim()))
                     {
-                        temp.reply = newModel.reply;
-                        temp.replied = true;
-                        this.DBFeedbackTable.UpdateReply(temp);
+                        feedback.reply = newModel.reply;
+                        feedback.replied = true;
+                        this.DBFeedbackTable.UpdateReply(feedback);
                     }
                 }
             }

@@ -189,14 +189,12 @@ namespace ObtaTia.ViewModel
 
         private void GeoInfoTapped()
         {
-            var state = GeoInfoVisibility;
-
         }
-        private async void PopularizationTap(object obj)
+        private async void PopularizationTap(object sender)
         {
 #if (DEBUG)
 #else
-            var container = (obj as FrameworkElement);
+            var container = sender as FrameworkElement;
             var appInfo = container.DataContext as PopularizeItem;
             if (appInfo == null) return;
             App.DBPopularizationViewTable.Add(appInfo);
@@ -212,8 +210,8 @@ namespace ObtaTia.ViewModel
             await PopularizeHelper.GetPopularizeInfo();
             if (PopularizeHelper.PopularizeList != null && PopularizeHelper.PopularizeList.Apps.Count > 0)
             {
-                PopularizeItems = PopularizeHelper.PopularizeList.Apps.Select(a => new { a, newID = Guid.NewGuid() })
-                                           .OrderBy(b => b.newID).Select(c => c.a).Take(3).ToList();
+                PopularizeItems = PopularizeHelper.PopularizeList.Apps.Select(app => new { app, newID = Guid.NewGuid() })
+                                           .OrderBy(pair => pair.newID).Select(pair => pair.app).Take(3).ToList();
                 this.NotifyPropertyChanged("PopularizeItems");
                 this.NotifyPropertyChanged("PopularizeItemsOnly3");
                 PopularizePanelVisibility = Visibility.Visible;
@@ -239,8 +237,8 @@ namespace ObtaTia.ViewModel
                     if (!string.IsNullOrEmpty(GeoAddressString))
                     {
                         ObtaTia.Utilities.StatisticAnalysisHelper.Yandex_Repert_GEO_Getcode_Successful();
-                        var gtTable = new GeoTrackingInfoTable();
-                        gtTable.Add(GeoPostion.Coordinate.Point.Position, GeoAddressString);
+                        var geoTrackingTable = new GeoTrackingInfoTable();
+                        geoTrackingTable.Add(GeoPostion.Coordinate.Point.Position, GeoAddressString);
                     }
                 }
             }
