@@ -423,8 +423,8 @@ namespace ObtaTia.ViewModel
             int retryTime = 0;
             StorageFile file = null;
             var maxWidth = App.ScreenSize.Width > App.ScreenSize.Height ? App.ScreenSize.Width : App.ScreenSize.Height;
-            int s = Convert.ToInt32(maxWidth) * 2;
-            string url = string.Format("{0}&reso={1}x{2}", wallpaperModel.wp, s, s*5/4);
+            int requestWidth = Convert.ToInt32(maxWidth) * 2;
+            string url = string.Format("{0}&reso={1}x{2}", wallpaperModel.wp, requestWidth, requestWidth*5/4);
 
             try
             {
@@ -441,9 +441,9 @@ namespace ObtaTia.ViewModel
                             var fileName = string.Format("{0}.jpg", MD5Helper.GetImageCacheMd5String(wallpaperModel.wp));
                             file = await KnownFolders.SavedPictures.CreateFileAsync(fileName, CreationCollisionOption.ReplaceExisting);
 
-                            using (var outPutSteam = await file.OpenStreamForWriteAsync())
+                            using (var outputStream = await file.OpenStreamForWriteAsync())
                             {
-                                await inputStream.AsStreamForRead().CopyToAsync(outPutSteam);
+                                await inputStream.AsStreamForRead().CopyToAsync(outputStream);
                             }
                         }
                     }
@@ -465,13 +465,13 @@ namespace ObtaTia.ViewModel
                 {
                     //Getting file size
                     var basicProperties = await file.GetBasicPropertiesAsync();
-                    var bankImage = await FileInfoHelper.GetCacheImage(wallpaperModel.preview);
+                    var previewImage = await FileInfoHelper.GetCacheImage(wallpaperModel.preview);
 
                     App.DBTransmittedTable.Add(
                         file.Name,
                         basicProperties.Size,
                         file.Path,
-                        bankImage == null ? file.Path : bankImage.Path);
+                        previewImage == null ? file.Path : previewImage.Path);
 
                     StatisticAnalysisHelper.Yandex_Repert_Wallpapper_Download_Sucessful();
                 }
