@@ -13,8 +13,8 @@ namespace ObtaTia.ConverterClass
                 return Visibility.Collapsed;
             }
 
-            string userInfo = value as string;
-            if (string.IsNullOrEmpty(userInfo.Trim()))
+            string artist = value as string;
+            if (string.IsNullOrEmpty(artist.Trim()))
             {
                 return Visibility.Collapsed;
             }

@@ -14,7 +14,7 @@ namespace ObtaTia.ConverterClass
         public object ConvertBack(object value, Type targetType, object parameter, string language)
         {
             String icon = value as String;
-            return System.Convert.ToInt32(icon.Substring(icon.IndexOf(".") - 1, 1).ToString());
+            return System.Convert.ToInt32(icon.Substring(icon.IndexOf(".") - 1, 1));
         }
 
     }

@@ -31,7 +31,7 @@ namespace ObtaTia.UIControls
             DependencyProperty.Register("CommandParameter", typeof(object), typeof(AllUserDisplayButton), null);
         public object CommandParameter
         {
-            get { return (object)GetValue(AllUserDisplayButton.CommandParameterProperty); }
+            get { return GetValue(AllUserDisplayButton.CommandParameterProperty); }
             set { SetValue(AllUserDisplayButton.CommandParameterProperty, value); }
         }
 

@@ -32,7 +32,7 @@ namespace ObtaTia.UIControls
             DependencyProperty.Register("CommandParameter", typeof(object), typeof(ColorfulButton), null);
         public object CommandParameter
         {
-            get { return (object)GetValue(ColorfulButton.CommandParameterProperty); }
+            get { return GetValue(ColorfulButton.CommandParameterProperty); }
             set { SetValue(ColorfulButton.CommandParameterProperty, value); }
         }
 

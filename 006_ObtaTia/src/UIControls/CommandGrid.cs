@@ -38,7 +38,7 @@ namespace ObtaTia.UIControls
             DependencyProperty.Register("CommandParameter", typeof(object), typeof(CommandGrid), null);
         public object CommandParameter
         {
-            get { return (object)GetValue(CommandGrid.CommandParameterProperty); }
+            get { return GetValue(CommandGrid.CommandParameterProperty); }
             set { SetValue(CommandGrid.CommandParameterProperty, value); }
         }
     }

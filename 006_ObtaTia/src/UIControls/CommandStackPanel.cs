@@ -24,7 +24,7 @@ namespace ObtaTia.UIControls
             DependencyProperty.Register("CommandParameter", typeof(object), typeof(CommandStackPanel), null);
         public object CommandParameter
         {
-            get { return (object)GetValue(CommandStackPanel.CommandParameterProperty); }
+            get { return GetValue(CommandStackPanel.CommandParameterProperty); }
             set { SetValue(CommandStackPanel.CommandParameterProperty, value); }
         }
 
