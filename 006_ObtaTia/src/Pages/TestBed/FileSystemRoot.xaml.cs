@@ -36,14 +36,14 @@ namespace ObtaTia.Pages.TestBed
 
         private async void Test1()
         {
-            var total = await StorageSpaceModel.GetSpaceInfo(Shared.BaseClass.StorageTypeEnum.Phone);
-            StorageSpaceModel sec;
-            spaceInfos.Add(total);
+            var phoneSpace = await StorageSpaceModel.GetSpaceInfo(Shared.BaseClass.StorageTypeEnum.Phone);
+            StorageSpaceModel sdCardSpace;
+            spaceInfos.Add(phoneSpace);
 
-            sec = await StorageSpaceModel.GetSpaceInfo(Shared.BaseClass.StorageTypeEnum.SDCard);
+            sdCardSpace = await StorageSpaceModel.GetSpaceInfo(Shared.BaseClass.StorageTypeEnum.SDCard);
 
-            if (sec != null)
-                this.spaceInfos.Add(sec);
+            if (sdCardSpace != null)
+                this.spaceInfos.Add(sdCardSpace);
             this.Folders.ItemsSource = folders;
             this.Space.ItemsSource = spaceInfos;
             folders.Add(new LibraryInfoModel(LibraryTypeEnum.PicturesLibrary));
@@ -57,7 +57,7 @@ namespace ObtaTia.Pages.TestBed
         private async void Test2()
         {
             DateTime startTime = DateTime.Now;
-            var path = "C:\\Data\\Users\\Public\\Pictures";
+            var path = Shared.BaseClass.Consts.PHONE_PICTURES_STORAGE_PATH;
             var destPath = "D:\\Pictures";
             StorageFolder allPictures = null;
             try
@@ -73,17 +73,17 @@ namespace ObtaTia.Pages.TestBed
             if (allPictures == null)
                 return;
             startTime = DateTime.Now;
-            var list1 = (await allPictures.GetFilesAsync()).ToList();
+            var phoneFiles = (await allPictures.GetFilesAsync()).ToList();
             nowTime = DateTime.Now;
-            messageList.Items.Add(string.Format("{0}:{1}", (nowTime - startTime).TotalSeconds.ToString(), "获取 PhonePictures 文件夹内的文件 " + list1.Count.ToString()));
+            messageList.Items.Add(string.Format("{0}:{1}", (nowTime - startTime).TotalSeconds.ToString(), "获取 PhonePictures 文件夹内的文件 " + phoneFiles.Count.ToString()));
             startTime = DateTime.Now;
-            var list2 = (await allPictures.GetFoldersAsync()).ToList();
+            var phoneFolders = (await allPictures.GetFoldersAsync()).ToList();
             nowTime = DateTime.Now;
-            messageList.Items.Add(string.Format("{0}:{1}", (nowTime - startTime).TotalSeconds.ToString(), "获取 PhonePictures 文件夹内的文件夹 " + list2.Count.ToString()));
+            messageList.Items.Add(string.Format("{0}:{1}", (nowTime - startTime).TotalSeconds.ToString(), "获取 PhonePictures 文件夹内的文件夹 " + phoneFolders.Count.ToString()));
             startTime = DateTime.Now;
-            var list3 = (await allPictures.GetItemsAsync()).ToList();
+            var phoneItems = (await allPictures.GetItemsAsync()).ToList();
             nowTime = DateTime.Now;
-            messageList.Items.Add(string.Format("{0}:{1}", (nowTime - startTime).TotalSeconds.ToString(), "获取 PhonePictures 文件夹内的所有对象 " + list3.Count.ToString()));
+            messageList.Items.Add(string.Format("{0}:{1}", (nowTime - startTime).TotalSeconds.ToString(), "获取 PhonePictures 文件夹内的所有对象 " + phoneItems.Count.ToString()));
 
             startTime = DateTime.Now;
             try
@@ -99,26 +99,25 @@ namespace ObtaTia.Pages.TestBed
             if (allPictures == null)
                 return;
             startTime = DateTime.Now;
-            var list4 = (await allPictures.GetFilesAsync()).ToList();
+            var sdCardFiles = (await allPictures.GetFilesAsync()).ToList();
             nowTime = DateTime.Now;
-            messageList.Items.Add(string.Format("{0}:{1}", (nowTime - startTime).TotalSeconds.ToString(), "获取 SDCardPictures 文件夹的文件 " + list4.Count.ToString()));
+            messageList.Items.Add(string.Format("{0}:{1}", (nowTime - startTime).TotalSeconds.ToString(), "获取 SDCardPictures 文件夹的文件 " + sdCardFiles.Count.ToString()));
 
             startTime = DateTime.Now;
-            var list5 = (await allPictures.GetFoldersAsync()).ToList();
+            var sdCardFolders = (await allPictures.GetFoldersAsync()).ToList();
             nowTime = DateTime.Now;
-            messageList.Items.Add(string.Format("{0}:{1}", (nowTime - startTime).TotalSeconds.ToString(), "获取 SDCardPictures 文件夹的文件夹 " + list5.Count.ToString()));
+            messageList.Items.Add(string.Format("{0}:{1}", (nowTime - startTime).TotalSeconds.ToString(), "获取 SDCardPictures 文件夹的文件夹 " + sdCardFolders.Count.ToString()));
 
             startTime = DateTime.Now;
-            var list6 = (await allPictures.GetItemsAsync()).ToList();
+            var sdCardItems = (await allPictures.GetItemsAsync()).ToList();
             nowTime = DateTime.Now;
-            messageList.Items.Add(string.Format("{0}:{1}", (nowTime - startTime).TotalSeconds.ToString(), "获取 SDCardPictures 文件夹的对象 " + list6.Count.ToString()));
+            messageList.Items.Add(string.Format("{0}:{1}", (nowTime - startTime).TotalSeconds.ToString(), "获取 SDCardPictures 文件夹的对象 " + sdCardItems.Count.ToString()));
 
             startTime = DateTime.Now;
             var root = await StorageFolder.GetFolderFromPathAsync(path);
-            var c =await getFile(root);
-            list1 = c;
+            phoneFiles = await getFile(root);
             nowTime = DateTime.Now;
-            messageList.Items.Add(string.Format("{0}:{1}", (nowTime - startTime).TotalSeconds.ToString(), "获取 PhonePictures 文件夹的下的所有文件 " + list1.Count.ToString()));
+            messageList.Items.Add(string.Format("{0}:{1}", (nowTime - startTime).TotalSeconds.ToString(), "获取 PhonePictures 文件夹的下的所有文件 " + phoneFiles.Count.ToString()));
 
             startTime = DateTime.Now;
         }
@@ -127,9 +126,9 @@ namespace ObtaTia.Pages.TestBed
         {
             List<StorageFile> files = new List<StorageFile>();
             files.AddRange((await folder.GetFilesAsync()).ToList());
-            foreach (StorageFolder p in (await folder.GetFoldersAsync()))
+            foreach (StorageFolder subfolder in (await folder.GetFoldersAsync()))
             {
-                files.AddRange(await getFile(p));
+                files.AddRange(await getFile(subfolder));
             }
             return files;
         }
@@ -137,11 +136,11 @@ namespace ObtaTia.Pages.TestBed
         private async Task<List<StorageFolder>> getFolder(StorageFolder folder)
         {
             List<StorageFolder> folders = new List<StorageFolder>();
-            var f = (await folder.GetFoldersAsync()).ToList();
-            folders.AddRange(f);
-            foreach(StorageFolder wfolder in f)
+            var subfolders = (await folder.GetFoldersAsync()).ToList();
+            folders.AddRange(subfolders);
+            foreach(StorageFolder subfolder in subfolders)
             {
-                folders.AddRange(await getFolder(wfolder));
+                folders.AddRange(await getFolder(subfolder));
             }
             return folders;
         }

@@ -53,10 +53,10 @@ namespace ObtaTia.Pages.TestBed
         {
             if (PopularizeHelper.PopularizeList != null)
             {
-                this.ResultList.ItemsSource = from a in PopularizeHelper.PopularizeList.Apps
+                this.ResultList.ItemsSource = from app in PopularizeHelper.PopularizeList.Apps
                                               let newID = Guid.NewGuid()
                                               orderby newID
-                                              select a;
+                                              select app;
             }
         }
 
