@@ -9,20 +9,20 @@ namespace Shared.MvvmHelper
 {
     public class ExFrame : Frame
     {
-        private Task AsyncMethod()
+        private Task DelayBeforeNavigating()
         {
             return Task.Delay(100);
         }
 
         public async void NavigateAsync(Type sourcePageType)
         {
-            await AsyncMethod();
+            await DelayBeforeNavigating();
             this.Navigate(sourcePageType);
         }
 
         public async void NavigateAsync(Type sourcePageType, object parameter)
         {
-            await AsyncMethod();
+            await DelayBeforeNavigating();
             this.Navigate(sourcePageType, parameter);
         }
     }

@@ -62,7 +62,7 @@ namespace Shared.MvvmHelper
             var storyboard = Storyboards[id];
 
             EventHandler<object> handlerTmp = null;
-            handlerTmp = (param0, param1) =>
+            handlerTmp = (sender, e) =>
             {
                 storyboard.Completed -= handlerTmp;
                 callback(state);
