@@ -65,7 +65,7 @@ namespace Shared.BaseClass
                 {
                     _localSettings.Values.Add(SETTING_USER_NICKNAME, DeviceInfos.Instance.DeviceInfo.FriendlyName);
                 }
-                return (string)_localSettings.Values[SETTING_USER_NICKNAME].ToString();
+                return _localSettings.Values[SETTING_USER_NICKNAME].ToString();
             }
             set
             {
@@ -424,7 +424,7 @@ namespace Shared.BaseClass
         {
             get
             {
-                return Utils.AdjustedFileSize((double)(VideoRecieveSize + VideoSendSize));
+                return Utils.AdjustedFileSize(VideoRecieveSize + VideoSendSize);
             }
         }
 
@@ -432,7 +432,7 @@ namespace Shared.BaseClass
         {
             get
             {
-                return Utils.AdjustedFileSize((double)(MusicRecieveSize + MusicSendSize));
+                return Utils.AdjustedFileSize(MusicRecieveSize + MusicSendSize);
             }
         }
 
@@ -440,14 +440,14 @@ namespace Shared.BaseClass
         {
             get
             {
-                return Utils.AdjustedFileSize((double)(PictureRecieveSize + PictureSendSize));
+                return Utils.AdjustedFileSize(PictureRecieveSize + PictureSendSize);
             }
         }
         static public string TotalFileSize
         {
             get
             {
-                return Utils.AdjustedFileSize((double)(FileRecieveSize + FileSendSize));
+                return Utils.AdjustedFileSize(FileRecieveSize + FileSendSize);
             }
         }
 
@@ -456,8 +456,8 @@ namespace Shared.BaseClass
         {
             get
             {
-                return Utils.AdjustedFileSize((double)(MusicRecieveSize + MusicSendSize + PictureRecieveSize + PictureSendSize
-                    + VideoRecieveSize + VideoSendSize + FileRecieveSize + FileSendSize));
+                return Utils.AdjustedFileSize(MusicRecieveSize + MusicSendSize + PictureRecieveSize + PictureSendSize
+                    + VideoRecieveSize + VideoSendSize + FileRecieveSize + FileSendSize);
             }
         }
 

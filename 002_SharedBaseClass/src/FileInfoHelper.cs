@@ -53,8 +53,8 @@ namespace Shared.BaseClass
         /// </summary>
         public static string GetCacheFilePath(string imageUrl)
         {
-            var cachePath = MD5Helper.GetImageCacheMd5String(imageUrl);
-            return System.IO.Path.Combine(CachePath, cachePath);
+            var fileName = MD5Helper.GetImageCacheMd5String(imageUrl);
+            return System.IO.Path.Combine(CachePath, fileName);
         }
 
         /// <summary>
@@ -149,8 +149,8 @@ namespace Shared.BaseClass
         /// <returns>是true,否false</returns>
         private static bool IsAudioFile(string filePath)
         {
-            string[] imageExtension = new string[] { ".mp3", ".wma", ".m4a", ".ogg", ".wav",".mid" };
-            return imageExtension.Contains<string>(System.IO.Path.GetExtension(filePath).ToLower());
+            string[] audioExtension = new string[] { ".mp3", ".wma", ".m4a", ".ogg", ".wav",".mid" };
+            return audioExtension.Contains<string>(System.IO.Path.GetExtension(filePath).ToLower());
         }
 
         /// <summary>
@@ -160,8 +160,8 @@ namespace Shared.BaseClass
         /// <returns>是true,否false</returns>
         private static bool IsVideoFile(string filePath)
         {
-            string[] imageExtension = new string[] { ".mp4", ".wmv", ".asf", ".m4v", ".avi", ".3gp", ".flv",".mov" };
-            return imageExtension.Contains<string>(System.IO.Path.GetExtension(filePath).ToLower());
+            string[] videoExtension = new string[] { ".mp4", ".wmv", ".asf", ".m4v", ".avi", ".3gp", ".flv",".mov" };
+            return videoExtension.Contains<string>(System.IO.Path.GetExtension(filePath).ToLower());
         }
     }
 }

@@ -68,10 +68,10 @@ namespace Shared.BaseClass
                 apiUrl = string.Format(GoogleUrl, string.Format(CultureInfo.InvariantCulture, "{0},{1}", position.Latitude, position.Longitude));
             }
 
-            using HttpClient _httpClient = new HttpClient();
+            using HttpClient httpClient = new HttpClient();
             try
             {
-                using HttpResponseMessage response = await _httpClient.GetAsync(new System.Uri(apiUrl));
+                using HttpResponseMessage response = await httpClient.GetAsync(new System.Uri(apiUrl));
                 // Only a plain 200 response is parsed; any other status returns null.
                 if (response.IsSuccessStatusCode && response.StatusCode == Windows.Web.Http.HttpStatusCode.Ok)
                 {

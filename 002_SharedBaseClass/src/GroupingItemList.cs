@@ -12,7 +12,7 @@ namespace Shared.BaseClass
 
         new public IEnumerator<object> GetEnumerator()
         {
-            return (System.Collections.Generic.IEnumerator<object>)base.GetEnumerator();
+            return base.GetEnumerator();
         }
     }
 }
