@@ -53,8 +53,8 @@ namespace Shared.MessageProtocol.JsonMessage
             packet_id = Guid.NewGuid().ToString();
             msg_type = "user_presence";
             packet_type = "user_presence";
-            msg_ver = 1;
-            version = 1.ToString();
+            msg_ver = Consts.MSG_PROTOCOL_VERSION;
+            version = Consts.MSG_PROTOCOL_VERSION.ToString();
             from = DeviceInfos.Instance.DeviceID;
             identity = DeviceInfos.Instance.DeviceID;
             to = "";

@@ -68,9 +68,9 @@ namespace Shared.MessageProtocol.JsonMessage
             this.presence = Presence;
             user_name = AppSettings.UserNickName; //DEFAULT user name";
             user_icon = AppSettings.UserIcon;
-            HostName mHostName = NetworkInfo.GetLocalHostName();
-            ip = mHostName != null ? mHostName.CanonicalName : string.Empty;  //"DEVICE_IP";
-            port = 2999.ToString(); // "DEVICE_PORT";
+            HostName hostName = NetworkInfo.GetLocalHostName();
+            ip = hostName != null ? hostName.CanonicalName : string.Empty;  //"DEVICE_IP";
+            port = Consts.HTTP_SERVER_DEFALUT_PORT.ToString(); // "DEVICE_PORT";
             this.force_response = NeedResponse;
             os_type = DeviceInfos.Instance.OSType;
             device_type = DeviceInfos.Instance.OSType;

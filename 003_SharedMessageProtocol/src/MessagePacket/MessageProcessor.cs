@@ -16,7 +16,7 @@ namespace Shared.MessageProtocol.MessagePacket
 
         public static async Task<MessageData> ProcessMessage(StreamSocket session)
         {
-            byte[] packetBuffer = await ReadData(session, 6);
+            byte[] packetBuffer = await ReadData(session, BasePacket.HEADER_LENGTH);
             BasePacket packet = BasePacket.Create(packetBuffer);
             if (packet == null)
             {
@@ -31,9 +31,9 @@ namespace Shared.MessageProtocol.MessagePacket
             else if (packet.type == BasePacket.TYPE_GENERAL)
             {
                 GeneralPacket gp = (GeneralPacket)packet;
-                if (gp.length > 4194304)
+                if (gp.length > BasePacket.MAX_LENGTH)
                 {
-                    Logger.E(TAG, "Data lenth[{0}] > buffer length[{1}]", gp.length, 4194304);
+                    Logger.E(TAG, "Data lenth[{0}] > buffer length[{1}]", gp.length, BasePacket.MAX_LENGTH);
                     return new MessageData(ProtocolTypeEnum.ERROR, null);
                 }
 
