@@ -62,7 +62,7 @@ namespace AppReportingTests
 
         private static Snapshot.Trail NewTrail(ulong id, params Event[] events)
         {
-            return new Snapshot.Trail { TrailId = id, Segment = new Snapshot.Trail.Segment2 { Name = "ru-RU", Timestamp = new Message { Ticks = id, Version = -19800 } }, Events = events.ToList() };
+            return new Snapshot.Trail { TrailId = id, Segment = new Snapshot.Trail.SegmentInfo { Name = "ru-RU", Timestamp = new Message { Timestamp = id, UtcOffset = -19800 } }, Events = events.ToList() };
         }
 
         [Fact]
@@ -78,21 +78,21 @@ namespace AppReportingTests
             Assert.Equal("{\"page\":\"main\"}", view.Source);
             Assert.Equal(Event.EventKind.Pause, error.Kind);
             Assert.Contains("boom", error.Source);
-            Assert.Equal(view.StartTicks + 1, error.StartTicks);
-            Assert.Equal(Enumerable.Range(0, session.Events.Count).Select(i => (ulong)i), session.Events.Select(e => e.StartTicks));
+            Assert.Equal(view.Number + 1, error.Number);
+            Assert.Equal(Enumerable.Range(0, session.Events.Count).Select(i => (ulong)i), session.Events.Select(e => e.Number));
         }
 
         [Fact]
         public async Task SessionWrittenWithSnapshotReadsBackEqual()
         {
-            var trail = NewTrail(1700000000, new Event { StartTicks = 3, EndTicks = 42, Kind = Event.EventKind.Close, Name = "вид", Source = "{}", Position = new Snapshot.GeoPosition { Latitude = 55.75, Longitude = -37.6, Altitude = -28, Heading = 300 } });
+            var trail = NewTrail(1700000000, new Event { Number = 3, SecondsSinceStart = 42, Kind = Event.EventKind.Close, Name = "вид", Source = "{}", Position = new Snapshot.GeoPosition { Latitude = 55.75, Longitude = -37.6, Altitude = -28, Heading = 300 } });
             var store = new SerializingStore<List<Snapshot.Trail>>(new TrailListSerializer());
             _ = Engine.Bootstrapper;
             await store.SaveAsync("sessions.bin", new List<Snapshot.Trail> { trail });
 
             var read = Assert.Single(await store.LoadAsync("sessions.bin"));
             Assert.Equal(Snapshot.Trail.ToBytes(trail), Snapshot.Trail.ToBytes(read));
-            Assert.Equal(-19800, read.Segment.Timestamp.Version);
+            Assert.Equal(-19800, read.Segment.Timestamp.UtcOffset);
             Assert.Equal(-28, read.Events[0].Position.Altitude);
             Assert.Equal("вид", read.Events[0].Name);
             Assert.Equal(TimeConverter.ToTimestamp(new DateTime(2024, 1, 2, 3, 4, 5, DateTimeKind.Utc)), TimeConverter.ToTimestamp(new DateTime(2024, 1, 2, 3, 4, 5, DateTimeKind.Utc).ToLocalTime()));

@@ -104,10 +104,10 @@ namespace Serialization
     internal class Message
     {
         /// <summary>Seconds since 1970-01-01 UTC.</summary>
-        public ulong Ticks { get; set; }
+        public ulong Timestamp { get; set; }
 
         /// <summary>Offset from UTC, in seconds.</summary>
-        public int Version { get; set; }
+        public int UtcOffset { get; set; }
 
         public static Message ParseDelimited(Stream s)
         {
@@ -122,8 +122,8 @@ namespace Serialization
             while (s.Position < end)
             {
                 int key = s.ReadByte();
-                if (key == 8) message.Ticks = CodedIo.ReadUInt64(s);
-                else if (key == 16) message.Version = CodedIo.ReadInt32(s);
+                if (key == 8) message.Timestamp = CodedIo.ReadUInt64(s);
+                else if (key == 16) message.UtcOffset = CodedIo.ReadInt32(s);
                 else if (key < 0) throw new EndOfStreamException();
                 else CodedIo.SkipField(s, CodedIo.ReadTag((byte)key, s));
             }
@@ -132,9 +132,9 @@ namespace Serialization
         public static void WriteTo(Stream s, Message message)
         {
             s.WriteByte(8);
-            CodedIo.WriteUInt64(s, message.Ticks);
+            CodedIo.WriteUInt64(s, message.Timestamp);
             s.WriteByte(16);
-            CodedIo.WriteInt32(s, message.Version);
+            CodedIo.WriteInt32(s, message.UtcOffset);
         }
     }
 }

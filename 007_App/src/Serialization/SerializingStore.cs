@@ -331,18 +331,18 @@ namespace App.Sessions {
 		}
 
 		public async System.Threading.Tasks.Task<global::Serialization.Snapshot.Trail> BuildReportAsync() {
-			// The time is read once, so TrailId and Timestamp.Ticks always hold the same value.
+			// The time is read once, so TrailId and the segment's Timestamp.Timestamp always hold the same value.
 			// The offset in seconds comes from the same moment: +03:00 gives 10800 and -05:30
 			// gives -19800.
 			var time = System.DateTimeOffset.Now;
 			var utcTimestamp = global::Serialization.Records.TimeConverter.ToTimestamp(time.UtcDateTime);
 			var result = new global::Serialization.Snapshot.Trail { TrailId=utcTimestamp };
-			result.Segment = new global::Serialization.Snapshot.Trail.Segment2 {
+			result.Segment = new global::Serialization.Snapshot.Trail.SegmentInfo {
 				Name=global::Serialization.Records.CultureFormatter.Format(System.Globalization.CultureInfo.CurrentUICulture),
 				Metric=this.networkInfoProvider.GetConnectionType(),
 				Timestamp=new global::Serialization.Message {
-					Ticks=utcTimestamp,
-					Version=(int)time.Offset.TotalSeconds
+					Timestamp=utcTimestamp,
+					UtcOffset=(int)time.Offset.TotalSeconds
 				}
 			};
 			// The list starts empty, and events are added to the returned trail later.

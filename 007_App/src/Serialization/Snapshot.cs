@@ -444,7 +444,7 @@ namespace Serialization
             DateTimeOffset now = DateTimeOffset.Now;
             return
                 new Snapshot
-                    {Started = new Message {Ticks = TimeConverter.ToTimestamp(now.DateTime), Version = (int)now.Offset.TotalSeconds}, Trails = events};
+                    {Started = new Message {Timestamp = TimeConverter.ToTimestamp(now.DateTime), UtcOffset = (int)now.Offset.TotalSeconds}, Trails = events};
         }
 
         internal int CalculateSize()
@@ -791,7 +791,7 @@ namespace Serialization
         {
             private ulong trailId;
 
-            private Segment2 segment;
+            private SegmentInfo segment;
 
             private List<Event> events;
 
@@ -801,7 +801,7 @@ namespace Serialization
                 set { this.trailId = value; }
             }
 
-            public Segment2 Segment
+            public SegmentInfo Segment
             {
                 get { return this.segment; }
                 set { this.segment = value; }
@@ -878,11 +878,11 @@ namespace Serialization
                         case 18:
                             if (message.Segment == null)
                             {
-                                message.Segment = Segment2.FromDelimitedStream(s);
+                                message.Segment = SegmentInfo.FromDelimitedStream(s);
                             }
                             else
                             {
-                                Segment2.MergeFromDelimited(s, message.Segment);
+                                SegmentInfo.MergeFromDelimited(s, message.Segment);
                             }
 
                             continue;
@@ -941,11 +941,11 @@ namespace Serialization
                         case 18:
                             if (message.Segment == null)
                             {
-                                message.Segment = Segment2.FromDelimitedStream(s);
+                                message.Segment = SegmentInfo.FromDelimitedStream(s);
                             }
                             else
                             {
-                                Segment2.MergeFromDelimited(s, message.Segment);
+                                SegmentInfo.MergeFromDelimited(s, message.Segment);
                             }
 
                             continue;
@@ -1003,11 +1003,11 @@ namespace Serialization
                         case 18:
                             if (message.Segment == null)
                             {
-                                message.Segment = Segment2.FromDelimitedStream(s);
+                                message.Segment = SegmentInfo.FromDelimitedStream(s);
                             }
                             else
                             {
-                                Segment2.MergeFromDelimited(s, message.Segment);
+                                SegmentInfo.MergeFromDelimited(s, message.Segment);
                             }
 
                             continue;
@@ -1041,7 +1041,7 @@ namespace Serialization
                 s.WriteByte(18);
                 using (MemoryStream ms = new MemoryStream())
                 {
-                    Segment2.WriteTo(ms, message.Segment);
+                    SegmentInfo.WriteTo(ms, message.Segment);
                     uint length = (uint)ms.Length;
                     CodedIo.WriteUInt32(s, length);
                     s.Write(ms.ToArray(), 0, (int)length);
@@ -1087,7 +1087,7 @@ namespace Serialization
                 return (Trail)this.MemberwiseClone();
             }
 
-            internal class Segment2
+            internal class SegmentInfo
             {
                 private Message timestamp;
 
@@ -1095,7 +1095,7 @@ namespace Serialization
 
                 private GeoPosition position;
 
-                private Metric2 metric;
+                private MetricInfo metric;
 
                 public Message Timestamp
                 {
@@ -1115,36 +1115,36 @@ namespace Serialization
                     set { this.position = value; }
                 }
 
-                public Metric2 Metric
+                public MetricInfo Metric
                 {
                     get { return this.metric; }
                     set { this.metric = value; }
                 }
 
-                public static Segment2 FromStream(Stream s)
+                public static SegmentInfo FromStream(Stream s)
                 {
-                    Segment2 message = new Segment2();
+                    SegmentInfo message = new SegmentInfo();
                     MergeFrom(s, message);
                     return message;
                 }
 
-                public static Segment2 FromDelimitedStream(Stream s)
+                public static SegmentInfo FromDelimitedStream(Stream s)
                 {
-                    Segment2 message = new Segment2();
+                    SegmentInfo message = new SegmentInfo();
                     MergeFromDelimited(s, message);
                     return message;
                 }
 
-                public static Segment2 FromLimitedStream(Stream s, int length)
+                public static SegmentInfo FromLimitedStream(Stream s, int length)
                 {
-                    Segment2 message = new Segment2();
+                    SegmentInfo message = new SegmentInfo();
                     MergeFromLimited(s, length, message);
                     return message;
                 }
 
-                public static Segment2 FromBytes(byte[] bytes)
+                public static SegmentInfo FromBytes(byte[] bytes)
                 {
-                    Segment2 message = new Segment2();
+                    SegmentInfo message = new SegmentInfo();
                     using (MemoryStream ms = new MemoryStream(bytes))
                     {
                         MergeFrom(ms, message);
@@ -1153,7 +1153,7 @@ namespace Serialization
                     return message;
                 }
 
-                public static Segment2 MergeFromBytes(byte[] bytes, Segment2 message)
+                public static SegmentInfo MergeFromBytes(byte[] bytes, SegmentInfo message)
                 {
                     using (MemoryStream ms = new MemoryStream(bytes))
                     {
@@ -1163,7 +1163,7 @@ namespace Serialization
                     return message;
                 }
 
-                public static Segment2 MergeFrom(Stream s, Segment2 message)
+                public static SegmentInfo MergeFrom(Stream s, SegmentInfo message)
                 {
                     while (true)
                     {
@@ -1203,11 +1203,11 @@ namespace Serialization
                             case 34:
                                 if (message.Metric == null)
                                 {
-                                    message.Metric = Metric2.FromDelimitedStream(s);
+                                    message.Metric = MetricInfo.FromDelimitedStream(s);
                                 }
                                 else
                                 {
-                                    Metric2.MergeFromDelimited(s, message.Metric);
+                                    MetricInfo.MergeFromDelimited(s, message.Metric);
                                 }
 
                                 continue;
@@ -1226,7 +1226,7 @@ namespace Serialization
                     return message;
                 }
 
-                public static Segment2 MergeFromDelimited(Stream s, Segment2 message)
+                public static SegmentInfo MergeFromDelimited(Stream s, SegmentInfo message)
                 {
                     long length = CodedIo.ReadUInt32(s);
                     length += s.Position;
@@ -1280,11 +1280,11 @@ namespace Serialization
                             case 34:
                                 if (message.Metric == null)
                                 {
-                                    message.Metric = Metric2.FromDelimitedStream(s);
+                                    message.Metric = MetricInfo.FromDelimitedStream(s);
                                 }
                                 else
                                 {
-                                    Metric2.MergeFromDelimited(s, message.Metric);
+                                    MetricInfo.MergeFromDelimited(s, message.Metric);
                                 }
 
                                 continue;
@@ -1303,7 +1303,7 @@ namespace Serialization
                     return message;
                 }
 
-                public static Segment2 MergeFromLimited(Stream s, int length, Segment2 message)
+                public static SegmentInfo MergeFromLimited(Stream s, int length, SegmentInfo message)
                 {
                     long finalPosition = s.Position + length;
                     while (true)
@@ -1356,11 +1356,11 @@ namespace Serialization
                             case 34:
                                 if (message.Metric == null)
                                 {
-                                    message.Metric = Metric2.FromDelimitedStream(s);
+                                    message.Metric = MetricInfo.FromDelimitedStream(s);
                                 }
                                 else
                                 {
-                                    Metric2.MergeFromDelimited(s, message.Metric);
+                                    MetricInfo.MergeFromDelimited(s, message.Metric);
                                 }
 
                                 continue;
@@ -1379,7 +1379,7 @@ namespace Serialization
                     return message;
                 }
 
-                public static void WriteTo(Stream s, Segment2 message)
+                public static void WriteTo(Stream s, SegmentInfo message)
                 {
                     if (message.Timestamp == null)
                     {
@@ -1419,7 +1419,7 @@ namespace Serialization
                         s.WriteByte(34);
                         using (MemoryStream ms = new MemoryStream())
                         {
-                            Metric2.WriteTo(ms, message.Metric);
+                            MetricInfo.WriteTo(ms, message.Metric);
                             uint length = (uint)ms.Length;
                             CodedIo.WriteUInt32(s, length);
                             s.Write(ms.ToArray(), 0, (int)length);
@@ -1427,7 +1427,7 @@ namespace Serialization
                     }
                 }
 
-                public static byte[] ToBytes(Segment2 message)
+                public static byte[] ToBytes(SegmentInfo message)
                 {
                     using (MemoryStream ms = new MemoryStream())
                     {
@@ -1436,14 +1436,14 @@ namespace Serialization
                     }
                 }
 
-                public static void WriteDelimitedTo(Stream s, Segment2 message)
+                public static void WriteDelimitedTo(Stream s, SegmentInfo message)
                 {
                     byte[] bytes = ToBytes(message);
                     CodedIo.WriteUInt32(s, (uint)bytes.Length);
                     s.Write(bytes, 0, bytes.Length);
                 }
 
-                internal class Metric2
+                internal class MetricInfo
                 {
                     private MetricKind kind;
 
@@ -1469,30 +1469,30 @@ namespace Serialization
                         set { this.tags = value; }
                     }
 
-                    public static Metric2 FromStream(Stream s)
+                    public static MetricInfo FromStream(Stream s)
                     {
-                        Metric2 message = new Metric2();
+                        MetricInfo message = new MetricInfo();
                         MergeFrom(s, message);
                         return message;
                     }
 
-                    public static Metric2 FromDelimitedStream(Stream s)
+                    public static MetricInfo FromDelimitedStream(Stream s)
                     {
-                        Metric2 message = new Metric2();
+                        MetricInfo message = new MetricInfo();
                         MergeFromDelimited(s, message);
                         return message;
                     }
 
-                    public static Metric2 FromLimitedStream(Stream s, int length)
+                    public static MetricInfo FromLimitedStream(Stream s, int length)
                     {
-                        Metric2 message = new Metric2();
+                        MetricInfo message = new MetricInfo();
                         MergeFromLimited(s, length, message);
                         return message;
                     }
 
-                    public static Metric2 FromBytes(byte[] bytes)
+                    public static MetricInfo FromBytes(byte[] bytes)
                     {
-                        Metric2 message = new Metric2();
+                        MetricInfo message = new MetricInfo();
                         using (MemoryStream ms = new MemoryStream(bytes))
                         {
                             MergeFrom(ms, message);
@@ -1501,7 +1501,7 @@ namespace Serialization
                         return message;
                     }
 
-                    public static Metric2 MergeFromBytes(byte[] bytes, Metric2 message)
+                    public static MetricInfo MergeFromBytes(byte[] bytes, MetricInfo message)
                     {
                         using (MemoryStream ms = new MemoryStream(bytes))
                         {
@@ -1511,7 +1511,7 @@ namespace Serialization
                         return message;
                     }
 
-                    public static Metric2 MergeFrom(Stream s, Metric2 message)
+                    public static MetricInfo MergeFrom(Stream s, MetricInfo message)
                     {
                         if (message.Tags == null)
                         {
@@ -1560,7 +1560,7 @@ namespace Serialization
                         return message;
                     }
 
-                    public static Metric2 MergeFromDelimited(Stream s, Metric2 message)
+                    public static MetricInfo MergeFromDelimited(Stream s, MetricInfo message)
                     {
                         if (message.Tags == null)
                         {
@@ -1623,7 +1623,7 @@ namespace Serialization
                         return message;
                     }
 
-                    public static Metric2 MergeFromLimited(Stream s, int length, Metric2 message)
+                    public static MetricInfo MergeFromLimited(Stream s, int length, MetricInfo message)
                     {
                         if (message.Tags == null)
                         {
@@ -1685,7 +1685,7 @@ namespace Serialization
                         return message;
                     }
 
-                    public static void WriteTo(Stream s, Metric2 message)
+                    public static void WriteTo(Stream s, MetricInfo message)
                     {
                         s.WriteByte(8);
                         CodedIo.WriteUInt64(s, (ulong)message.Kind);
@@ -1717,7 +1717,7 @@ namespace Serialization
                         }
                     }
 
-                    public static byte[] ToBytes(Metric2 message)
+                    public static byte[] ToBytes(MetricInfo message)
                     {
                         using (MemoryStream ms = new MemoryStream())
                         {
@@ -1726,7 +1726,7 @@ namespace Serialization
                         }
                     }
 
-                    public static void WriteDelimitedTo(Stream s, Metric2 message)
+                    public static void WriteDelimitedTo(Stream s, MetricInfo message)
                     {
                         byte[] bytes = ToBytes(message);
                         CodedIo.WriteUInt32(s, (uint)bytes.Length);
@@ -2295,9 +2295,9 @@ namespace Serialization
 
             internal class Event
             {
-                private ulong startTicks;
+                private ulong number;
 
-                private ulong endTicks;
+                private ulong secondsSinceStart;
 
                 private EventKind kind;
 
@@ -2307,16 +2307,16 @@ namespace Serialization
 
                 private GeoPosition position;
 
-                public ulong StartTicks
+                public ulong Number
                 {
-                    get { return this.startTicks; }
-                    set { this.startTicks = value; }
+                    get { return this.number; }
+                    set { this.number = value; }
                 }
 
-                public ulong EndTicks
+                public ulong SecondsSinceStart
                 {
-                    get { return this.endTicks; }
-                    set { this.endTicks = value; }
+                    get { return this.secondsSinceStart; }
+                    set { this.secondsSinceStart = value; }
                 }
 
                 public EventKind Kind
@@ -2398,10 +2398,10 @@ namespace Serialization
                         switch (key)
                         {
                             case 8:
-                                message.StartTicks = CodedIo.ReadUInt64(s);
+                                message.Number = CodedIo.ReadUInt64(s);
                                 continue;
                             case 16:
-                                message.EndTicks = CodedIo.ReadUInt64(s);
+                                message.SecondsSinceStart = CodedIo.ReadUInt64(s);
                                 continue;
                             case 24:
                                 message.Kind = (EventKind)(int)CodedIo.ReadUInt64(s);
@@ -2465,10 +2465,10 @@ namespace Serialization
                         switch (key)
                         {
                             case 8:
-                                message.StartTicks = CodedIo.ReadUInt64(s);
+                                message.Number = CodedIo.ReadUInt64(s);
                                 continue;
                             case 16:
-                                message.EndTicks = CodedIo.ReadUInt64(s);
+                                message.SecondsSinceStart = CodedIo.ReadUInt64(s);
                                 continue;
                             case 24:
                                 message.Kind = (EventKind)(int)CodedIo.ReadUInt64(s);
@@ -2531,10 +2531,10 @@ namespace Serialization
                         switch (key)
                         {
                             case 8:
-                                message.StartTicks = CodedIo.ReadUInt64(s);
+                                message.Number = CodedIo.ReadUInt64(s);
                                 continue;
                             case 16:
-                                message.EndTicks = CodedIo.ReadUInt64(s);
+                                message.SecondsSinceStart = CodedIo.ReadUInt64(s);
                                 continue;
                             case 24:
                                 message.Kind = (EventKind)(int)CodedIo.ReadUInt64(s);
@@ -2574,9 +2574,9 @@ namespace Serialization
                 public static void WriteTo(Stream s, Event message)
                 {
                     s.WriteByte(8);
-                    CodedIo.WriteUInt64(s, message.StartTicks);
+                    CodedIo.WriteUInt64(s, message.Number);
                     s.WriteByte(16);
-                    CodedIo.WriteUInt64(s, message.EndTicks);
+                    CodedIo.WriteUInt64(s, message.SecondsSinceStart);
                     s.WriteByte(24);
                     CodedIo.WriteUInt64(s, (ulong)message.Kind);
                     if (message.Name != null)

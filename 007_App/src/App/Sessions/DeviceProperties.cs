@@ -37,8 +37,8 @@ namespace App.Sessions
             return new ProductInfo { AppVersion = GetPackageVersion(), Label = Package.Current.Id.Name };
         }
 
-        /// <summary>How the connection is laid out in Metric2 is not known: the (optional) field is left out.</summary>
-        public Snapshot.Trail.Segment2.Metric2 GetConnectionType()
+        /// <summary>How the connection is laid out in MetricInfo is not known: the (optional) field is left out.</summary>
+        public Snapshot.Trail.SegmentInfo.MetricInfo GetConnectionType()
         {
             return null;
         }

@@ -106,7 +106,7 @@ namespace App.Sessions
             ulong num = this.GetEventCounter(session, config);
             Message sd = session.Segment.Timestamp;
             DateTime date = DateTime.Now;
-            ulong num3 = TimeConverter.ToTimestamp(date) - sd.Ticks;
+            ulong num3 = TimeConverter.ToTimestamp(date) - sd.Timestamp;
             using (IEnumerator<Snapshot.Trail.Event> enumerator = entries.GetEnumerator())
             {
                 while (enumerator.MoveNext())
@@ -114,8 +114,8 @@ namespace App.Sessions
                     ulong num2 = num;
                     num = num2 + 1;
                     c = enumerator.Current;
-                    c.StartTicks = num2;
-                    c.EndTicks = num3;
+                    c.Number = num2;
+                    c.SecondsSinceStart = num3;
                     session.Events.Add(c);
                     this.TotalSize += c.CalculateSize();
                 }
@@ -356,7 +356,7 @@ namespace App.Sessions
             int count = 0;
             foreach (Snapshot.Trail.Event g2 in session.Events)
             {
-                if (g2.StartTicks == childId)
+                if (g2.Number == childId)
                 {
                     break;
                 }

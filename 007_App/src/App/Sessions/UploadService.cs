@@ -183,7 +183,7 @@ namespace App.Sessions
                 lastRecordId = lastTrail.TrailId;
                 if (lastTrail.Events.Count > 0)
                 {
-                    lastFieldId = Enumerable.Last<Snapshot.Trail.Event>(lastTrail.Events).StartTicks;
+                    lastFieldId = Enumerable.Last<Snapshot.Trail.Event>(lastTrail.Events).Number;
                 }
             }
             return new SendResult(anySucceeded, lastRecordId, lastFieldId);

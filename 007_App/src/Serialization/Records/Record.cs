@@ -109,7 +109,7 @@ namespace Serialization.Records
 
     internal interface IDocumentSource
     {
-        Snapshot.Trail.Segment2.Metric2 GetConnectionType();
+        Snapshot.Trail.SegmentInfo.MetricInfo GetConnectionType();
     }
 
     internal abstract class ReporterBase
