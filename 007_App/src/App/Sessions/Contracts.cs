@@ -31,8 +31,8 @@ namespace App.Sessions
     {
         Task<IList<Snapshot.Trail>> LoadAllSessionsAsync();
         Task<Dictionary<ulong, string>> LoadNamesAsync();
-        Task ReplaceSessionAsync(ulong parentId, ulong childId);
-        Task PreloadSessionAsync(bool b);
+        Task ReplaceSessionAsync(ulong trailId, ulong eventNumber);
+        Task PreloadSessionAsync(bool needNewSession);
         Task AddEntriesAsync(IEnumerable<Snapshot.Trail.Event> entries);
         Task StoreAsync();
     }

@@ -37,10 +37,10 @@ namespace App.Sessions
             {
                 return;
             }
-            string str;
-            try { str = await this.queryBuilder.BuildIdentityQueryAsync(); }
+            string query;
+            try { query = await this.queryBuilder.BuildIdentityQueryAsync(); }
             catch (Exception) { return; } // no query (e.g. its keys are not shipped): the session is sent with a fresh one
-            collection.Add(trail.TrailId, str);
+            collection.Add(trail.TrailId, query);
         }
 
         public async Task RemoveSessionIdAsync(Snapshot.Trail trail)

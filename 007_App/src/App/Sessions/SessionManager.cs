@@ -11,7 +11,6 @@ namespace App.Sessions
 
     internal class SessionManager : SessionController
     {
-        // Fields
         private readonly TimeSpan sessionTimeout = TimeSpan.FromMinutes(10.0);
         private readonly int maxSize = 0x300000;
         private readonly int targetSize = 0x200000;
@@ -23,7 +22,6 @@ namespace App.Sessions
 
         private int TotalSize { get; set; }
 
-        // Methods
         public SessionManager([NotNull] IItemProvider sessionBuilder, [NotNull] ConfigRepository configRepository, [NotNull] RepositoryBase sessionRepository, [NotNull] ISessionParametersSource sessionsRequestParametersController)
         {
             if (sessionBuilder == null)
@@ -51,18 +49,18 @@ namespace App.Sessions
         private async Task<Snapshot.Trail> GetSessionAsync(bool needNewSession = false)
         {
             Record config = await this.configRepository.LoadAsync();
-            Snapshot.Trail d;
+            Snapshot.Trail result;
             if (needNewSession)
             {
-                d = await this.ResolveAndStoreSessionAsync(config);
+                result = await this.ResolveAndStoreSessionAsync(config);
             }
             else
             {
-                ulong num = config.Expiry;
-                ulong num2 = config.Timestamp;
-                DateTime time = TimeConverter.ToDateTime(num2);
+                ulong sessionId = config.Expiry;
+                ulong pausedAt = config.Timestamp;
+                DateTime pausedTime = TimeConverter.ToDateTime(pausedAt);
                 Snapshot.Trail session = null;
-                bool expired = (num2 != 0L) && ((DateTime.UtcNow - time) > this.sessionTimeout);
+                bool expired = (pausedAt != 0L) && ((DateTime.UtcNow - pausedTime) > this.sessionTimeout);
                 if (expired)
                 {
                     if (config.IsHidden)
@@ -70,17 +68,17 @@ namespace App.Sessions
                         session = await this.ResolveSessionAsync(config);
                     }
                 }
-                else if (num > 0L)
+                else if (sessionId > 0L)
                 {
-                    session = await this.sessionRepository.GetAsync(num);
+                    session = await this.sessionRepository.GetAsync(sessionId);
                 }
                 if (session == null)
                 {
                     session = await this.ResolveAndStoreSessionAsync(config);
                 }
-                d = session;
+                result = session;
             }
-            return d;
+            return result;
         }
 
         private async Task<Snapshot.Trail> ResolveSessionAsync(Record config)
@@ -102,25 +100,25 @@ namespace App.Sessions
             Snapshot.Trail session = await this.GetSessionAsync(false);
             await this.sessionBuilder.SendReportAsync(session);
             Record config = await this.configRepository.LoadAsync();
-            Snapshot.Trail.Event c;
-            ulong num = this.GetEventCounter(session, config);
-            Message sd = session.Segment.Timestamp;
-            DateTime date = DateTime.Now;
-            ulong num3 = TimeConverter.ToTimestamp(date) - sd.Timestamp;
+            Snapshot.Trail.Event entry;
+            ulong nextNumber = this.GetEventCounter(session, config);
+            Message sessionStart = session.Segment.Timestamp;
+            DateTime now = DateTime.Now;
+            ulong secondsSinceStart = TimeConverter.ToTimestamp(now) - sessionStart.Timestamp;
             using (IEnumerator<Snapshot.Trail.Event> enumerator = entries.GetEnumerator())
             {
                 while (enumerator.MoveNext())
                 {
-                    ulong num2 = num;
-                    num = num2 + 1;
-                    c = enumerator.Current;
-                    c.Number = num2;
-                    c.SecondsSinceStart = num3;
-                    session.Events.Add(c);
-                    this.TotalSize += c.CalculateSize();
+                    ulong number = nextNumber;
+                    nextNumber = number + 1;
+                    entry = enumerator.Current;
+                    entry.Number = number;
+                    entry.SecondsSinceStart = secondsSinceStart;
+                    session.Events.Add(entry);
+                    this.TotalSize += entry.CalculateSize();
                 }
             }
-            this.SetEventCounter(session, config, num);
+            this.SetEventCounter(session, config, nextNumber);
             await this.configRepository.SaveAsync(config);
             if (this.TotalSize <= this.maxSize)
             {
@@ -135,8 +133,8 @@ namespace App.Sessions
             Snapshot.Trail current = await this.GetSessionAsync(false);
             Snapshot.Trail target = await this.ResolveSessionAsync(config);
             List<ulong> ids = new List<ulong> { target.TrailId, current.TrailId };
-            IList<Snapshot.Trail> enumerable = await this.sessionRepository.GetAllAsync();
-            List<Snapshot.Trail> list = enumerable as List<Snapshot.Trail> ?? enumerable.ToList();
+            IList<Snapshot.Trail> sessions = await this.sessionRepository.GetAllAsync();
+            List<Snapshot.Trail> list = sessions as List<Snapshot.Trail> ?? sessions.ToList();
             if (total == 0)
             {
                 total = Snapshot.CreateSnapshot(list).CalculateSize();
@@ -155,9 +153,9 @@ namespace App.Sessions
             await this.SaveListAsync(list);
         }
 
-        public async Task PreloadSessionAsync(bool b)
+        public async Task PreloadSessionAsync(bool needNewSession)
         {
-            await this.GetSessionAsync(b);
+            await this.GetSessionAsync(needNewSession);
         }
 
         private async Task<Snapshot.Trail> ResolveAndStoreSessionAsync(Record config)
@@ -182,8 +180,8 @@ namespace App.Sessions
             }
             else
             {
-                List<Snapshot.Trail> list2 = sessions as List<Snapshot.Trail> ?? sessions.ToList();
-                this.TotalSize = Snapshot.CreateSnapshot(list2).CalculateSize();
+                List<Snapshot.Trail> sessionList = sessions as List<Snapshot.Trail> ?? sessions.ToList();
+                this.TotalSize = Snapshot.CreateSnapshot(sessionList).CalculateSize();
                 if (this.TotalSize <= this.targetSize)
                 {
                     list = sessions;
@@ -216,44 +214,44 @@ namespace App.Sessions
 
         private ulong GetEventCounter(Snapshot.Trail session, Record config)
         {
-            ulong num2;
-            ulong num = session.TrailId;
-            if (num == config.Expiry)
+            ulong counter;
+            ulong sessionId = session.TrailId;
+            if (sessionId == config.Expiry)
             {
-                num2 = config.Duration;
+                counter = config.Duration;
             }
-            else if (num == this.reservedSessionId)
+            else if (sessionId == this.reservedSessionId)
             {
-                num2 = config.Checksum;
+                counter = config.Checksum;
             }
             else
             {
-                num2 = 0L;
+                counter = 0L;
             }
-            return num2;
+            return counter;
         }
 
-        private void SetEventCounter(Snapshot.Trail session, Record config, ulong i)
+        private void SetEventCounter(Snapshot.Trail session, Record config, ulong counter)
         {
-            ulong num = session.TrailId;
-            if (num == config.Expiry)
+            ulong sessionId = session.TrailId;
+            if (sessionId == config.Expiry)
             {
-                config.Duration = i;
+                config.Duration = counter;
             }
-            else if (num == this.reservedSessionId)
+            else if (sessionId == this.reservedSessionId)
             {
-                config.Checksum = i;
+                config.Checksum = counter;
             }
         }
 
-        private void RemoveOldest(ref List<Snapshot.Trail> sessions, List<ulong> recentParentIds)
+        private void RemoveOldest(ref List<Snapshot.Trail> sessions, List<ulong> keptIds)
         {
             int count = sessions.Count;
             if (count > 1)
             {
                 for (int i = 0; i != count >> 1; i++)
                 {
-                    if (!recentParentIds.Contains(sessions[i].TrailId))
+                    if (!keptIds.Contains(sessions[i].TrailId))
                     {
                         this.requestParametersController.RemoveSessionIdAsync(sessions[i]);
                     }
@@ -263,10 +261,10 @@ namespace App.Sessions
             else if (count == 1)
             {
                 Snapshot.Trail session = sessions[0];
-                int num3 = session.Events.Count;
-                if (num3 > 1)
+                int eventCount = session.Events.Count;
+                if (eventCount > 1)
                 {
-                    session.Events.RemoveRange(0, (num3 + 1) >> 1);
+                    session.Events.RemoveRange(0, (eventCount + 1) >> 1);
                     return;
                 }
                 if (session.TrailId != this.reservedSessionId)
@@ -292,71 +290,71 @@ namespace App.Sessions
             await this.SaveAllAsync(sessions);
         }
 
-        public async Task ReplaceSessionAsync(ulong parentId, ulong childId)
+        public async Task ReplaceSessionAsync(ulong trailId, ulong eventNumber)
         {
             Record config = await this.configRepository.LoadAsync();
-            Snapshot.Trail d2 = await this.GetSessionAsync(false);
-            Snapshot.Trail d = await this.ResolveSessionAsync(config);
+            Snapshot.Trail current = await this.GetSessionAsync(false);
+            Snapshot.Trail reserved = await this.ResolveSessionAsync(config);
             IList<Snapshot.Trail> sessions = await this.LoadAllSessionsAsync();
             List<Snapshot.Trail> list = sessions as List<Snapshot.Trail> ?? sessions.ToList();
             if (list != null)
             {
-                bool flag;
-                List<ulong> recentChildIds = new List<ulong> { d.TrailId, d2.TrailId };
-                flag = await this.RemoveStaleAsync(list, parentId, recentChildIds);
-                if (flag)
+                bool found;
+                List<ulong> keptIds = new List<ulong> { reserved.TrailId, current.TrailId };
+                found = await this.RemoveStaleAsync(list, trailId, keptIds);
+                if (found)
                 {
-                    Snapshot.Trail d3 = list[0];
-                    this.RemoveEventsThrough(d3, childId);
-                    if ((d3.Events.Count == 0) && !recentChildIds.Contains(d3.TrailId))
+                    Snapshot.Trail oldest = list[0];
+                    this.RemoveEventsThrough(oldest, eventNumber);
+                    if ((oldest.Events.Count == 0) && !keptIds.Contains(oldest.TrailId))
                     {
-                        await this.requestParametersController.RemoveSessionIdAsync(d3);
+                        await this.requestParametersController.RemoveSessionIdAsync(oldest);
                         list.RemoveAt(0);
                     }
-                    this.EnsureContains(list, d);
-                    this.EnsureContains(list, d2);
+                    this.EnsureContains(list, reserved);
+                    this.EnsureContains(list, current);
                     await this.SaveListAsync(list);
                 }
             }
         }
 
-        private async Task<bool> RemoveStaleAsync(List<Snapshot.Trail> sessions, ulong parentId, List<ulong> recentParentIds)
+        private async Task<bool> RemoveStaleAsync(List<Snapshot.Trail> sessions, ulong trailId, List<ulong> keptIds)
         {
-            bool b;
-            int num3 = 0;
-            foreach (Snapshot.Trail d in sessions)
+            bool found;
+            int index = 0;
+            foreach (Snapshot.Trail session in sessions)
             {
-                if (d.TrailId == parentId)
+                if (session.TrailId == trailId)
                 {
                     break;
                 }
-                num3++;
+                index++;
             }
-            if (num3 >= sessions.Count)
+            if (index >= sessions.Count)
             {
-                b = false;
+                found = false;
             }
             else
             {
-                for (int num = 0; num != num3; num++)
+                for (int i = 0; i != index; i++)
                 {
-                    if (!recentParentIds.Contains(sessions[num].TrailId))
+                    if (!keptIds.Contains(sessions[i].TrailId))
                     {
-                        await this.requestParametersController.RemoveSessionIdAsync(sessions[num]);
+                        await this.requestParametersController.RemoveSessionIdAsync(sessions[i]);
                     }
                 }
-                sessions.RemoveRange(0, num3);
-                b = true;
+                sessions.RemoveRange(0, index);
+                found = true;
             }
-            return b;
+            return found;
         }
 
-        private void RemoveEventsThrough(Snapshot.Trail session, ulong childId)
+        private void RemoveEventsThrough(Snapshot.Trail session, ulong eventNumber)
         {
             int count = 0;
-            foreach (Snapshot.Trail.Event g2 in session.Events)
+            foreach (Snapshot.Trail.Event entry in session.Events)
             {
-                if (g2.Number == childId)
+                if (entry.Number == eventNumber)
                 {
                     break;
                 }

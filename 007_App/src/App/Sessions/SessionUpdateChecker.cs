@@ -33,17 +33,17 @@ namespace App.Sessions
 		public async Task<bool> RefreshConfigAsync(CancellationToken cancellationToken)
 		{
 			Record config = await this.configRepository.LoadAsync();
-			bool flag;
+			bool ready;
 			if (config.Priority == 0u)
 			{
-				flag = false;
+				ready = false;
 			}
 		    else
 		    {
-		        bool flag1 = string.IsNullOrWhiteSpace(config.Title) ||
-		                     string.IsNullOrWhiteSpace(config.Label) ||
-		                     (DateTimeOffset.Now - TimeConverter.ToDateTime(config.Id)) > TimeSpan.FromDays(1.0);
-		        if (flag1)
+		        bool needsSettings = string.IsNullOrWhiteSpace(config.Title) ||
+		                             string.IsNullOrWhiteSpace(config.Label) ||
+		                             (DateTimeOffset.Now - TimeConverter.ToDateTime(config.Id)) > TimeSpan.FromDays(1.0);
+		        if (needsSettings)
 		        {
 		            ConfigResponse response = await this.reportClient.FetchSettingsAsync(cancellationToken);
 		            if (response != null && response.StatusCode == HttpStatusCode.OK)
@@ -56,10 +56,10 @@ namespace App.Sessions
 		            }
 		        }
 
-		        flag1 = string.IsNullOrWhiteSpace(config.Title) || string.IsNullOrWhiteSpace(config.Label);
-		        flag = !flag1;
+		        needsSettings = string.IsNullOrWhiteSpace(config.Title) || string.IsNullOrWhiteSpace(config.Label);
+		        ready = !needsSettings;
 		    }
-            return flag;
+            return ready;
         }
     }
 

@@ -124,9 +124,9 @@ namespace App.Sessions
                         succeeded = httpWebResponse.StatusCode == HttpStatusCode.BadRequest;
                     }
                 }
-                catch (OperationCanceledException ex2)
+                catch (OperationCanceledException canceled)
                 {
-                    if (ex2.CancellationToken == token)
+                    if (canceled.CancellationToken == token)
                     {
                         return false;
                     }
@@ -175,18 +175,18 @@ namespace App.Sessions
                 }
                 index++;
             }
-            ulong lastRecordId = 0uL;
-            ulong lastFieldId = 0uL;
+            ulong lastTrailId = 0uL;
+            ulong lastEventNumber = 0uL;
             if (anySucceeded)
             {
                 Snapshot.Trail lastTrail = Enumerable.Last<Snapshot.Trail>(batchGroups[index - 1]);
-                lastRecordId = lastTrail.TrailId;
+                lastTrailId = lastTrail.TrailId;
                 if (lastTrail.Events.Count > 0)
                 {
-                    lastFieldId = Enumerable.Last<Snapshot.Trail.Event>(lastTrail.Events).Number;
+                    lastEventNumber = Enumerable.Last<Snapshot.Trail.Event>(lastTrail.Events).Number;
                 }
             }
-            return new SendResult(anySucceeded, lastRecordId, lastFieldId);
+            return new SendResult(anySucceeded, lastTrailId, lastEventNumber);
         }
 
         private async Task<HttpStatusCode> PostBatchAsync(Uri endpoint, Snapshot batch, CancellationToken token)
@@ -246,18 +246,18 @@ namespace App.Sessions
                 this.groups = new List<List<Snapshot.Trail>>();
                 this.payloads = new List<Snapshot>();
                 this.GroupByUrl();
-                int num = 0;
-                while (num < this.groups.Count)
+                int index = 0;
+                while (index < this.groups.Count)
                 {
-                    Snapshot snapshot = Snapshot.CreateSnapshot(this.groups[num]);
+                    Snapshot snapshot = Snapshot.CreateSnapshot(this.groups[index]);
                     if (snapshot.CalculateSize() < MaxBatchSize)
                     {
-                        this.payloads[num] = snapshot;
-                        num++;
+                        this.payloads[index] = snapshot;
+                        index++;
                     }
                     else
                     {
-                        this.SplitGroup(num);
+                        this.SplitGroup(index);
                     }
                 }
                 this.ResolveUris();
@@ -271,30 +271,30 @@ namespace App.Sessions
                     while (enumerator.MoveNext())
                     {
                         List<Snapshot.Trail> current = enumerator.Current;
-                        Uri item = this.ResolveUri(current[0]);
-                        this.uris.Add(item);
+                        Uri uri = this.ResolveUri(current[0]);
+                        this.uris.Add(uri);
                     }
                 }
             }
 
             private void GroupByUrl()
             {
-                string text = this.LookupUrl(this.records[0]);
-                int num = 0;
+                string url = this.LookupUrl(this.records[0]);
+                int start = 0;
                 int i = 1;
                 while (i < this.records.Count)
                 {
-                    string text2 = this.LookupUrl(this.records[i]);
-                    if (text2 != text)
+                    string nextUrl = this.LookupUrl(this.records[i]);
+                    if (nextUrl != url)
                     {
-                        this.groups.Add(this.records.GetRange(num, i - num));
+                        this.groups.Add(this.records.GetRange(start, i - start));
                         this.payloads.Add(null);
-                        num = i;
-                        text = text2;
+                        start = i;
+                        url = nextUrl;
                     }
                     i++;
                 }
-                this.groups.Add(this.records.GetRange(num, i - num));
+                this.groups.Add(this.records.GetRange(start, i - start));
                 this.payloads.Add(null);
             }
 
@@ -338,10 +338,10 @@ namespace App.Sessions
                 int count = this.groups[index].Count;
                 if (count > 1)
                 {
-                    List<Snapshot.Trail> range = this.groups[index].GetRange(0, count / 2);
-                    List<Snapshot.Trail> range2 = this.groups[index].GetRange(count / 2, count - count / 2);
-                    this.groups[index] = range;
-                    this.groups.Insert(index + 1, range2);
+                    List<Snapshot.Trail> firstHalf = this.groups[index].GetRange(0, count / 2);
+                    List<Snapshot.Trail> secondHalf = this.groups[index].GetRange(count / 2, count - count / 2);
+                    this.groups[index] = firstHalf;
+                    this.groups.Insert(index + 1, secondHalf);
                     this.payloads.Add(null);
                     return;
                 }
@@ -357,18 +357,18 @@ namespace App.Sessions
                     this.groups.RemoveAt(index);
                     return;
                 }
-                List<Snapshot.Trail.Event> range = trail.Events.GetRange(0, count / 2);
-                List<Snapshot.Trail.Event> range2 = trail.Events.GetRange(count / 2, count - count / 2);
+                List<Snapshot.Trail.Event> firstEvents = trail.Events.GetRange(0, count / 2);
+                List<Snapshot.Trail.Event> secondEvents = trail.Events.GetRange(count / 2, count - count / 2);
                 Snapshot.Trail firstHalf = trail.Clone();
                 Snapshot.Trail secondHalf = trail.Clone();
-                firstHalf.Events = range;
-                secondHalf.Events = range2;
+                firstHalf.Events = firstEvents;
+                secondHalf.Events = secondEvents;
                 this.groups[index][0] = firstHalf;
-                List<Snapshot.Trail> item = new List<Snapshot.Trail>
+                List<Snapshot.Trail> secondGroup = new List<Snapshot.Trail>
                 {
                     secondHalf
                 };
-                this.groups.Insert(index + 1, item);
+                this.groups.Insert(index + 1, secondGroup);
                 this.payloads.Add(null);
             }
         }
