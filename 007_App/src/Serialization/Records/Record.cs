@@ -118,7 +118,7 @@ namespace Serialization.Records
 
     internal interface IReporter
     {
-        void ProcessEvent(Snapshot.Trail.Event command);
+        void ProcessEvent(Snapshot.Trail.Event trailEvent);
         void ReportEvent(string name, string value = null);
         void ReportEvent(string name, System.Collections.IDictionary value);
     }
@@ -144,10 +144,10 @@ namespace Serialization.Records
         private CommandKind kind;
         private Snapshot.Trail.Event item;
 
-        public void A(CommandKind value) { kind = value; }
-        public void A(Snapshot.Trail.Event value) { item = value; }
-        public CommandKind A() { return kind; }
-        public Snapshot.Trail.Event a() { return item; }
+        public void SetKind(CommandKind value) { kind = value; }
+        public void SetEvent(Snapshot.Trail.Event value) { item = value; }
+        public CommandKind GetKind() { return kind; }
+        public Snapshot.Trail.Event GetEvent() { return item; }
     }
 
     /// <summary>
@@ -158,10 +158,10 @@ namespace Serialization.Records
     {
         private readonly Application application = Application.Current;
 
-        public void D(EventHandler handler) { application.Suspending += (sender, e) => handler(sender, EventArgs.Empty); }
-        public void C(EventHandler handler) { application.Resuming += (sender, e) => handler(sender, EventArgs.Empty); }
-        public void B(EventHandler handler) { }
-        public void A(EventHandler<ErrorInfo> handler) { application.UnhandledException += (sender, e) => handler(sender, new ErrorInfo(e.Exception)); }
+        public void AddSuspendingHandler(EventHandler handler) { application.Suspending += (sender, e) => handler(sender, EventArgs.Empty); }
+        public void AddResumingHandler(EventHandler handler) { application.Resuming += (sender, e) => handler(sender, EventArgs.Empty); }
+        public void AddExitingHandler(EventHandler handler) { }
+        public void AddUnhandledExceptionHandler(EventHandler<ErrorInfo> handler) { application.UnhandledException += (sender, e) => handler(sender, new ErrorInfo(e.Exception)); }
     }
 
     internal class ReportException : Exception

@@ -24,7 +24,7 @@ namespace Serialization.Records
         private readonly LocationProvider locationProvider;
         private readonly object deferredLock = new object();
         private List<Command> commands = new List<Command>();
-        private DateTime lastSendEx = DateTime.MinValue;
+        private DateTime lastSendTime = DateTime.MinValue;
         private readonly SemaphoreSlim sendSemaphore = new SemaphoreSlim(1);
         private readonly object listenerLock = new object();
         private uint sessionId;
@@ -155,7 +155,7 @@ namespace Serialization.Records
         {
             ensureActivated();
             var cmd = new Command();
-            cmd.A(CommandKind.b);
+            cmd.SetKind(CommandKind.b);
             addCommandAndResetTimer(cmd);
             ResetTimer();
         }
@@ -201,17 +201,17 @@ namespace Serialization.Records
         /// <summary>
         ///     Send report
         /// </summary>
-        public void ProcessEvent(TrailEvent command)
+        public void ProcessEvent(TrailEvent trailEvent)
         {
             if (IsTracking)
             {
                 var cmd = new Command();
-                cmd.A(CommandKind.C);
-                cmd.A(command);
+                cmd.SetKind(CommandKind.C);
+                cmd.SetEvent(trailEvent);
                 addCommandAndResetTimer(cmd);
             }
 
-            if (command.Kind == TrailEvent.EventKind.Pause)
+            if (trailEvent.Kind == TrailEvent.EventKind.Pause)
             {
                 flushData(CancellationToken.None);
             }
@@ -235,18 +235,18 @@ namespace Serialization.Records
                     throw new ReportException(Utilities.ErrorMessages.L());
             }
 
-            var command = new TrailEvent();
-            command.Name = name;
-            command.Source = value;
-            command.Kind = TrailEvent.EventKind.Resume;
-            ProcessEvent(command);
+            var trailEvent = new TrailEvent();
+            trailEvent.Name = name;
+            trailEvent.Source = value;
+            trailEvent.Kind = TrailEvent.EventKind.Resume;
+            ProcessEvent(trailEvent);
         }
 
         public void ReportEvent(string name, IDictionary value)
         {
-            string serializeChar = JsonConvert.SerializeObject(value);
+            string json = JsonConvert.SerializeObject(value);
 
-            ReportEvent(name, serializeChar);
+            ReportEvent(name, json);
         }
 
         private async Task markSessionPausedAsync()
@@ -293,39 +293,39 @@ namespace Serialization.Records
         private void moveToForeground()
         {
             var first = new Command();
-            first.A(CommandKind.a);
+            first.SetKind(CommandKind.a);
             var second = new Command();
-            second.A(CommandKind.c);
+            second.SetKind(CommandKind.c);
             addCommandAndResetTimer(first, second);
         }
 
         private void resumeSession()
         {
             var first = new Command();
-            first.A(CommandKind.A);
+            first.SetKind(CommandKind.A);
             var second = new Command();
-            second.A(CommandKind.c);
+            second.SetKind(CommandKind.c);
             addCommandAndResetTimer(first, second);
         }
 
         private void moveToBackground()
         {
             var cmd = new Command();
-            cmd.A(CommandKind.C);
+            cmd.SetKind(CommandKind.C);
             var backgroundEvent = new TrailEvent();
             backgroundEvent.Kind = TrailEvent.EventKind.Open;
-            cmd.A(backgroundEvent);
+            cmd.SetEvent(backgroundEvent);
             var pause = new Command();
-            pause.A(CommandKind.B);
+            pause.SetKind(CommandKind.B);
             addCommandAndResetTimer(cmd, pause);
         }
 
         private void init()
         {
-            applicationLifetimeEventSource.D(new EventHandler(appLifetime_Suspending));
-            applicationLifetimeEventSource.C(new EventHandler(appLifetime_Resuming));
-            applicationLifetimeEventSource.B(new EventHandler(appLifetime_Exiting));
-            applicationLifetimeEventSource.A(new EventHandler<ErrorInfo>(appLifetime_UnhandledException));
+            applicationLifetimeEventSource.AddSuspendingHandler(new EventHandler(appLifetime_Suspending));
+            applicationLifetimeEventSource.AddResumingHandler(new EventHandler(appLifetime_Resuming));
+            applicationLifetimeEventSource.AddExitingHandler(new EventHandler(appLifetime_Exiting));
+            applicationLifetimeEventSource.AddUnhandledExceptionHandler(new EventHandler<ErrorInfo>(appLifetime_UnhandledException));
 
             IsStartupComplete = true;
             IsTracking = true;
@@ -333,7 +333,7 @@ namespace Serialization.Records
             Task.Run(() => sendingLoop(backgroundCts.Token));
 
             var cmd = new Command();
-            cmd.A(CommandKind.A);
+            cmd.SetKind(CommandKind.A);
             addCommandAndResetTimer(cmd);
         }
 
@@ -348,10 +348,10 @@ namespace Serialization.Records
 
                 if (exception == null) return;
 
-                var command = new TrailEvent();
-                command.Kind = TrailEvent.EventKind.Pause;
-                command.Source = exception.ToString();
-                ProcessEvent(command);
+                var trailEvent = new TrailEvent();
+                trailEvent.Kind = TrailEvent.EventKind.Pause;
+                trailEvent.Source = exception.ToString();
+                ProcessEvent(trailEvent);
             }
             catch
             {
@@ -370,7 +370,7 @@ namespace Serialization.Records
                         try { await reportEvents(token); } catch (Exception) { } // a failed round must not end the loop
 
                     var sessionPauseTimeout = SessionTimeout;
-                    var timeFromLastAction = DateTime.UtcNow - lastSendEx;
+                    var timeFromLastAction = DateTime.UtcNow - lastSendTime;
                     var timeToPause = timeFromLastAction >= sessionPauseTimeout
                         ? sessionPauseTimeout
                         : sessionPauseTimeout - timeFromLastAction;
@@ -424,7 +424,7 @@ namespace Serialization.Records
         private async Task reportEvents(CancellationToken token)
         {
             var shouldSend = false;
-            List<Snapshot.Trail> events = null;
+            List<Snapshot.Trail> sessions = null;
 
             await sendSemaphore.WaitAsync(token);
             try
@@ -433,14 +433,14 @@ namespace Serialization.Records
                 if (IsStartupComplete)
                 {
                     var timeout = SessionTimeout;
-                    var sinceLastFlush = DateTime.UtcNow - lastSendEx;
+                    var sinceLastFlush = DateTime.UtcNow - lastSendTime;
                     if (await startupController.RefreshConfigAsync(token))
                     {
                         await reportConfigurationEvent();
 
-                        IEnumerable<Snapshot.Trail> eventSource = await sessionController.LoadAllSessionsAsync();
-                        events = eventSource as List<Snapshot.Trail> ?? eventSource.ToList();
-                        var eventCount = events.Sum(x => x.Events.Count);
+                        IEnumerable<Snapshot.Trail> allSessions = await sessionController.LoadAllSessionsAsync();
+                        sessions = allSessions as List<Snapshot.Trail> ?? allSessions.ToList();
+                        var eventCount = sessions.Sum(x => x.Events.Count);
                         var threshold = BatchThreshold;
                         if (eventCount > 0)
                         {
@@ -458,8 +458,8 @@ namespace Serialization.Records
             if (!shouldSend || !IsStartupComplete)
                 return;
 
-            Dictionary<ulong, string> valueOfEnvironment = await sessionController.LoadNamesAsync();
-            SendResult send = await metricaClient.UploadBatchesAsync(events, valueOfEnvironment, token);
+            Dictionary<ulong, string> queriesById = await sessionController.LoadNamesAsync();
+            SendResult send = await metricaClient.UploadBatchesAsync(sessions, queriesById, token);
             if (!send.AnySucceeded)
                 return;
 
@@ -467,7 +467,7 @@ namespace Serialization.Records
             try
             {
                 await sessionController.ReplaceSessionAsync(send.LastTrailId, send.LastEventNumber);
-                lastSendEx = DateTime.UtcNow;
+                lastSendTime = DateTime.UtcNow;
             }
             finally
             {
@@ -513,7 +513,7 @@ namespace Serialization.Records
             foreach (var command in commandsSnapshot)
             {
                 IEnumerable<TrailEvent> batch = null;
-                switch (command.A())
+                switch (command.GetKind())
                 {
                     case CommandKind.a:
                         await flushQueueAsync(false);
@@ -536,7 +536,7 @@ namespace Serialization.Records
                         hasEvents = true;
                         break;
                     case CommandKind.C:
-                        batch = new[] { command.a() };
+                        batch = new[] { command.GetEvent() };
                         break;
                     case CommandKind.c:
                         batch = new[] { await createReportEventAsync() };
@@ -606,7 +606,7 @@ namespace Serialization.Records
             if (deferredQueue.Count <= 0)
                 return;
 
-            await sessionController.AddEntriesAsync((IEnumerable<TrailEvent>)deferredQueue);
+            await sessionController.AddEntriesAsync(deferredQueue);
             deferredQueue.Clear();
 
             if (flush)
