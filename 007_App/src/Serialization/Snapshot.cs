@@ -439,12 +439,12 @@ namespace Serialization
             s.Write(bytes, 0, bytes.Length);
         }
 
-        internal static Snapshot CreateSnapshot(List<Trail> events)
+        internal static Snapshot CreateSnapshot(List<Trail> trails)
         {
             DateTimeOffset now = DateTimeOffset.Now;
             return
                 new Snapshot
-                    {Started = new Message {Timestamp = TimeConverter.ToTimestamp(now.DateTime), UtcOffset = (int)now.Offset.TotalSeconds}, Trails = events};
+                    {Started = new Message {Timestamp = TimeConverter.ToTimestamp(now.DateTime), UtcOffset = (int)now.Offset.TotalSeconds}, Trails = trails};
         }
 
         internal int CalculateSize()
@@ -476,15 +476,11 @@ namespace Serialization
             {
                 this.Latitude = coordinate.Latitude;
                 this.Longitude = coordinate.Longitude;
-                DateTimeOffset time = coordinate.Timestamp;
-                this.Timestamp = TimeConverter.ToTimestamp(time.DateTime);
+                this.Timestamp = TimeConverter.ToTimestamp(coordinate.Timestamp.DateTime);
                 this.Accuracy = (uint)coordinate.Accuracy;
-                double? heading = coordinate.Heading;
-                this.Heading = (uint)heading.GetValueOrDefault();
-                double? speed = coordinate.Speed;
-                this.Speed = (uint)speed.GetValueOrDefault();
-                double? altitude = coordinate.Altitude;
-                this.Altitude = (int)altitude.GetValueOrDefault();
+                this.Heading = (uint)coordinate.Heading.GetValueOrDefault();
+                this.Speed = (uint)coordinate.Speed.GetValueOrDefault();
+                this.Altitude = (int)coordinate.Altitude.GetValueOrDefault();
             }
 
             /// <summary>

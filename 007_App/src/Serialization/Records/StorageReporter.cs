@@ -9,30 +9,25 @@ namespace Serialization.Records
         public static async Task<string> GetReportAsync()
         {
             string template = Utilities.ErrorMessages.m();
-            SizeInfo si = await GetSizeInfoAsync();
-            object[] args = { si.Total / 1024, si.Free / 1024, await(GetBootTimeAsync()) };
-            string ret = template == null ? null : String.Format(template, args); // no format shipped: no text
-
-            return ret;
+            SizeInfo sizeInfo = await GetSizeInfoAsync();
+            object[] args = { sizeInfo.Total / 1024, sizeInfo.Free / 1024, await GetBootTimeAsync() };
+            return template == null ? null : String.Format(template, args); // no format shipped: no text
         }
         private static async Task<SizeInfo> GetSizeInfoAsync()
         {
-            SizeInfo ret = new SizeInfo();
+            SizeInfo sizeInfo = new SizeInfo();
             try {
-                Windows.Storage.FileProperties.BasicProperties bp = await Windows.Storage.ApplicationData.Current.LocalFolder.GetBasicPropertiesAsync();
-                IDictionary<string, object> properties = await bp.RetrievePropertiesAsync(new string[] { Utilities.ErrorMessages.N(), "System.Capacity" });
-                ret.Total = (ulong)properties["System.Capacity"];
-                ret.Free = (ulong)properties[Utilities.ErrorMessages.N()];
+                Windows.Storage.FileProperties.BasicProperties basicProperties = await Windows.Storage.ApplicationData.Current.LocalFolder.GetBasicPropertiesAsync();
+                IDictionary<string, object> properties = await basicProperties.RetrievePropertiesAsync(new string[] { Utilities.ErrorMessages.N(), "System.Capacity" });
+                sizeInfo.Total = (ulong)properties["System.Capacity"];
+                sizeInfo.Free = (ulong)properties[Utilities.ErrorMessages.N()];
             } catch (Exception) {
             }
-            return ret;
+            return sizeInfo;
         }
         private static async Task<ulong> GetBootTimeAsync()
         {
-            int ticks = Environment.TickCount;
-            ulong ret = (TimeConverter.ToTimestamp(DateTime.Now) - ((uint)ticks / 1000));
-
-            return ret;
+            return TimeConverter.ToTimestamp(DateTime.Now) - ((uint)Environment.TickCount / 1000);
         }
 
         private struct SizeInfo
