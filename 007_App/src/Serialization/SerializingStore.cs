@@ -18,10 +18,7 @@ using System.Linq;
 using Windows.Devices.Geolocation;
 using System.Xml;
 using System.Xml.Linq;
-using System.Threading.Tasks;
-using System.Net.Http;
 using System.Globalization;
-using System.Net.Http.Headers;
 namespace Serialization {
 	/// <summary>
 	/// Holds only the serializer and resolves the local folder on every call, so file names are
@@ -178,8 +175,8 @@ namespace Serialization {
 			var locator = geolocator = new Windows.Devices.Geolocation.Geolocator();
 			// The same 1000 is used for desired accuracy and movement threshold, so events come
 			// only after a move of about a kilometre.
-			geolocator.DesiredAccuracyInMeters = ((System.UInt32?)MovementThresholdMeters);
-			geolocator.MovementThreshold = ((System.Double)MovementThresholdMeters);
+			geolocator.DesiredAccuracyInMeters = MovementThresholdMeters;
+			geolocator.MovementThreshold = MovementThresholdMeters;
 
 			// Task.Run with a Func<Task> unwraps the inner task, so this await waits for the
 			// refresh itself.
@@ -255,14 +252,14 @@ namespace App.Sessions {
             : this(flags, LogFlags.None) {
 
         }
-        public MessageContractAttribute(LogFlags field)
-            : this(AccessFlags.AllAccess, field) {
+        public MessageContractAttribute(LogFlags level)
+            : this(AccessFlags.AllAccess, level) {
 
         }
-        public MessageContractAttribute(AccessFlags flags, LogFlags field) {
+        public MessageContractAttribute(AccessFlags flags, LogFlags level) {
 
             this.Scope = flags;
-            this.Level = field;
+            this.Level = level;
         }
 
         public AccessFlags Scope {
@@ -350,7 +347,7 @@ namespace App.Sessions {
 			return result;
 		}
 
-		public async System.Threading.Tasks.Task SendReportAsync(global::Serialization.Snapshot.Trail eventCollection) {
+		public async System.Threading.Tasks.Task SendReportAsync(global::Serialization.Snapshot.Trail trail) {
 		}
 	}
 }

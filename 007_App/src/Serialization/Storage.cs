@@ -34,7 +34,7 @@ namespace Serialization
     internal interface IItemProvider
     {
         Task<Snapshot.Trail> BuildReportAsync();
-        Task SendReportAsync(Snapshot.Trail eventCollection);
+        Task SendReportAsync(Snapshot.Trail trail);
     }
 
     internal class TrailListSerializer : IStreamSerializer<List<Snapshot.Trail>>
