@@ -30,8 +30,8 @@ namespace App.Sessions
     internal interface SessionController
     {
         Task<IList<Snapshot.Trail>> LoadAllSessionsAsync();
-        Task<Dictionary<ulong, string>> LoadNamesAsync();
-        Task ReplaceSessionAsync(ulong trailId, ulong eventNumber);
+        Task<Dictionary<ulong, string>> LoadRequestParametersAsync();
+        Task RemoveSentAsync(ulong trailId, ulong eventNumber);
         Task PreloadSessionAsync(bool needNewSession);
         Task AddEntriesAsync(IEnumerable<Snapshot.Trail.Event> entries);
         Task StoreAsync();

@@ -195,7 +195,7 @@ namespace App.Sessions
             return list;
         }
 
-        public async Task<Dictionary<ulong, string>> LoadNamesAsync()
+        public async Task<Dictionary<ulong, string>> LoadRequestParametersAsync()
         {
             return await this.requestParametersController.GetSessionsAsync();
         }
@@ -290,7 +290,7 @@ namespace App.Sessions
             await this.SaveAllAsync(sessions);
         }
 
-        public async Task ReplaceSessionAsync(ulong trailId, ulong eventNumber)
+        public async Task RemoveSentAsync(ulong trailId, ulong eventNumber)
         {
             Record config = await this.configRepository.LoadAsync();
             Snapshot.Trail current = await this.GetSessionAsync(false);

@@ -88,7 +88,7 @@ namespace App.Sessions
         private async Task<HttpClient> CreateClientAsync()
         {
             HttpClient httpClient = new HttpClient();
-            string deviceInfoHeader = await this.GetDeviceInfoAsync();
+            string deviceInfoHeader = await this.GetDeviceInfoHeaderAsync();
             httpClient.DefaultRequestHeaders.Add(Utilities.ErrorMessages.DeviceInfoHeader(), deviceInfoHeader);
             return httpClient;
         }
@@ -146,7 +146,7 @@ namespace App.Sessions
             return false;
         }
 
-        private async Task<string> GetDeviceInfoAsync()
+        private async Task<string> GetDeviceInfoHeaderAsync()
         {
             if (this.deviceInfo == null)
             {

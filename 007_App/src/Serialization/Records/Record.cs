@@ -26,7 +26,7 @@ namespace Serialization.Records
         public string Owner { get; set; }
         /// <summary>App version set by the app, overriding the package version.</summary>
         public string Location { get; set; }
-        /// <summary>Interval of the send loop, in ms (the reporter's SessionTimeout); never 0, or the loop spins.</summary>
+        /// <summary>Interval of the send loop, in ms (the reporter's DeliveryInterval); never 0, or the loop spins.</summary>
         public ulong Version { get; set; } = (ulong)TimeSpan.FromMinutes(10).TotalMilliseconds;
         /// <summary>Batch threshold (the reporter's BatchThreshold).</summary>
         public uint Flags { get; set; }

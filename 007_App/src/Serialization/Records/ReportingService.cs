@@ -38,7 +38,7 @@ namespace Serialization.Records
         private bool isTracking;
         private bool locationTracking;
         private bool isStartupComplete;
-        private Record.GeoCoordinate sessionStatus;
+        private Record.GeoCoordinate customPosition;
 
 
         public ReportingService(
@@ -86,7 +86,7 @@ namespace Serialization.Records
             }
         }
 
-        public TimeSpan SessionTimeout
+        public TimeSpan DeliveryInterval
         {
             get { return deliveryInterval; }
             set
@@ -112,7 +112,7 @@ namespace Serialization.Records
             set { isEnabled = value; }
         }
 
-        public Uri ReportUri
+        public Uri StartupHost
         {
             get { return startupHost; }
             set { startupHost = value; }
@@ -142,10 +142,10 @@ namespace Serialization.Records
             set { isStartupComplete = value; }
         }
 
-        public Record.GeoCoordinate SessionStatus
+        public Record.GeoCoordinate CustomPosition
         {
-            get { return sessionStatus; }
-            set { sessionStatus = value; }
+            get { return customPosition; }
+            set { customPosition = value; }
         }
 
         /// <summary>
@@ -369,14 +369,14 @@ namespace Serialization.Records
                     if (foregroundEntered)
                         try { await reportEvents(token); } catch (Exception) { } // a failed round must not end the loop
 
-                    var sessionPauseTimeout = SessionTimeout;
+                    var interval = DeliveryInterval;
                     var timeFromLastAction = DateTime.UtcNow - lastSendTime;
-                    var timeToPause = timeFromLastAction >= sessionPauseTimeout
-                        ? sessionPauseTimeout
-                        : sessionPauseTimeout - timeFromLastAction;
+                    var timeToWait = timeFromLastAction >= interval
+                        ? interval
+                        : interval - timeFromLastAction;
                     lock (deferredLock)
                     {
-                        Monitor.Wait(deferredLock, timeToPause);
+                        Monitor.Wait(deferredLock, timeToWait);
                     }
                 }
             }
@@ -396,28 +396,28 @@ namespace Serialization.Records
             if (settings.Priority > 0u)
                 SessionId = settings.Priority;
 
-            SessionTimeout = TimeSpan.FromMilliseconds(settings.Version);
+            DeliveryInterval = TimeSpan.FromMilliseconds(settings.Version);
             BatchThreshold = settings.Flags;
             IsEnabled = settings.IsPinned;
-            ReportUri = settings.Owner == null ? null : new Uri(settings.Owner);
+            StartupHost = settings.Owner == null ? null : new Uri(settings.Owner);
             AppVersion = settings.Location == null ? null : new Version(settings.Location);
             IsLocationTracking = settings.IsLocked;
-            SessionStatus = settings.Position;
+            CustomPosition = settings.Position;
         }
 
         private async Task saveConfiguration()
         {
             var currentConfig = await configRepository.LoadAsync();
             currentConfig.Priority = SessionId;
-            currentConfig.Version = (ulong)SessionTimeout.TotalMilliseconds;
+            currentConfig.Version = (ulong)DeliveryInterval.TotalMilliseconds;
             currentConfig.Flags = BatchThreshold;
             currentConfig.IsPinned = IsEnabled;
-            var uri = ReportUri;
+            var uri = StartupHost;
             currentConfig.Owner = uri == null ? null : uri.ToString();
             var version = AppVersion;
             currentConfig.Location = version == null ? null : version.ToString();
             currentConfig.IsLocked = IsLocationTracking;
-            currentConfig.Position = SessionStatus;
+            currentConfig.Position = CustomPosition;
             await configRepository.SaveAsync(currentConfig);
         }
 
@@ -432,7 +432,7 @@ namespace Serialization.Records
                 var hasPending = await processCommandsAsync(false);
                 if (IsStartupComplete)
                 {
-                    var timeout = SessionTimeout;
+                    var timeout = DeliveryInterval;
                     var sinceLastFlush = DateTime.UtcNow - lastSendTime;
                     if (await startupController.RefreshConfigAsync(token))
                     {
@@ -458,7 +458,7 @@ namespace Serialization.Records
             if (!shouldSend || !IsStartupComplete)
                 return;
 
-            Dictionary<ulong, string> queriesById = await sessionController.LoadNamesAsync();
+            Dictionary<ulong, string> queriesById = await sessionController.LoadRequestParametersAsync();
             SendResult send = await metricaClient.UploadBatchesAsync(sessions, queriesById, token);
             if (!send.AnySucceeded)
                 return;
@@ -466,7 +466,7 @@ namespace Serialization.Records
             await sendSemaphore.WaitAsync(token);
             try
             {
-                await sessionController.ReplaceSessionAsync(send.LastTrailId, send.LastEventNumber);
+                await sessionController.RemoveSentAsync(send.LastTrailId, send.LastEventNumber);
                 lastSendTime = DateTime.UtcNow;
             }
             finally
@@ -617,12 +617,12 @@ namespace Serialization.Records
         {
             Snapshot.GeoPosition result = null;
             var config = await configRepository.LoadAsync();
-            var status = config.Position;
-            if (status != null)
+            var position = config.Position;
+            if (position != null)
             {
                 result = new Snapshot.GeoPosition();
-                result.Latitude = status.Latitude;
-                result.Longitude = status.Longitude;
+                result.Latitude = position.Latitude;
+                result.Longitude = position.Longitude;
             }
             else
             {
