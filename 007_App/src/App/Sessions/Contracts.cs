@@ -30,9 +30,9 @@ namespace App.Sessions
     internal interface SessionController
     {
         Task<IList<Snapshot.Trail>> LoadAllSessionsAsync();
-        Task<Dictionary<ulong, string>> LoadNamesAsync();
-        Task ReplaceSessionAsync(ulong parentId, ulong childId);
-        Task PreloadSessionAsync(bool b);
+        Task<Dictionary<ulong, string>> LoadRequestParametersAsync();
+        Task RemoveSentAsync(ulong trailId, ulong eventNumber);
+        Task PreloadSessionAsync(bool needNewSession);
         Task AddEntriesAsync(IEnumerable<Snapshot.Trail.Event> entries);
         Task StoreAsync();
     }
