@@ -126,17 +126,17 @@ namespace Serialization.Records
     internal enum CommandKind
     {
         /// <summary>Foreground: flush, then the session events.</summary>
-        a,
+        Foreground,
         /// <summary>Resume: flush, then the session events in a new session.</summary>
-        A,
+        Resume,
         /// <summary>Background: mark the session paused.</summary>
-        B,
+        Background,
         /// <summary>Force a flush.</summary>
-        b,
+        Flush,
         /// <summary>Queue the carried event.</summary>
-        C,
+        QueueEvent,
         /// <summary>Add a storage-report event.</summary>
-        c
+        StorageReport
     }
 
     internal class Command

@@ -155,7 +155,7 @@ namespace Serialization.Records
         {
             ensureActivated();
             var cmd = new Command();
-            cmd.SetKind(CommandKind.b);
+            cmd.SetKind(CommandKind.Flush);
             addCommandAndResetTimer(cmd);
             ResetTimer();
         }
@@ -206,7 +206,7 @@ namespace Serialization.Records
             if (IsTracking)
             {
                 var cmd = new Command();
-                cmd.SetKind(CommandKind.C);
+                cmd.SetKind(CommandKind.QueueEvent);
                 cmd.SetEvent(trailEvent);
                 addCommandAndResetTimer(cmd);
             }
@@ -293,30 +293,30 @@ namespace Serialization.Records
         private void moveToForeground()
         {
             var first = new Command();
-            first.SetKind(CommandKind.a);
+            first.SetKind(CommandKind.Foreground);
             var second = new Command();
-            second.SetKind(CommandKind.c);
+            second.SetKind(CommandKind.StorageReport);
             addCommandAndResetTimer(first, second);
         }
 
         private void resumeSession()
         {
             var first = new Command();
-            first.SetKind(CommandKind.A);
+            first.SetKind(CommandKind.Resume);
             var second = new Command();
-            second.SetKind(CommandKind.c);
+            second.SetKind(CommandKind.StorageReport);
             addCommandAndResetTimer(first, second);
         }
 
         private void moveToBackground()
         {
             var cmd = new Command();
-            cmd.SetKind(CommandKind.C);
+            cmd.SetKind(CommandKind.QueueEvent);
             var backgroundEvent = new TrailEvent();
             backgroundEvent.Kind = TrailEvent.EventKind.Open;
             cmd.SetEvent(backgroundEvent);
             var pause = new Command();
-            pause.SetKind(CommandKind.B);
+            pause.SetKind(CommandKind.Background);
             addCommandAndResetTimer(cmd, pause);
         }
 
@@ -333,7 +333,7 @@ namespace Serialization.Records
             Task.Run(() => sendingLoop(backgroundCts.Token));
 
             var cmd = new Command();
-            cmd.SetKind(CommandKind.A);
+            cmd.SetKind(CommandKind.Resume);
             addCommandAndResetTimer(cmd);
         }
 
@@ -515,30 +515,30 @@ namespace Serialization.Records
                 IEnumerable<TrailEvent> batch = null;
                 switch (command.GetKind())
                 {
-                    case CommandKind.a:
+                    case CommandKind.Foreground:
                         await flushQueueAsync(false);
                         isBatched = true;
                         isPaused = false;
                         batch = await buildSessionEventsAsync(false);
                         break;
-                    case CommandKind.A:
+                    case CommandKind.Resume:
                         await flushQueueAsync(false);
                         isBatched = true;
                         isPaused = false;
                         batch = await buildSessionEventsAsync(true);
                         break;
-                    case CommandKind.B:
+                    case CommandKind.Background:
                         hasEvents = true;
                         isBatched = false;
                         isPaused = true;
                         break;
-                    case CommandKind.b:
+                    case CommandKind.Flush:
                         hasEvents = true;
                         break;
-                    case CommandKind.C:
+                    case CommandKind.QueueEvent:
                         batch = new[] { command.GetEvent() };
                         break;
-                    case CommandKind.c:
+                    case CommandKind.StorageReport:
                         batch = new[] { await createReportEventAsync() };
                         break;
                     default:
