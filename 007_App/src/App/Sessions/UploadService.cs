@@ -323,12 +323,12 @@ namespace App.Sessions
                 }
                 else
                 {
-                    Task<Uri> task2 = Task.Run<Uri>(async delegate
+                    Task<Uri> task = Task.Run<Uri>(async delegate
                     {
                         uri = await this.queryBuilder.GetIdentityUriAsync();
                         return uri;
                     });
-                    task2.Wait();
+                    task.Wait();
                 }
                 return uri;
             }
